@@ -1,0 +1,11 @@
+namespace PRIBETRO.App.Code
+{
+    public class BaseContentPageDisplayStatus
+    {
+        public static bool displayAlert { get; set; }
+
+        public BaseContentPageDisplayStatus()
+        {
+        }
+    }
+}

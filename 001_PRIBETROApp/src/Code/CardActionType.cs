@@ -1,0 +1,14 @@
+namespace PRIBETRO.App.Code
+{
+    /// <summary>
+    /// Implicit values, so new members belong at the end.
+    /// </summary>
+    public enum CardActionType
+    {
+        ChangePin,
+        Activate,
+        Block,
+        Unblock,
+        InactivateAndReissue,
+    }
+}

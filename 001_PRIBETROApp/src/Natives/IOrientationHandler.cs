@@ -1,0 +1,11 @@
+namespace PRIBETRO.App.Natives
+{
+    /// <summary>
+    /// Locks the screen orientation on the current platform.
+    /// </summary>
+    public interface IOrientationHandler
+    {
+        void ForceLandscape();
+        void ForcePortrait();
+    }
+}

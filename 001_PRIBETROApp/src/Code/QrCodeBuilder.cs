@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Xamarin.Forms;
-using PRIBETRO.App.DataBase;
 using PRIBETRO.App.Models.QrCode;
 using static PRIBETRO.App.Code.LoginProvider;
 

@@ -63,7 +63,7 @@ namespace PRIBETRO.App.Code
         /// <summary>
         /// One SlideDown run takes 350 ms plus 2 × time.
         /// </summary>
-        public static async void SlideDown(Frame el, int positionY, uint time)
+        public static async void SlideDown(this Frame el, int positionY, uint time)
         {
             // The element fades out first, then drops by positionY while invisible, reappears in
             // 100 ms and springs back to its resting place, ending at translation 0 and opacity 1.
@@ -92,7 +92,7 @@ namespace PRIBETRO.App.Code
             await el.TranslateTo(0, 0, time, Easing.SpringOut);
         }
 
-        public static async void SlideDown(Image el, int positionY, uint time)
+        public static async void SlideDown(this Image el, int positionY, uint time)
         {
             await el.FadeTo(0, 250, null);
             await el.TranslateTo(0, positionY, time, Easing.SpringIn);
@@ -108,7 +108,7 @@ namespace PRIBETRO.App.Code
             await el.TranslateTo(0, 0, time, Easing.SpringOut);
         }
 
-        public static async void SlideDown(Label el, int positionY, uint time)
+        public static async void SlideDown(this Label el, int positionY, uint time)
         {
             await el.FadeTo(0, 250, null);
             await el.TranslateTo(0, positionY, time, Easing.SpringIn);
@@ -132,7 +132,7 @@ namespace PRIBETRO.App.Code
             await el.TranslateTo(0, 0, time, Easing.SpringOut);
         }
 
-        public static async void SlideDown(Button el, int positionY, uint time)
+        public static async void SlideDown(this Button el, int positionY, uint time)
         {
             await el.FadeTo(0, 250, null);
             await el.TranslateTo(0, positionY, time, Easing.SpringIn);

@@ -1,4 +1,5 @@
 using PRIBETRO.App.Code;
+using PRIBETRO.App.Views;
 using Xamarin.Forms;
 
 namespace PRIBETRO.App.Services
@@ -23,7 +24,7 @@ namespace PRIBETRO.App.Services
         /// Coloca no Main a página escolhida para navegar.
         /// </summary>
         /// <param name="parameters"></param>
-        public static void SetMainPage<T>(NavigationParam[] parameters) where T : Page
+        public static void SetMainPage<T>(params NavigationParam[] parameters) where T : Page
         {
             //caso a página já existe na pilha
             if (NavigatorHelper.PageExistsInStack(typeof(T)))

@@ -10,7 +10,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using PRIBETRO.App.Interfaces;
 using PRIBETRO.App.Natives;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

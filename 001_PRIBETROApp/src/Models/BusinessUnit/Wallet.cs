@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Newtonsoft.Json;
-using PRIBETRO.App.DataBase;
 
 namespace PRIBETRO.App.Models.BusinessUnit
 {

@@ -2,7 +2,6 @@ using System;
 using PRIBETRO.App.Code;
 using Xamarin.Forms;
 using Newtonsoft.Json;
-using PRIBETRO.App.DataBase;
 using PRIBETRO.App.Helpers;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Models.BusinessUnit;

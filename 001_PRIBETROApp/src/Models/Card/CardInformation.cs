@@ -1,11 +1,8 @@
 using System;
 using Xamarin.Forms;
-using PRIBETRO.App.DataBase;
 using PRIBETRO.App.Components;
 using PRIBETRO.App.Helpers;
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Behaviours;
-using PRIBETRO.App.Validators;
 
 namespace PRIBETRO.App.Models.Card
 {

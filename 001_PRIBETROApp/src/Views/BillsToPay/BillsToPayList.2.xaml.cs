@@ -2,13 +2,8 @@ namespace PRIBETRO.App.Views.BillsToPay
 {
 	using Plugin.ContactService.Shared;
 	using Xamarin.Forms;
-	using PRIBETRO.App.Code.Util;
 	using System.Linq;
-	using PRIBETRO.Model;
 	using System.Collections.Generic;
-	using PRIBETRO.Util;
-	using PRIBETRO.App.Code.Model;
-	using PRIBETRO.App.Code.Lib;
 
 	using LanleLin.Controls;
 	using PRIBETRO.App.Code;

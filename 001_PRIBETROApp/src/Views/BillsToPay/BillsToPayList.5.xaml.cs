@@ -3,8 +3,6 @@ using System;
 using Xamarin.Forms;
 
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Controls;
-using PRIBETRO.App.Behaviors;
 
 namespace PRIBETRO.App.Views.BillsToPay
 {

@@ -5,7 +5,6 @@ using PRIBETRO.App.Models.BillsToReceive;
 using PRIBETRO.App.Models.BillsToReceive.JSON;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
-using PRIBETRO.App.Util;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,4 @@
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Data.Bank;
-using PRIBETRO.App.Page.BillsPayReceive;
-using PRIBETRO.Util;
 using Xamarin.Forms;
 
 namespace PRIBETRO.App.Views.BillsToReceive

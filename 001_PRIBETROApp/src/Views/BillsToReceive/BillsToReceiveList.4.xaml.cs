@@ -1,9 +1,4 @@
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Code.Helper;
-using PRIBETRO.App.Code.Mvc;
-using PRIBETRO.App.Code.Serialization;
-using PRIBETRO.App.Controllers;
-using PRIBETRO.App.HttpAPIs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

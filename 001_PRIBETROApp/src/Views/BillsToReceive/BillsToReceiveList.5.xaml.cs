@@ -1,7 +1,5 @@
-using PRIBETRO.App.Business;
 using PRIBETRO.App.Code;
 using PRIBETRO.App.Models;
-using PRIBETRO.App.Views.BillToReceive;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using PRIBETRO.AF.Domain.Entities.BillsToReceive;
 using PRIBETRO.App.Code;
 using PRIBETRO.App.Models.BillsToReceive;
 using PRIBETRO.App.Models.Filters;

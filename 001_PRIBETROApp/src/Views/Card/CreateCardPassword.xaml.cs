@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using PRIBETRO.App.Models.Quiz;
 using PRIBETRO.App.Models.User;
 using PRIBETRO.App.Services;
 using PRIBETRO.App.Resources;

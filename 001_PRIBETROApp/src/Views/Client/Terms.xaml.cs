@@ -3,7 +3,6 @@ using PRIBETRO.App.Code;
 using PRIBETRO.App.Components;
 using PRIBETRO.App.Models;
 using PRIBETRO.App.Models.Client.JSON;
-using PRIBETRO.App.Models.GeneralModels;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
 using PRIBETRO.App.Views.Index;

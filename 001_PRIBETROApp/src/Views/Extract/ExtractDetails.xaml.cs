@@ -13,7 +13,6 @@ using PRIBETRO.App.Models.Extract;
 using PRIBETRO.App.Models.Payment;
 
 using PRIBETRO.App.Models.Extract.Json;
-using PRIBETRO.App.Models.Payment.Json;
 
 namespace PRIBETRO.App.Views.Extract
 {

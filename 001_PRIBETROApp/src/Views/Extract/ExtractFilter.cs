@@ -3,9 +3,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Controls;
 using PRIBETRO.App.Models.Extract;
-using PRIBETRO.App.Controls.Forms;
 using PRIBETRO.App.Models.Filters;
 using PRIBETRO.App.Resources;
 

@@ -1,6 +1,5 @@
 using PRIBETRO.App.Code;
 using PRIBETRO.App.Models.Extract;
-using PRIBETRO.App.ModelViews;
 using PRIBETRO.App.Models.Extract.Json;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;

@@ -11,14 +11,10 @@ using Xamarin.Forms.Xaml;
 
 using System.Runtime.CompilerServices;
 
-using PRIBETRO.App.Cache;
-using PRIBETRO.App.Cache.Tables;
 
 using PRIBETRO.App.Models.Extract;
 
 using PRIBETRO.App.Models.Filters;
-using PRIBETRO.App.Code.Logger;
-using PRIBETRO.App.Proxy.Services.Api.Diario;
 
 namespace PRIBETRO.App.Views.Extract
 {

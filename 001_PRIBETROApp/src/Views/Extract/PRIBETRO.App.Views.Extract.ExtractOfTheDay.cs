@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using PRIBETRO.App.Model;
 using PRIBETRO.App.Code;
 
 namespace PRIBETRO.App.Views.Extract

@@ -5,17 +5,12 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Code.Message;
-using PRIBETRO.App.Code.Validation;
 using PRIBETRO.App.Models.Bank;
 using PRIBETRO.App.Models.Bank.JSON;
 using PRIBETRO.App.Models.Favored;
 using PRIBETRO.App.Models.Favored.JSON;
 using PRIBETRO.App.Services;
-using PRIBETRO.App.Services.Dialog;
 using PRIBETRO.App.Resources;
-using PRIBETRO.App.Code.Event.Args;
-using PRIBETRO.App.Extensions.Codes;
 using PRIBETRO.App.Views.Shared;
 
 namespace PRIBETRO.App.Views.Favored

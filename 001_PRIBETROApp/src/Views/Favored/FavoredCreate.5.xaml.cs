@@ -1,5 +1,4 @@
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Code.Extension;
 using PRIBETRO.App.Models.Favored;
 using PRIBETRO.App.Models.Favored.JSON;
 using PRIBETRO.App.Resources;

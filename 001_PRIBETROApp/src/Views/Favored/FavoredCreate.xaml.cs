@@ -1,10 +1,7 @@
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Controller;
 using PRIBETRO.App.Models.Bank;
-using PRIBETRO.App.Models.Common;
 using PRIBETRO.App.Models.Favored;
 using PRIBETRO.App.Models.Favored.JSON;
-using PRIBETRO.App.Providers;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Views.Favored;
 using PRIBETRO.App.Views.Shared;

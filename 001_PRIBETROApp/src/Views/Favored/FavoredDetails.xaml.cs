@@ -6,11 +6,6 @@ namespace PRIBETRO.App.Views.Favored
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    using PRIBETRO.App.Funcoes;
-    using PRIBETRO.App.Service;
-    using PRIBETRO.App.ViewModel;
-    using PRIBETRO.App.Views.Message;
-    using PRIBETRO.App.Auxiliar;
     
     [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class FavoredDetails : ContentPage

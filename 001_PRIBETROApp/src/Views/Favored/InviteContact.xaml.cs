@@ -4,15 +4,10 @@ using System.Text.RegularExpressions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Helper;
 using PRIBETRO.App.Models;
-using PRIBETRO.App.Models.Cards;
 using PRIBETRO.App.Models.Favored;
-using PRIBETRO.App.Models.Login;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
-using PRIBETRO.App.Services.Apis;
-using PRIBETRO.App.Services.Interfaces;
 using PRIBETRO.App.Views.Transfer;
 
 namespace PRIBETRO.App.Views.Favored

@@ -1,7 +1,6 @@
 using PRIBETRO.App.Code;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
-using PRIBETRO.App.ViewModel;
 using PRIBETRO.App.Views.BillsToPay;
 using PRIBETRO.App.Views.BillsToReceive;
 using PRIBETRO.App.Views.Client;

@@ -3,14 +3,10 @@ using Newtonsoft.Json;
 using System.Linq;
 using FB_App.Helpers;
 
-using PRIBETRO.App.AppResources;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using PRIBETRO.App.Data;
-using PRIBETRO.App.Views.Home;
-using PRIBETRO.App.Messier;
 using ZXing;
 using ZXing.Mobile;
 

@@ -1,5 +1,4 @@
-using PRIBETRO.App.Util.DataService.Infra;
-using PRIBETRO.App.Views.Base;
+using PRIBETRO.App.Resources;
 using PRIBETRO.App.Views.Payment.Boleto;
 using PRIBETRO.App.Views.Payment.DARF;
 using PRIBETRO.App.Views.Payment.FGTS;
@@ -13,7 +12,6 @@ using ZXing.Net.Mobile.Forms;
 using ZXing;
 using System.Threading.Tasks;
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Repositories.Application;
 using Plugin.Permissions.Abstractions;
 using Plugin.Permissions;
 using Newtonsoft.Json;
@@ -40,7 +38,7 @@ namespace PRIBETRO.App.Views.Payment
                 var result = await UserService.ValidateLoginAsync();
                 if (!result.Success)
                 {
-                    await DisplayAlert(Resources.AppMsg.APP_AlertTitleError, result.Message, Resources.AppMsg.APP_AlertActionTextOkay);
+                    await DisplayAlert(AppMsg.APP_AlertTitleError, result.Message, AppMsg.APP_AlertActionTextOkay);
                     // Only these two codes send the user to sign-in. Other failures show the alert
                     // and leave the user on this page.
                     if (result.Code == "PT013" || result.Code == "PT014")
@@ -55,7 +53,7 @@ namespace PRIBETRO.App.Views.Payment
             {
                 // Errors are shown to the user instead of propagating, because an exception
                 // escaping an async void method cannot be awaited by the caller.
-                await DisplayAlert(Resources.AppMsg.APP_AlertTitleError, ex.Message, Resources.AppMsg.APP_AlertActionTextOkay);
+                await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
         }
 
@@ -77,7 +75,7 @@ namespace PRIBETRO.App.Views.Payment
             }
             catch (System.Exception ex)
             {
-                await DisplayAlert(Resources.AppMsg.APP_AlertTitleError, ex.Message, Resources.AppMsg.APP_AlertActionTextOkay);
+                await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
             finally
             {
@@ -102,7 +100,7 @@ namespace PRIBETRO.App.Views.Payment
             }
             catch (System.Exception ex)
             {
-                await DisplayAlert(Resources.AppMsg.APP_AlertTitleError, ex.Message, Resources.AppMsg.APP_AlertActionTextOkay);
+                await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
             finally
             {
@@ -127,7 +125,7 @@ namespace PRIBETRO.App.Views.Payment
             }
             catch (System.Exception ex)
             {
-                await DisplayAlert(Resources.AppMsg.APP_AlertTitleError, ex.Message, Resources.AppMsg.APP_AlertActionTextOkay);
+                await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
             finally
             {
@@ -153,7 +151,7 @@ namespace PRIBETRO.App.Views.Payment
             }
             catch (System.Exception ex)
             {
-                await DisplayAlert(Resources.AppMsg.APP_AlertTitleError, ex.Message, Resources.AppMsg.APP_AlertActionTextOkay);
+                await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
             finally
             {
@@ -190,7 +188,7 @@ namespace PRIBETRO.App.Views.Payment
             }
             catch (System.Exception ex)
             {
-                await DisplayAlert(Resources.AppMsg.APP_AlertTitleError, ex.Message, Resources.AppMsg.APP_AlertActionTextOkay);
+                await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
         }
 
@@ -231,7 +229,7 @@ namespace PRIBETRO.App.Views.Payment
             }
             catch (System.Exception ex)
             {
-                await DisplayAlert(Resources.AppMsg.APP_AlertTitleError, ex.Message, Resources.AppMsg.APP_AlertActionTextOkay);
+                await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
                 isInCall = false;
             }
         }

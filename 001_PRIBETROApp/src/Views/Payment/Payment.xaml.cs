@@ -2,8 +2,6 @@ using PRIBETRO.App.Models.Payment.JSON;
 using PRIBETRO.App.Code;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
-using PRIBETRO.App.Services.Payment;
-using PRIBETRO.App.Views.Auth;
 using Plugin.Media;
 using ZXing;
 using ZXing.Mobile;

@@ -6,7 +6,6 @@ using PRIBETRO.App.Services;
 using System.Net.Http;
 using PRIBETRO.App.Models.QrCode;
 using PRIBETRO.App.Resources;
-using PRIBETRO.App.Code.Http;
 using PRIBETRO.App.Helpers;
 
 namespace PRIBETRO.App.Views.Transfer

@@ -8,7 +8,6 @@ using ZXing.Common;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using PRIBETRO.App.Services;
-using PRIBETRO.App.Repository;
 using PRIBETRO.App.Views.Index;
 
 namespace PRIBETRO.App.Views.Transfer

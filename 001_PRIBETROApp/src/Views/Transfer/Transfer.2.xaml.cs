@@ -1,14 +1,3 @@
-using PRIBETRO.App.BLL.Account;
-using PRIBETRO.App.Core.Class;
-using PRIBETRO.App.Core.DTO.Account;
-using PRIBETRO.App.Core.DTO.Common;
-using PRIBETRO.App.Core.Enum;
-using PRIBETRO.App.DAL.Local;
-using PRIBETRO.App.DAL.Services;
-using PRIBETRO.App.Events.Args;
-using PRIBETRO.App.Events.Responses;
-using PRIBETRO.App.Events.Types;
-using PRIBETRO.App.Helper;
 using PRIBETRO.App.Resources;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using PRIBETRO.App.Models.Transfer.JSON;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
 using PRIBETRO.App.Views.Favored;
-using PRIBETRO.App.Views.Partials;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;

@@ -1,3 +1,4 @@
+using PRIBETRO.App.Resources;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -32,10 +33,10 @@ namespace PRIBETRO.App.Views.User
             #endregion
 
             #region UI Strings
-            pwdResetLabel.Text = Resources.AppMsg.APP0713;
-            descriptionPhrase.Text = Resources.AppMsg.APP0714;
-            btnPasswordReset.Text = Resources.AppMsg.APP0715;
-            activeIndicator.Text = Resources.AppMsg.APP0026;
+            pwdResetLabel.Text = AppMsg.APP0713;
+            descriptionPhrase.Text = AppMsg.APP0714;
+            btnPasswordReset.Text = AppMsg.APP0715;
+            activeIndicator.Text = AppMsg.APP0026;
             #endregion
 
             #region Animation
@@ -156,7 +157,7 @@ namespace PRIBETRO.App.Views.User
                         // is never left behind the overlay.
                         EnableFront();
 
-                        await DisplayAlert(Resources.AppMsg.APP_AlertTitleWarning, result.Message, Resources.AppMsg.APP_AlertActionTextOkay);
+                        await DisplayAlert(AppMsg.APP_AlertTitleWarning, result.Message, AppMsg.APP_AlertActionTextOkay);
 
                         // To ensure us there are no auth code for this user.
                         return;
@@ -179,7 +180,7 @@ namespace PRIBETRO.App.Views.User
                 {
                     EnableFront();
 
-                    await DisplayAlert(Resources.AppMsg.APP_AlertTitleError, Resources.AppMsg.AppAlertResetPasswordError, Resources.AppMsg.APP_AlertActionTextOkay);
+                    await DisplayAlert(AppMsg.APP_AlertTitleError, AppMsg.AppAlertResetPasswordError, AppMsg.APP_AlertActionTextOkay);
                 }
                 else
                 {
@@ -195,7 +196,7 @@ namespace PRIBETRO.App.Views.User
                     {
                         EnableFront();
 
-                        await DisplayAlert(Resources.AppMsg.APP_AlertTitleError, jsonResult.Message, Resources.AppMsg.APP_AlertActionTextOkay);
+                        await DisplayAlert(AppMsg.APP_AlertTitleError, jsonResult.Message, AppMsg.APP_AlertActionTextOkay);
                     }
                 }
             }
@@ -205,7 +206,7 @@ namespace PRIBETRO.App.Views.User
                 // the user.
                 EnableFront();
 
-                await DisplayAlert(Resources.AppMsg.APP_AlertTitleError, ex.Message, Resources.AppMsg.APP_AlertActionTextOkay);
+                await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
         }
 

@@ -2,10 +2,8 @@ using System;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Views.Card;
 using Xamarin.Forms;
-using PRIBETRO.App.Controls;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using PRIBETRO.App.Views.ViewModels;
 
 namespace PRIBETRO.App.Views.User
 {

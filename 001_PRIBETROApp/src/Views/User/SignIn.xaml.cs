@@ -2,8 +2,6 @@ using System;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Custom;
-using PRIBETRO.App.DataBase;
 using PRIBETRO.App.Models;
 using PRIBETRO.App.Models.User;
 using PRIBETRO.App.Models.User.Json;

@@ -1,3 +1,4 @@
+using PRIBETRO.App.Resources;
 using PRIBETRO.App.Models.Card;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -23,22 +24,22 @@ namespace PRIBETRO.App.Views.User
 
     void Initialize()
     {
-      Title = Resources.AppMsg.UserHasLoginPageTitle;
+      Title = AppMsg.UserHasLoginPageTitle;
 
-      btnGoToLogin.Text = Resources.AppMsg.GoToLogin;
+      btnGoToLogin.Text = AppMsg.GoToLogin;
       // The handler is attached only here, so Initialize must run once per page or a tap would
       // push the sign-in page twice.
       btnGoToLogin.Clicked += GoToLoginPage;
 
-      lblpageSubtitle.Text = Resources.AppMsg.UserHasLoginText;
+      lblpageSubtitle.Text = AppMsg.UserHasLoginText;
 
       Steps = new System.Collections.Generic.List<CardActivateUserStep>()
       {
-        new CardActivateUserStep("Passo 1", Resources.AppMsg.UserHasLoginStep1),
-        new CardActivateUserStep("Passo 2", Resources.AppMsg.UserHasLoginStep2),
-        new CardActivateUserStep("Passo 3", Resources.AppMsg.UserHasLoginStep3),
-        new CardActivateUserStep("Passo 4", Resources.AppMsg.UserHasLoginStep4),
-        new CardActivateUserStep("Passo 5", Resources.AppMsg.UserHasLoginStep5)
+        new CardActivateUserStep("Passo 1", AppMsg.UserHasLoginStep1),
+        new CardActivateUserStep("Passo 2", AppMsg.UserHasLoginStep2),
+        new CardActivateUserStep("Passo 3", AppMsg.UserHasLoginStep3),
+        new CardActivateUserStep("Passo 4", AppMsg.UserHasLoginStep4),
+        new CardActivateUserStep("Passo 5", AppMsg.UserHasLoginStep5)
       };
 
       // Bindings are resolved when the context is set, so Steps must be assigned before this line.

@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Widget;
 using CustomRenderer;
 using CustomRenderer.Android;
+using PRIBETRO.App;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 

@@ -2,7 +2,6 @@ using Android.App;
 using Android.Content;
 using Android.Provider;
 using Android.Widget;
-using PRIBETRO.App.Interfaces;
 using PRIBETRO.App.Natives;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

@@ -6,6 +6,8 @@ using PRIBETRO.App.Droid.v1;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(PRIBETRO.App.BorderedEntry), typeof(CustomEntryRenderer))]
+
 namespace PRIBETRO.App.Droid.v1
 {
     class CustomEntryRenderer : EntryRenderer

@@ -1,6 +1,4 @@
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Views.Login;
-using PRIBETRO.App.ViewModels;
 using PRIBETRO.App.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

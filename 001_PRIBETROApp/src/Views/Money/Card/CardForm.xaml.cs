@@ -3,10 +3,8 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PRIBETRO.App.Models;
-using PRIBETRO.App.Controllers;
 using PRIBETRO.App.Helpers;
 using PRIBETRO.App.Views.Shared;
-using PRIBETRO.App.Views.Shared.Dialogs;
 
 namespace PRIBETRO.App.Views.Money.Card
 {

@@ -6,7 +6,6 @@ using PRIBETRO.App.Code;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
 using PRIBETRO.App.Models.Money;
-using PRIBETRO.App.Models.Validation;
 using PRIBETRO.App.Models.Card;
 
 namespace PRIBETRO.App.Views.Money.Card

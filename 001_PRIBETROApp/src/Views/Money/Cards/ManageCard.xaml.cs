@@ -3,16 +3,12 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using PRIBETRO.App.Code;
 using PRIBETRO.App.Models.Card;
-using PRIBETRO.App.Models.Service;
-using PRIBETRO.App.Models.Money.Transactions;
 using PRIBETRO.App.Models.Money.Card;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using PRIBETRO.App.Enum;
-using PRIBETRO.App.Models.Generic;
 
 namespace PRIBETRO.App.Views.Money.Cards
 {

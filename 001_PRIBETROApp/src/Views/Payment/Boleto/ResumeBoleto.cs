@@ -2,14 +2,10 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PRIBETRO.App.Services;
-using PRIBETRO.App.Services.VO;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Code;
 using System.Threading.Tasks;
 using PRIBETRO.App.Views.UploadImages;
-using PRIBETRO.App.Code.Constants;
-using PRIBETRO.App.Code.DataAccess;
-using PRIBETRO.App.Code.DataAccess.Repository;
 
 namespace PRIBETRO.App.Views.Payment.Boleto
 {

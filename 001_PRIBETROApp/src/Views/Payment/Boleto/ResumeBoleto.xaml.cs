@@ -10,8 +10,6 @@ using Plugin.Media;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Models.Finances;
-using PRIBETRO.App.Code.Entities;
 using PRIBETRO.App.Resources;
 using ZXing.Net.Mobile.Forms;
 using PRIBETRO.App.Models.Payment;
@@ -19,7 +17,6 @@ using Newtonsoft.Json;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net;
-using PRIBETRO.App.Views.Dealership;
 
 namespace PRIBETRO.App.Views.Payment.Boleto
 {

@@ -1,7 +1,4 @@
-using PRIBETRO.App.APIs;
-using PRIBETRO.App.Core;
 using PRIBETRO.App.Models;
-using PRIBETRO.App.Models.Taq;
 using PRIBETRO.App.Services;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
@@ -16,7 +13,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PRIBETRO.App.Services.Integration.APIs;
 using System.Diagnostics;
 
 namespace PRIBETRO.App.Views.Payment.DARF

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
-using PRIBETRO.App.Interfaces;
 using PRIBETRO.App.Models.Payment;
 using PRIBETRO.App.Resources;
-using PRIBETRO.App.Utils;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

@@ -1,7 +1,6 @@
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PRIBETRO.App.Libraries;
 
 namespace PRIBETRO.App.Views.Payment.FGTS
 {

@@ -5,14 +5,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PRIBETRO.App.Code;
 using PRIBETRO.App.Models;
-using PRIBETRO.App.Models.Document;
-using PRIBETRO.App.Models.Authentication;
-using PRIBETRO.App.Models.MaintenanceInfo;
 using PRIBETRO.App.Models.Payment;
-using PRIBETRO.App.Models.RestModel;
 using PRIBETRO.App.Services;
 using PRIBETRO.App.Resources;
-using PRIBETRO.App.Data;
 using ZXing.Net.Mobile.Forms;
 
 namespace PRIBETRO.App.Views.Payment.FGTS

@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using PRIBETRO.App.Common;
-using PRIBETRO.App.Common.FBResources;
 using Plugin.Media;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

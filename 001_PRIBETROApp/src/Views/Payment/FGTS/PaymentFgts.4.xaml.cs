@@ -8,10 +8,6 @@ namespace PRIBETRO.App.Views.Payment.FGTS
 {
 	using PRIBETRO.App.Code;
 	using PRIBETRO.App.Helpers;
-	using PRIBETRO.App.Models.PaymentUtilities;
-	using PRIBETRO.App.Models.Request.Login;
-	using PRIBETRO.App.Models.Request.Payment;
-	using PRIBETRO.App.Models.Response.Login;
 	using PRIBETRO.App.Resources;
 	using PRIBETRO.App.Services;
 	using Newtonsoft.Json;

@@ -13,7 +13,6 @@ using ZXing.Net.Mobile.Forms;
 using Plugin.Permissions.Abstractions;
 using PRIBETRO.App.Helpers;
 using PRIBETRO.App.Resources;
-using PRIBETRO.App.Models.Receipts;
 using Newtonsoft.Json;
 using System.Linq;
 

@@ -1,5 +1,4 @@
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Models.GooglePlaces;
 using PRIBETRO.App.Models.Payment;
 using PRIBETRO.App.Resources;
 using Newtonsoft.Json;

@@ -1,19 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using PRIBETRO.App.CustomViews;
-using PRIBETRO.App.Interfaces;
-using PRIBETRO.App.Libraries.Persist;
 using PRIBETRO.App.Models;
 using PRIBETRO.App.Models.Payment;
 using PRIBETRO.App.Resources;
-using PRIBETRO.App.Utils;
-using PRIBETRO.App.ViewModels;
-using PRIBETRO.App.Views.Base;
-using PRIBETRO.App.Views.Contributor;
-using PRIBETRO.App.Helpers.Payment;
 using PRIBETRO.App.Views.Tags;
-using PRIBETRO.Models.Entities;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -2,18 +2,14 @@ using System;
 using System.Collections.Generic;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using PRIBETRO.App.Managers;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Text.RegularExpressions;
-using PRIBETRO.App.Managers.Report;
-using PRIBETRO.App.Models.Partials;
 using PRIBETRO.App.Models.Payment;
 using Plugin.ContactService;
 using Plugin.ContactService.Shared;
-using PRIBETRO.App.Views.Login;
 
 namespace PRIBETRO.App.Views.Payment.GPS
 {

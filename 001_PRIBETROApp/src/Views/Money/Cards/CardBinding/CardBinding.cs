@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Core.Messaging;
 using PRIBETRO.App.Services;
 using PRIBETRO.App.Models;
 using PRIBETRO.App.Models.Money.Card;

@@ -10,7 +10,6 @@ using PRIBETRO.App.Models.Money.Json;
 using PRIBETRO.App.Services;
 using PRIBETRO.App.Views.Card;
 using PRIBETRO.App.Views.Index;
-using PRIBETRO.App.Views.SocialSecurity;
 using PRIBETRO.App.Views.User;
 
 namespace PRIBETRO.App.Views.Money.Cards.ChangePinCard

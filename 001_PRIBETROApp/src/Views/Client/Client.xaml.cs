@@ -46,7 +46,7 @@ namespace PRIBETRO.App.Views.Client
 				return x.Name;
 			});
 
-			foreach (Models.User.PersonGroupModel ex in ordered)
+			foreach (Models.PersonGroup.PersonGroupModel ex in ordered)
 			{
 				if (!string.IsNullOrEmpty(filter))
 				{
@@ -74,7 +74,7 @@ namespace PRIBETRO.App.Views.Client
                 var pGroup = new PRIBETRO.App.Models.Client.ClientModel();
 				pGroup.Name = ex.Name;
 				pGroup.TaxNumber = tax;
-				pGroup.PersonGroupId = ex.PersonGroupId;
+				pGroup.PersonGroupId = ex.PersonGroupId.Value;
 				pGroup.Bank = ex.Bank;
 				pGroup.BankBranch = ex.BankBranch;
 				pGroup.BankAccount = ex.BankAccount;

@@ -47,9 +47,9 @@ namespace PRIBETRO.App.Views.Index
         #region Privates Methods
 
         /// <summary>
-        /// Initialize page
+        /// Loads the dashboard summary
         /// </summary>
-        private async void inicialize()
+        private async void LoadDashboard()
         {
             DisabledContent();
 

@@ -7,6 +7,15 @@ namespace PRIBETRO.App.Views.Index
 {
     public partial class Index : BaseContentPage, PRIBETRO.App.Code.IMainNavigation
     {
+        private StackLayout MainContent, stkCurrentBalance, ActualDateBar, stkBillsToReceive, stkBillsToPay, absLoading;
+        private Frame btnExtract;
+        private BoxView overlayMask;
+        private Image imgArrowRight, imgBillsToReceive, imgArrowRightBlue01, imgArrowRightBlue02, imgBillsToPay;
+        private Label lblBalanceDescription, lblCurrentBlancePlaceholder, lblCurrentBalance, lblCurrentDay, lblPersonGroup,
+            lblCurrentPersonGroup, lblCurrentTaxNumberPersonGroup, lblBillsToReceive, lblQuantity_1,
+            lblQuantityNotAuthorizedBillsToReceive, lblValue_2, lblValueNotAuthorizedBillsToReceive, lblBillsToPay, lblQuantity,
+            lblQuantityNotAuthorizedBillsToPay, lblValue_1, lblValueNotAuthorizedBillsToPay, lblLoading;
+
         private void InitializeComponent()
         {
             Func<string, object> staticResource = key =>
@@ -69,6 +78,7 @@ namespace PRIBETRO.App.Views.Index
                     Text = "Extrato"
                 }
             };
+            btnExtract.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => btnExtract_Tapped()) });
             Grid.SetRow(btnExtract, 0);
             Grid.SetColumn(btnExtract, 1);
             balanceGrid.Children.Add(btnExtract);

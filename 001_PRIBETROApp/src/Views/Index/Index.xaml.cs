@@ -114,7 +114,7 @@ namespace PRIBETRO.App.Views.Index
 
         async void OnNavigeteToExtract()
         {
-            await NavigationService.SetMainPage<Extract.ExtractOfTheDay>();
+            NavigationService.SetMainPage<Extract.ExtractOfTheDay>();
         }
 
         void Handle_BillsToPayClicked()
@@ -141,7 +141,7 @@ namespace PRIBETRO.App.Views.Index
             // page. Only the double-press logic below can leave it.
             CountBackPressed += 1;
 
-            Logout();
+            HardwareButtonIsPressed();
 
             return true;
         }
@@ -179,60 +179,15 @@ namespace PRIBETRO.App.Views.Index
             ActualDateBar.BackgroundColor = Color.FromHex(ColorHelper.ConvertColorToHexadecimal((Color)Application.Current.Resources["primary-color"])).MultiplyAlpha(0.4);
         }
 
-        async public override void OnResume(NavigationParam[] parameters)
+        public override void OnLoad(NavigationParam[] parameters)
         {
-            // With no cached balance the labels keep whatever text they already had.
-            if (BalanceProvider.BalanceMenu != null)
-            {
-                lblBillsToPayAmount.Text = BalanceProvider.BalanceMenu.BillsToPayAmount.ToString("n2");
-
-                lblQuantityNotAuthorizedBillsToPay.Text = BalanceProvider.BalanceMenu.BillsToPayQuantityNotAuthorized.ToString();
-                // The currency prefix is fixed text and "n2" follows the current culture. Group
-                // and decimal separators therefore depend on device settings.
-                lblValueNotAuthorizedBillsToPay.Text = "R$ " + BalanceProvider.BalanceMenu.BillsToPayAmountNotAuthorized.ToString("n2");
-
-                lblBillsToReceiveAmount.Text = BalanceProvider.BalanceMenu.BillsToReceiveAmount.ToString("n2");
-                lblQuantityNotAuthorizedBillsToReceive.Text = BalanceProvider.BalanceMenu.BillsToReceiveQuantityNotAuthorized.ToString();
-                lblValueNotAuthorizedBillsToReceive.Text = "R$ " + BalanceProvider.BalanceMenu.BillsToReceiveAmountNotAuthorized.ToString("n2");
-
-                await AnimatedLabel.AnimatedAppear(lblCurrentBalance, BalanceProvider.BalanceMenu.Balance);
-            }
-           
+            InicializeWithNavigationParams(parameters);
         }
 
-        /// <summary>
-        /// Each back press starts its own two-second wait. If the counter grew during the wait, a
-        /// second press came within two seconds, so the logout prompt is shown. The counter is then
-        /// reset, so a single press only waits and does nothing.
-        /// </summary>
-        async void Logout()
-        {          
-            // Snapshot of the press count at the moment this press started. It is compared with
-            // the live field after the delay.
-            int countBackPressed = CountBackPressed;
-
-            await Task.Delay(2000);
-
-            if (CountBackPressed > countBackPressed)
-            {
-                // The continuation after Task.Delay may not be on the UI thread, so the alert is
-                // marshalled to it.
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    var result = await DisplayAlert(ResourceControl.Resources.MSG_P0001, ResourceControl.Resources.MSG_P0400, ResourceControl.Resources.MSG_P0026, ResourceControl.Resources.MSG_P0378);
-
-                    // True only when the user picks the accept button (the third argument).
-                    if (result)
-                    {
-                        await NavigationService.SetMainPage<Account.Login>();
-                    }
-                });
-            }
-
-            CountBackPressed = 0;
-        }     
-
-       
+        public override void OnResume(NavigationParam[] parameters)
+        {
+            InicializeWithNavigationParams(parameters);
+        }
 
         void EnableContent()
         {
@@ -251,13 +206,9 @@ namespace PRIBETRO.App.Views.Index
             App.MasterDetailPage.IsPresented = false;
         }
 
-        async void GetDashboard()
+        void GetDashboard()
         {
-            await NavigationService.SetMainPage<Extract.ExtractOfTheDay>();
-
-
-            return;
-
+            LoadDashboard();
         }
 
         /// <summary>

@@ -208,12 +208,12 @@ namespace PRIBETRO.App.Views.User
                     {
                         // Requires at least one person group; only the first one is used for the
                         // terms check and the terms page.
-                        var termsofservice = await UserService.IsSigned(new JsonSendPersonGroupId { PersonGroupId = LoginProvider.PersonGroups[0].PersonGroupId }); //3.0
+                        var termsofservice = await UserService.IsSigned(new JsonSendPersonGroupId { PersonGroupId = LoginProvider.PersonGroups[0].PersonGroupId.Value }); //3.0
 
                         if (termsofservice.TermsOfService.IsSigned) //3.0
                             NavigationService.SetMainPage<Index.Index>();
                         else
-                            await Navigation.PushAsync(new Views.Client.Terms(LoginProvider.PersonGroups[0].PersonGroupId));
+                            await Navigation.PushAsync(new Views.Client.Terms(LoginProvider.PersonGroups[0].PersonGroupId.Value));
                     }
 
                     // Runs after navigation so that the page is usable again if the user returns

@@ -3,11 +3,11 @@ using PRIBETRO.App.Resources;
 using PRIBETRO.App.Views.Card;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace PRIBETRO.App.Views.User
 {
-    [XamlFilePath("Views\\User\\ReceivedToken.xaml")]
     public partial class ReceivedToken : ContentPage
     {
         public ReceivedToken()

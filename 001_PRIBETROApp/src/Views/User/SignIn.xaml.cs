@@ -136,9 +136,9 @@ namespace PRIBETRO.App.Views.User
             UIAnimate.SlideDown(frmPassword, -10, 300);
             UIAnimate.SlideDown(showPassword, 0, 400);
             UIAnimate.SlideDown(hidePassword, 0, 400);
-            UIAnimate.FadeIn(rememberUserChecked);
-            UIAnimate.FadeIn(rememberUserUnchecked);
-            UIAnimate.FadeIn(cpfRemember);
+            UIAnimate.FadeIn(rememberUserChecked, 1, 500);
+            UIAnimate.FadeIn(rememberUserUnchecked, 1, 500);
+            UIAnimate.FadeIn(cpfRemember, 1, 500);
             UIAnimate.FadeIn(passwordForgeted, 1, 500);
             UIAnimate.SlideDown(btnLogin, -10, 600);
         }
@@ -363,7 +363,7 @@ namespace PRIBETRO.App.Views.User
 
                         var sndPersonGroupId = new JsonSendPersonGroupId
                         {
-                            PersonGroupId = jsonResult.User.PersonGroups[0].PersonGroupId
+                            PersonGroupId = jsonResult.User.PersonGroups[0].PersonGroupId.Value
                         };
 
                         EnableFront();
@@ -405,7 +405,7 @@ namespace PRIBETRO.App.Views.User
                                 if (terms.TermsOfService.IsSigned)
                                     NavigationService.SetMainPage<Index.Index>();
                                 else
-                                    await Navigation.PushAsync(new Terms(jsonResult.User.PersonGroups[0].PersonGroupId));
+                                    await Navigation.PushAsync(new Terms(jsonResult.User.PersonGroups[0].PersonGroupId.Value));
                             }
                         }
 

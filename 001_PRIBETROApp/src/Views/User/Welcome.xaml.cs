@@ -22,7 +22,7 @@ namespace PRIBETRO.App.Views.User
             // The push is not awaited, so the rest of the constructor still runs and this page
             // stays underneath SignIn.
             if (AlreadyHasLogged())
-                Navigation.PushAsync(new SignIn(hideBackButton: true));
+                Navigation.PushAsync(new SignIn(alreadyHasLogged: true));
 
             UIAnimate.SlideDown(btnSignIn, -50, 500);
             UIAnimate.SlideDown(btnNewUser, -50, 600);

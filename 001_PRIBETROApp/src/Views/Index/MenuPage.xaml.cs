@@ -191,7 +191,8 @@ namespace PRIBETRO.App.Views.Index
                 Command = new Command(() => Handle_ExtractClicked())
             });
 
-            itemsInMenu.Add(extractItem);
+            if (!(itemsInMenuToRemove.Contains(Code.MenuItems.Extract)))
+                itemsInMenu.Add(extractItem);
             #endregion
 
             #region Bill to Receibe
@@ -263,8 +264,8 @@ namespace PRIBETRO.App.Views.Index
                 Command = new Command(() => Handle_MoneyClicked())
             });
 
-            // My money is the only entry that the removal list can hide. The other items are
-            // always added.
+            // The statement and my money are the entries that the removal list can hide. The
+            // other items are always added.
             if (!(itemsInMenuToRemove.Contains(Code.MenuItems.MyMoney)))
                 itemsInMenu.Add(moneyItem);
             #endregion
@@ -390,10 +391,10 @@ namespace PRIBETRO.App.Views.Index
                     // The '.' in a custom numeric format is the decimal point, so underscores
                     // stand in as group separators and are swapped for dots afterwards. For
                     // example, "12345678901" formats to "123_456_789-01" and ends as
-                    // "123.456.789-01". '#' drops leading zeros, so "01234567890" shows as
-                    // "1.234.567-890"'s shorter form "12.345.678-90". A non-numeric item makes
-                    // Convert.ToInt64 throw FormatException.
-                    lblLogin.Text = string.Format("{0:###_###_###-##}", Convert.ToInt64(item)).Replace("_", ".");
+                    // "123.456.789-01"; '0' keeps leading zeros, so "01234567890" shows as
+                    // "012.345.678-90". A non-numeric item makes Convert.ToInt64 throw
+                    // FormatException.
+                    lblLogin.Text = string.Format("{0:000_000_000-00}", Convert.ToInt64(item)).Replace("_", ".");
                 });
 
                 MessagingCenter.Subscribe<MenuPage>(this, "PersonGroupSetted", (sender) =>

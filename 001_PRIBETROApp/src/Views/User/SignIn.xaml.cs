@@ -539,7 +539,7 @@ namespace PRIBETRO.App.Views.User
         /// </summary>
         void checkVisibilityRememberUser()
         {
-            if (isUserRememberVisible)
+            if (!isUserRememberVisible)
             {
                 rememberUserUnchecked.IsVisible = false;
                 rememberUserChecked.IsVisible = true;

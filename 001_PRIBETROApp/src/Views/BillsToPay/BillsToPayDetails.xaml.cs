@@ -189,14 +189,14 @@ namespace PRIBETRO.App.Views.BillsToPay
 
                 var item_ = await PaymentService.GetItemsToPayDetailsAsync(item.ItemId, item.Type);
 
-                // Statuses for which the receipt button stays hidden even when a receipt URL is
-                // present.
-                var statusArray = new [] { NoteStatus.Canceled, NoteStatus.Error, NoteStatus.Rejected };
-
-                btnDownload.IsVisible = !String.IsNullOrEmpty(item_.ItemToPayDetails.ReceiptUrl) && !statusArray.Contains(item_.ItemToPayDetails.Status);
-
                 if (item_.Success)
                 {
+                    // Statuses for which the receipt button stays hidden even when a receipt URL is
+                    // present.
+                    var statusArray = new [] { NoteStatus.Canceled, NoteStatus.Error, NoteStatus.Rejected };
+
+                    btnDownload.IsVisible = !String.IsNullOrEmpty(item_.ItemToPayDetails.ReceiptUrl) && !statusArray.Contains(item_.ItemToPayDetails.Status);
+
                     txtSituation.Text = item.StatusDescription;
 
                     if (item_.ItemToPayDetails.StatusReasonList != null)
@@ -497,8 +497,8 @@ namespace PRIBETRO.App.Views.BillsToPay
                     }
                     else
                     {
-                        stkUserAuthorization.IsVisible = false;
-                        lblUserAuthorization.IsVisible = false;
+                        stkUserAuthorization.IsVisible = true;
+                        lblUserAuthorization.IsVisible = true;
                     }
 
                     // A missing authorization date shows a placeholder text instead of an empty

@@ -65,31 +65,31 @@ namespace PRIBETRO.App.Views.BillsToPay
             // image unchanged.
             if (filters.IndexEspecifcData == 0)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor60.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor60.png");
             }
             else if (filters.IndexEspecifcData == 1)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor30.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor30.png");
             }
             else if (filters.IndexEspecifcData == 2)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor15.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor15.png");
             }
             else if (filters.IndexEspecifcData == 3)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.today.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.today.png");
             }
             else if (filters.IndexEspecifcData == 4)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major15.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major15.png");
             }
             else if (filters.IndexEspecifcData == 5)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major30.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major30.png");
             }
             else if (filters.IndexEspecifcData == 6)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major60.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major60.png");
             }
 
             pickerByStatus.Source = BillsToPayTypeClass.GetBillsToPayType().ToDictionary(g => g.Value, g => g.Key);
@@ -150,31 +150,31 @@ namespace PRIBETRO.App.Views.BillsToPay
 
             if (filters.IndexEspecifcData == 0)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor60.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor60.png");
             }
             else if (filters.IndexEspecifcData == 1)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor30.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor30.png");
             }
             else if (filters.IndexEspecifcData == 2)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor15.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor15.png");
             }
             else if (filters.IndexEspecifcData == 3)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.today.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.today.png");
             }
             else if (filters.IndexEspecifcData == 4)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major15.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major15.png");
             }
             else if (filters.IndexEspecifcData == 5)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major30.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major30.png");
             }
             else if (filters.IndexEspecifcData == 6)
             {
-                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major60.png", null);
+                imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major60.png");
             }
 
             pickerByStatus.SetSelectedItem(BillsToPayTypeClass.GetBillsToPayType().ToDictionary(g => g.Value, g => g.Key).First(x => (BillsToPayType)x.Value == filters.BillsToPayType).Key.ToString());
@@ -234,7 +234,7 @@ namespace PRIBETRO.App.Views.BillsToPay
             lblTag.Text = AppMsg.APP0109;
             lblPerStatus.Text = AppMsg.APP0171;
             // Subscribed from here, so this runs only from the constructor.
-            imgAdd.Source = ImageSource.FromResource("PRIBETRO.App.Images.Index.billsToReceive.png", null);
+            imgAdd.Source = ImageSource.FromResource("PRIBETRO.App.Images.Index.billsToReceive.png");
 
             boxTags.GestureRecognizers.Add(new TapGestureRecognizer()
             {
@@ -433,7 +433,7 @@ namespace PRIBETRO.App.Views.BillsToPay
             {
                 Command = new Command(() =>
                 {
-                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor60.png", null);
+                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor60.png");
 
                     // Example: on 10 March in a non-leap year, the range is 9 January to 10 March.
                     DatepickerFromDate = DateTime.Today.AddDays(-60);
@@ -447,7 +447,7 @@ namespace PRIBETRO.App.Views.BillsToPay
             {
                 Command = new Command(() =>
                 {
-                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor30.png", null);
+                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor30.png");
 
                     DatepickerFromDate = DateTime.Today.AddDays(-30);
                     DatepickerToDate = DateTime.Today;
@@ -460,7 +460,7 @@ namespace PRIBETRO.App.Views.BillsToPay
             {
                 Command = new Command(() =>
                 {
-                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor15.png", null);
+                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.minor15.png");
 
                     DatepickerFromDate = DateTime.Today.AddDays(-15);
                     DatepickerToDate = DateTime.Today;
@@ -473,7 +473,7 @@ namespace PRIBETRO.App.Views.BillsToPay
             {
                 Command = new Command(() =>
                 {
-                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.today.png", null);
+                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.today.png");
 
                     DatepickerFromDate = DateTime.Today;
                     DatepickerToDate = DateTime.Today;
@@ -486,7 +486,7 @@ namespace PRIBETRO.App.Views.BillsToPay
             {
                 Command = new Command(() =>
                 {
-                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major15.png", null);
+                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major15.png");
 
                     DatepickerFromDate = DateTime.Today;
                     // Future ranges start today and end ahead; for example, 10 March gives 10
@@ -501,7 +501,7 @@ namespace PRIBETRO.App.Views.BillsToPay
             {
                 Command = new Command(() =>
                 {
-                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major30.png", null);
+                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major30.png");
 
                     DatepickerFromDate = DateTime.Today;
                     DatepickerToDate = DateTime.Today.AddDays(30);
@@ -514,7 +514,7 @@ namespace PRIBETRO.App.Views.BillsToPay
             {
                 Command = new Command(() =>
                 {
-                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major60.png", null);
+                    imgDatePicker.Source = ImageSource.FromResource("PRIBETRO.App.Images.Filter.major60.png");
 
                     DatepickerFromDate = DateTime.Today;
                     DatepickerToDate = DateTime.Today.AddDays(60);

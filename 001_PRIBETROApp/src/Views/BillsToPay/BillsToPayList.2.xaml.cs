@@ -5,7 +5,6 @@ namespace PRIBETRO.App.Views.BillsToPay
 	using System.Linq;
 	using System.Collections.Generic;
 
-	using LanleLin.Controls;
 	using PRIBETRO.App.Code;
 
 	public partial class BillsToPayList : BaseContentPage, IMainNavigation
@@ -13,8 +12,6 @@ namespace PRIBETRO.App.Views.BillsToPay
 		#region Atributos
 		int _TotalAutorizacoes = 0;
 		int _totalToPayment = 0;
-		AccountPayableFilterDB _AccountPayableFilterDB = null;
-		List<AccountPayableModel> _listaAutorizacoes = null;
 		#endregion
 
 		#region Controles
@@ -115,9 +112,9 @@ namespace PRIBETRO.App.Views.BillsToPay
 				HasUnevenRows = true,
 				BackgroundColor = Color.Transparent,
 				IsVisible = false,
-				ItemTemplate = new DataTemplate(LoadAuthorizationItemTemplate)
+				ItemTemplate = new DataTemplate(CreateDataTemplate)
 			};
-			listViewAuthorization.ItemTapped += Handle_ItemTapped;
+			listViewAuthorization.ItemTapped += Handle_ItemTappedAsync;
 
 			lblTotalToPay = new Label
 			{
@@ -148,7 +145,7 @@ namespace PRIBETRO.App.Views.BillsToPay
 			{
 				Style = GetResource<Style>("buttonStyle")
 			};
-			btnAvancar.Clicked += Handle_Click_NavigateNextPage;
+			btnAvancar.Clicked += BtnMarkClicked;
 
 			var buttonBar = new StackLayout
 			{
@@ -231,9 +228,9 @@ namespace PRIBETRO.App.Views.BillsToPay
 			lstFastFilter = new ListView
 			{
 				SeparatorColor = GetResource<Color>("base-dark-gray"),
-				ItemTemplate = new DataTemplate(LoadFastFilterItemTemplate)
+				ItemTemplate = LoadKeyTemplate()
 			};
-			lstFastFilter.ItemTapped += lstFastFilter_ItemTapped;
+			lstFastFilter.ItemTapped += FastFilter_ItemTapped;
 
 			var fastFilterList = new StackLayout
 			{

@@ -138,14 +138,14 @@ namespace PRIBETRO.App.Views.BillsToPay
                         if (filter.GetType() == typeof(BillsToPayFilter))
                         {
                             WasAdd = true;
-                            (filter as BillsToPayFilter).OnResume(this, this.index, this.size, this.Filter);
+                            (filter as BillsToPayFilter).OnResume(this, this.index, size, this.Filter);
                             await Navigation.PushAsync(filter as BillsToPayFilter);
                         }
                     }
 
                     if (WasAdd == false)
                     {
-                        var page = new BillsToPayFilter(this, this.index, this.size, this.Filter);
+                        var page = new BillsToPayFilter(this, this.index, size, this.Filter);
                         NavigatorHelper.SetPageInStack(page);
                         await Navigation.PushAsync(page);
                     }
@@ -187,14 +187,14 @@ namespace PRIBETRO.App.Views.BillsToPay
         /// status colours, labels and the empty view. Failures from the service go to the error
         /// page, and exceptions are shown in an alert.
         /// </summary>
-        private async void LoadData(bool defaultFilter)
+        private async void GetItemsToPay(bool defaultFilter)
         {
             this.isLoading = true;
             this.DisabledContent();
             this.CheckDefaultFilter(defaultFilter);
             try
             {
-                JsonItemToPay response = await PaymentService.GetItemsToPayAsync(this.Filter, defaultFilter, this.size, this.index);
+                JsonItemToPay response = await PaymentService.GetItemsToPayAsync(this.Filter, defaultFilter, size, this.index);
 
                 // The first page (index 0) starts the total display at zero in currency format
                 // before results arrive.
@@ -297,6 +297,7 @@ namespace PRIBETRO.App.Views.BillsToPay
             }
             catch (Exception ex)
             {
+                this.isLoading = false;
                 await this.DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
 

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PRIBETRO.App.Views.BillsToPay
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BillsToPayList : BaseContentPage, PRIBETRO.App.Code.IMainNavigation
     {
         private DataTemplate LoadKeyTemplate()

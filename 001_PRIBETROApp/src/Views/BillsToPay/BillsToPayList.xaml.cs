@@ -15,7 +15,6 @@ using System.Globalization;
 
 namespace PRIBETRO.App.Views.BillsToPay
 {
-	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class BillsToPayList : BaseContentPage, IMainNavigation
 	{
         ObservableCollection<ItemToPayModel> SelectedItemsToAuthorize;
@@ -123,7 +122,7 @@ namespace PRIBETRO.App.Views.BillsToPay
                     Command = new Command(() =>
                     {
                         stkSubMenu.IsVisible = false;
-                        ToolbarSearch_Clicked(null, null);
+                        btnFilterApply_ActivatedAsync(null, null);
                     })
                 });
             }
@@ -241,12 +240,12 @@ namespace PRIBETRO.App.Views.BillsToPay
 
             if (item.RowSelected)
             {
-                button.Image = ImageSource.FromFile("checkboxCheckedIcon.png");
+                button.Image = (FileImageSource)ImageSource.FromFile("checkboxCheckedIcon.png");
                 item.RowSelected = true;
             }
             else
             {
-                button.Image = ImageSource.FromFile("checkboxUncheckedIcon.png");
+                button.Image = (FileImageSource)ImageSource.FromFile("checkboxUncheckedIcon.png");
                 item.RowSelected = false;
             }
         }
@@ -303,13 +302,13 @@ namespace PRIBETRO.App.Views.BillsToPay
             if (button.Image.File.Equals("checkboxUncheckedIcon.png"))
             {
                 item.RowSelected = true;
-                button.Image = ImageSource.FromFile("checkboxCheckedIcon.png");
+                button.Image = (FileImageSource)ImageSource.FromFile("checkboxCheckedIcon.png");
                 this.SelectedItemsToAuthorize.Add(item);
             }
             else
             {
                 item.RowSelected = false;
-                button.Image = ImageSource.FromFile("checkboxUncheckedIcon.png");
+                button.Image = (FileImageSource)ImageSource.FromFile("checkboxUncheckedIcon.png");
                 this.SelectedItemsToAuthorize.Remove(item);
             }
 
@@ -332,26 +331,6 @@ namespace PRIBETRO.App.Views.BillsToPay
         }
 
         /// <summary>
-        /// Picks the detail page from the bill type. A bill with none of the four related objects,
-        /// or whose type does not match the related object it has, opens the generic detail.
-        /// </summary>
-        private async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            var item = (ItemToPayModel)e.Item;
-
-            if (item.CreditCard == null && item.ContractCustomer == null && item.Favored == null && item.Request == null)
-                await NavigationService.PushAsync<BillsToPayDetail>(new NavigationParam("ItemId", item.ItemId));
-            else if (item.Type == BillsToPayItemEntity.CreditCard && item.CreditCard != null)
-                await NavigationService.PushAsync<CreditCard.InvoiceToPayDetail>(new NavigationParam("ItemId", item.ItemId));
-            else if (item.Type == BillsToPayItemEntity.ServiceContract && item.ContractCustomer != null)
-                await NavigationService.PushAsync<ServiceContract.BillToPayDetail>(new NavigationParam("ItemId", item.ItemId));
-            else if (item.Type == BillsToPayItemEntity.ElectronicInvoice && item.Favored != null)
-                await NavigationService.PushAsync<ElectronicInvoice.BillToPayDetail>(new NavigationParam("ItemId", item.ItemId));
-            else
-                await NavigationService.PushAsync<BillsToPayDetail>(new NavigationParam("ItemId", item.ItemId));
-        }
-
-        /// <summary>
         /// Builds the default filter but keeps the current paging offset in Filter.Index.
         /// </summary>
         void CheckDefaultFilter(bool defaultFilter)
@@ -371,96 +350,6 @@ namespace PRIBETRO.App.Views.BillsToPay
             }
         }
 
-        /// <summary>
-        /// With defaultFilter the content is dimmed, the filter is reset to defaults and the list
-        /// is replaced. Without it, the rows are appended to the bound list and the content stays
-        /// enabled.
-        /// </summary>
-        async void GetItemsToPay(bool defaultFilter)
-        {
-            // With no network the method returns before isLoading is set, so paging is not
-            // blocked.
-            if (!this.IsApplicationNetworkAlive())
-                return;
-
-            isLoading = true;
-
-            try
-            {
-                if (defaultFilter)
-                {
-                    DisabledContent();
-                    CheckDefaultFilter(defaultFilter);
-                }
-
-                var result = await this.RequestGetBillsToPay(Filter, false);
-
-                // A response without data leaves the list unchanged. Only a null response shows
-                // the error alert.
-                if (result != null && result.HasData)
-                {
-                    var itemToPay = (listViewAuthorization.ItemsSource as ObservableCollection<ItemToPayModel>);
-
-                    if (defaultFilter)
-                    {
-                        ItemsToPay = itemToPay = new ObservableCollection<ItemToPayModel>(result.DataList);
-                    }
-                    else
-                    {
-                        foreach (var item in result.DataList)
-                        {
-                            itemToPay.Add(item);
-                        }
-                    }
-
-                    // Only bills from the page just fetched count here, and only those already
-                    // selected and past due. Two such bills of 100 and 50 add 150.
-                    foreach (var item in result.DataList)
-                    {
-                        if (item.RowSelected && item.DueDate < DateTime.Now)
-                        {
-                            currentValueToPay += item.Value;
-                        }
-                    }
-
-                    listViewAuthorization.ItemsSource = itemToPay;
-                }
-                else if (result == null)
-                {
-                    await DisplayAlert(AppMsg.APP_Error, AppMsg.App_ErrorFail, AppMsg.App_ButtonOk);
-                }
-
-                ToggleEmptyContent();
-                isLoading = false;
-            }
-            catch (Exception ex)
-            {
-                ToggleEmptyContent();
-                isLoading = false;
-            }
-            finally
-            {
-                // The content is re-enabled only when this call dimmed it.
-                if (defaultFilter)
-                {
-                    EnableContent();
-                }
-            }
-        }
-        
-        async void Handle_Click_NavigateNextPage(object sender, EventArgs e)
-        {
-            await NavigationService.Instance.SetLoading(true);
-
-            var page = new BillsToPayPrint();
-            // The page gets the selection collection itself, not a copy.
-            page.billsToBePaid = this.SelectedItemsToAuthorize;
-
-            await NavigationService.PushAsync(page);
-
-            await NavigationService.Instance.SetLoading(false);
-        }
-
         protected override bool OnBackButtonPressed()
         {
             // Returning true consumes the back press. The menu is closed and Index becomes the
@@ -468,175 +357,6 @@ namespace PRIBETRO.App.Views.BillsToPay
             App.MasterDetailPage.IsPresented = false;
             NavigationService.SetMainPage<Index.Index>();
             return true;
-        }
-
-        async void ToolbarSearch_Clicked(object sender, EventArgs e)
-        {
-            stkSubMenu.IsVisible = false;
-
-            await NavigationService.PushAsync<BillsToPay.BillsToPayFilter>(new NavigationParam("Filter", Filter));
-        }
-
-        async void btnSelectAll_Activated(object sender, EventArgs e)
-        {
-            stkSubMenu.IsVisible = false;
-            if (!WasSelectedAll)
-            {
-                // Only enabled rows are sent, as comma-joined ids. With no enabled row the method
-                // returns before any request and leaves the selection as it is.
-                string billIds = string.Join(",", (listViewAuthorization.ItemsSource as ObservableCollection<ItemToPayModel>).Where(x => x.BtnCheckEnabled == true).Select(x => x.ItemId));
-
-                if (string.IsNullOrEmpty(billIds))
-                    return;
-
-                var result = await this.RequestGetBillsToPayById(billIds);
-
-                if (result == null)
-                {
-                    await DisplayAlert(AppMsg.APP_Error, AppMsg.App_ErrorFail, AppMsg.App_ButtonOk);
-                }
-
-                if (result != null && result.HasData)
-                {
-                    // The selection is rebuilt from scratch, so bills selected earlier do not
-                    // appear twice.
-                    if (SelectedItemsToAuthorize.Count > 0)
-                        SelectedItemsToAuthorize.Clear();
-
-                    foreach (var item in listViewAuthorization.ItemsSource as ObservableCollection<ItemToPayModel>)
-                    {
-                        if (item.BtnCheckEnabled)
-                        {
-                            item.RowSelected = true;
-                            this.SelectedItemsToAuthorize.Add(item);
-                        }
-                    }
-
-                    var itemToPay = (listViewAuthorization.ItemsSource as ObservableCollection<ItemToPayModel>);
-
-                    if (result.HasData)
-                    {
-                        foreach (var selected in result.DataList)
-                        {
-                            // Only ids returned as enabled and past due add their value, and only
-                            // if that id is in ItemsToPay.
-                            if (selected.BtnCheckEnabled && selected.DueDate < DateTime.Now)
-                            {
-                                var item = ItemsToPay.FirstOrDefault(x => x.ItemId == selected.ItemId);
-                                if (item != null)
-                                {
-                                    currentValueToPay += item.Value;
-                                    item.RowSelected = true;
-
-                                }
-                            }
-                        }
-                    }
-
-                    // Setting ItemsSource to an empty collection and then back to the same one
-                    // makes the ListView rebuild its cells, so each checkbox image is redrawn from
-                    // RowSelected.
-                    ListView lstView = new ListView();
-                    lstView.ItemsSource = new ObservableCollection<ItemToPayModel>();
-                    listViewAuthorization.ItemsSource = lstView.ItemsSource;
-                    listViewAuthorization.ItemsSource = itemToPay;
-
-                    txtMarkAll.Text = AppMsg.APP0217;
-                    btnSelectAll.Source = "listUnmarkAllpopUp.png";
-                    this.WasSelectedAll = true;
-
-                    btnAvancar.IsEnabled = true;
-                }
-            }
-            else
-            {
-                // Unmarking clears the selection and the running total, and unchecks only enabled
-                // rows.
-                if (SelectedItemsToAuthorize.Count > 0)
-                    SelectedItemsToAuthorize.Clear();
-                currentValueToPay = 0;
-
-                foreach (var item in listViewAuthorization.ItemsSource as ObservableCollection<ItemToPayModel>)
-                {
-                    if (item.BtnCheckEnabled)
-                    {
-                        item.RowSelected = false;
-                    }
-                }
-
-                var itemToPay = (listViewAuthorization.ItemsSource as ObservableCollection<ItemToPayModel>);
-
-                // The ListView is rebuilt through an empty source so the cleared RowSelected
-                // values show on every checkbox.
-                ListView lstView = new ListView();
-                lstView.ItemsSource = new ObservableCollection<ItemToPayModel>();
-                listViewAuthorization.ItemsSource = lstView.ItemsSource;
-                listViewAuthorization.ItemsSource = itemToPay;
-
-                txtMarkAll.Text = AppMsg.APP0216;
-                btnSelectAll.Source = "listMarkAllWhitePopUp.png";
-                this.WasSelectedAll = false;
-                btnAvancar.IsEnabled = false;
-            }
-
-            await NavigationService.Instance.SetLoading(false);
-        }
-
-        private async void lstFastFilter_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            await NavigationService.Instance.SetLoading(true);
-
-            if (Filter != null)
-                Filter = new ItemsToPayFilter();
-
-            int quantityKeywordOption = ((KeyValuePair<object, int>)(e.Item)).Value;
-
-            switch (quantityKeywordOption)
-            {
-                case 0:
-                    Filter.FromDate = DateTime.Now;
-                    Filter.ToDate = DateTime.Now;
-                    break;
-                case 1:
-                    // Yesterday only, as both start and end.
-                    Filter.FromDate = DateTime.Now.AddDays(-1);
-                    Filter.ToDate = DateTime.Now.AddDays(-1);
-                    break;
-                case 2:
-                    Filter.FromDate = DateTime.Now;
-                    Filter.ToDate = DateTime.Now.AddDays(7);
-                    break;
-                case 3:
-                    Filter.FromDate = DateTime.Now.AddMonths(-1);
-                    Filter.ToDate = DateTime.Now;
-                    break;
-                case 4:
-                    Filter.FromDate = DateTime.Now;
-                    Filter.ToDate = DateTime.Now.AddMonths(1);
-                    break;
-                case 5:
-                    Filter.FromDate = DateTime.Now;
-                    // From today to the last day of this month. On 15 March, one month ahead is 15
-                    // April, and going back 15 days gives 31 March.
-                    Filter.ToDate = DateTime.Now.AddMonths(1).AddDays(-DateTime.Now.Day);
-                    break;
-            }
-
-            Filter.DateType = 2;
-            Filter.PaymentType = 99;
-            Filter.IndexEspecifcData = 3;
-            Filter.Tags = new System.Collections.Generic.List<string>();
-            Filter.Index = index;
-            Filter.WasAuthorized = null;
-            // IndexFilter keeps the chosen quick option, and FilterDescription marks the filter as
-            // a date range.
-            Filter.IndexFilter = quantityKeywordOption;
-            Filter.FilterDescription = BillsToPayFilterDescription.DateRange;
-            ToolbarEspecificSearchClose_Clicked();
-
-            currentValueToPay = 0;
-            GetItemsToPay(false);
-            await NavigationService.Instance.SetLoading(false);
         }
 
         /// <summary>

@@ -193,15 +193,12 @@ namespace PRIBETRO.App.Views.BillsToPay
                         // the content fully opaque.
                         DisabledContentWhithoutLoading();
                         EnabledInsuficienteBalance();
-                        // The balance shown comes from result.Message, not result.Balance; dots
-                        // become commas before Convert.ToDecimal, which parses with the current
-                        // culture, so a decimal comma is expected there.
-                        lblBalance.Text = string.Format("{0:C}", Convert.ToDecimal(result.Message.Replace(".", ",")));
+                        lblBalance.Text = string.Format("{0:C}", result.Balance);
                     }
                     else
                     {
                         EnableContent();
-                        lblBalance.Text = string.Format("{0:C}", Convert.ToDecimal(result.Message.Replace(".", ",")));
+                        lblBalance.Text = string.Format("{0:C}", result.Balance);
                     }
                 }
                 

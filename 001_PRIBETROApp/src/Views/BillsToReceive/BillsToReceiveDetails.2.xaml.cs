@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PRIBETRO.App.Views.BillsToReceive
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BillsToReceiveDetails : ContentPage
     {
         /// <summary>
@@ -195,6 +194,20 @@ namespace PRIBETRO.App.Views.BillsToReceive
             {
                 await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
+        }
+
+        private void DisabledContent()
+        {
+            mainContent.Opacity = 0.2;
+            absLoading.IsVisible = true;
+            overlayMask.IsVisible = true;
+        }
+
+        private void EnableContent()
+        {
+            mainContent.Opacity = 1;
+            absLoading.IsVisible = false;
+            overlayMask.IsVisible = false;
         }
     }
 }

@@ -9,6 +9,31 @@ namespace PRIBETRO.App.Views.BillsToReceive
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BillsToReceiveDetails : ContentPage
     {
+        StackLayout mainContent;
+        StackLayout stcPayment;
+        StackLayout stcCreation;
+        StackLayout stkProducts;
+        StackLayout absLoading;
+        BoxView overlayMask;
+        Label lblTotalValueTitle;
+        Label lblTotalValue;
+        Label lblTransactionType;
+        Label lblOperationTypeDescription;
+        Label lblDue;
+        Label lblDueDate;
+        Label lblTransfer;
+        Label lblTransferDate;
+        Label lblPayment;
+        Label lblPaymentDate;
+        Label lblCreation;
+        Label lblCreationDate;
+        Label lblPayer;
+        Label lblCustomerName;
+        Label lblStatus;
+        Label txtStatus;
+        Label lblProducts;
+        Label activeIndicator;
+
         /// <summary>
         /// Resources is assigned before any control is built, because the value labels read their
         /// font sizes through GetStaticResource.

@@ -5,6 +5,24 @@ namespace PRIBETRO.App.Views.BillsToReceive
 {
     public partial class BillsToReceiveList : BaseContentPage, IMainNavigation
     {
+        StackLayout EmptyContent;
+        StackLayout stkAuthorizations;
+        StackLayout actLoading;
+        Frame stkFastFilter;
+        ListView listBillsToReceiveList;
+        ListView lstFastFilter;
+        Image imgCloseFastFilter;
+        Label lblFiltersNotFound;
+        Label lblFilterTitle;
+        Label lblFilterInicialDate;
+        Label lblFilterFinalDate;
+        Label lblFilterInfosOption;
+        Label lblFilterStatus;
+        Label lblFilterPayer;
+        Label lblTotalReceive;
+        Label lblGetCurrencyBalance;
+        Label lblLoading;
+
         /// <summary>
         /// Children order sets z-order: the loading indicator and quick-filter popup come after
         /// mainContent so they draw over the list; EmptyContent starts hidden.
@@ -19,7 +37,7 @@ namespace PRIBETRO.App.Views.BillsToReceive
             ToolbarItems.Add(toolbarEspecificSearch);
 
             var toolbarSearch = new ToolbarItem { Icon = "filter.png" };
-            toolbarSearch.Activated += ToolbarSearch_Clicked;
+            toolbarSearch.Activated += OnFilter_Clicked;
             ToolbarItems.Add(toolbarSearch);
 
             lblFiltersNotFound = CreateFilterLabel();
@@ -67,9 +85,9 @@ namespace PRIBETRO.App.Views.BillsToReceive
                 SeparatorColor = GetResource<Color>("base-dark-gray"),
                 BackgroundColor = Color.Transparent,
                 RowHeight = new OnPlatform<int> { iOS = 75, Android = 80 },
-                ItemTemplate = new DataTemplate(LoadBillsToReceiveTemplate)
+                ItemTemplate = (DataTemplate)LoadDataTemplate()
             };
-            listBillsToReceiveList.ItemTapped += listBillsToReceiveList_ItemTapped;
+            listBillsToReceiveList.ItemTapped += OnItemsListView_ItemTapped;
 
             lblTotalReceive = new Label
             {
@@ -155,9 +173,9 @@ namespace PRIBETRO.App.Views.BillsToReceive
             lstFastFilter = new ListView
             {
                 SeparatorColor = GetResource<Color>("base-dark-gray"),
-                ItemTemplate = new DataTemplate(LoadFastFilterTemplate)
+                ItemTemplate = CreateGroupHeaderTemplate()
             };
-            lstFastFilter.ItemTapped += lstFastFilter_ItemTapped;
+            lstFastFilter.ItemTapped += ItemsListView_OnItemTapped;
 
             stkFastFilter = new Frame
             {

@@ -91,11 +91,11 @@ namespace PRIBETRO.App.Views.BillsToReceive
                     NavigationService.GoToErrorPage(jsonPreview);
                 }
 
-                // If an exception is thrown, this line is skipped and isLoading stays true.
                 isLoading = false;
             }
             catch (Exception ex)
             {
+                isLoading = false;
                 await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
 

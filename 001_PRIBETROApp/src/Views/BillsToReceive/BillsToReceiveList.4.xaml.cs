@@ -4,22 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace PRIBETRO.App.Views.BillsToReceive
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BillsToReceiveList : BaseContentPage, IMainNavigation
     {
-        public BillsToReceiveList()
-        {
-            InitializeComponent();
-
-            CreateListViewTemplate();
-        }
-
-        protected override bool SetTitle(bool canceled, bool saved, bool deleted)
-        {
-            SetPageSubtitle("Search");
-            return base.SetTitle(canceled, saved, deleted);
-        }
-
         private object FindResource(string key)
         {
             object value;

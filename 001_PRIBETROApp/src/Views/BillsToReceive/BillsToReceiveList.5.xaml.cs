@@ -5,16 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace PRIBETRO.App.Views.BillsToReceive
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BillsToReceiveList : BaseContentPage, IMainNavigation
     {
-        public BillsToReceiveList()
-        {
-            InitializeComponent();
-
-            DataHeader.Add(new BillsToReceiveListHeader());
-        }
-
         private DataTemplate CreateGroupHeaderTemplate()
         {
             // The factory runs once per header cell.

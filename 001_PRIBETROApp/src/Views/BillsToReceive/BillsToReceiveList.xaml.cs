@@ -186,75 +186,6 @@ namespace PRIBETRO.App.Views.BillsToReceive
             }
         }
 
-        async private void GetItemsToReceive(bool defaultFilter)
-        {
-            try
-            {
-                isLoading = true;
-                Task.Delay(300).Wait();
-
-                DisabledContent();
-                // Passing true replaces the filter with defaults, dropping any index, payer or
-                // status set before. Passing false keeps the current filter.
-                CheckDefaultFilter(defaultFilter);
-
-                // This local shadows the field. Entries are appended to the field below, so
-                // earlier pages stay in the list.
-                var itemsToReceive = new ObservableCollection<ItemToReceiveModel>(await ServiceUtils.Instance.GetBillsToReceiveList(Filter));
-
-                // The balance is fetched only while the stored value is below 0.1. It is reset to
-                // zero on a new filter, so later pages reuse it.
-                if (currentValueToReceive < 0.1M)
-                {
-                    currentValueToReceive = decimal.Round(await ServiceUtils.Instance.GetBalanceBillsToReceive(Filter.FromDate), 2);
-                    // Rounded to two places and shown with two decimals, so 1234.5 becomes "R$
-                    // 1234.50". The separator follows the current culture.
-                    lblGetCurrencyBalance.Text = "R$ " + string.Format("{0:0.00}", currentValueToReceive);
-                }
-
-                if (itemsToReceive != null && itemsToReceive.Count > 0)
-                {
-                    foreach (var item in itemsToReceive)
-                    {
-                        this.itemsToReceive.Add(item);
-                    }
-
-                    listBillsToReceiveList.ItemsSource = this.itemsToReceive;
-                }
-                else
-                {
-                    // The list is bound even when the page is empty, so ToggleEmptyContent can
-                    // read the count and show the empty state.
-                    listBillsToReceiveList.ItemsSource = this.itemsToReceive;
-                }
-            }
-            catch (HttpRequestException ex)
-            {
-                await ShowUnauthorizedPage(ex);
-            }
-            catch (Exception ex)
-            {
-                await this.ShowError(ex);
-            }
-            finally
-            {
-                // Runs on success and on error, so the loading flag is cleared and the page is
-                // usable again.
-                isLoading = false;
-                ToggleEmptyContent();
-                EnableContent();
-            }
-        }
-
-        async private void listBillsToReceiveList_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            // The tapped entry must be an ItemToReceive, or the cast throws.
-            var item = (ItemToReceive)e.Item;
-
-            await NavigationService.PushAsync<BillsToReceiveDetail>(new NavigationParam(GetType(), null),
-                new NavigationParam(item.GetType(), item));
-        }
-
         async private void lstFastFilter_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             var item = (BillsToReceiveType)((KeyValuePair<object, object>)e.Item).Value;
@@ -269,35 +200,6 @@ namespace PRIBETRO.App.Views.BillsToReceive
             this.itemsToReceive = new ObservableCollection<ItemToReceiveModel>();
 
             GetItemsToReceive(false);
-        }
-
-        /// <summary>
-        /// TOOLBAR ACTION SEARCH
-        /// </summary>
-        async private void ToolbarSearch_Clicked(object sender, EventArgs e)
-        {
-            // Stops a second tap from pushing the filter page again while the first push is in
-            // progress.
-            lock (this)
-            {
-                if (isInCall)
-                    return;
-
-                isInCall = true;
-            }
-
-            try
-            {
-                await NavigationService.PushAsync<BillsToReceiveFilter>(
-                    new NavigationParam(GetType(), null), new NavigationParam(this.Filter.GetType(), Filter));
-            }
-            finally
-            {
-                lock (this)
-                {
-                    isInCall = false;
-                }
-            }
         }
 
         async private void ToolbarEspecificSearch_Clicked(object sender, EventArgs e)

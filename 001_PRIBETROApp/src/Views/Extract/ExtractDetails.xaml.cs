@@ -159,42 +159,42 @@ namespace PRIBETRO.App.Views.Extract
                 DisabledContent();
 
                 extractItemDetails = await Services.EntryService.GetEntryDetailsAsync(item.InternalIdentifier);
-                // The entry's detail model arrives as a JSON string inside the response and is
-                // deserialized separately here.
-                extractItemDetailsModel = JsonConvert.DeserializeObject<ExtractItemDetailsModel>(extractItemDetails.ExtractItemDetailsModel);
-
-                // The overlay stays up until EnableContent runs, either on the normal path or in
-                // the catch block.
-                DisabledContent();
-
-                var noDownloadStatus = new[] { NoteStatus.Canceled, NoteStatus.Error, NoteStatus.Rejected };
-
-                // The download button shows only when a receipt file name exists and the status is
-                // none of Canceled, Error or Rejected.
-                btnDownload.IsVisible = (!string.IsNullOrEmpty(extractItemDetailsModel.ReceiptFileName) && !noDownloadStatus.Contains(extractItemDetailsModel.Status)) ? true : false;
-
-                txtDescription.Text = extractItemDetailsModel.Description;
-
-                // When there is no payment date, the list item's entry date is shown instead, in
-                // the same dd/MM/yyyy format.
-                if (extractItemDetailsModel.PaymentDate == null)
-                    txtPaymentDate.Text = string.Format("{0:dd/MM/yyyy}", item.EntryDate);
-                else
-                    txtPaymentDate.Text = string.Format("{0:dd/MM/yyyy}", extractItemDetailsModel.PaymentDate);
-
-                lblTotalValue.Text = string.Format("{0:C}", extractItemDetailsModel.PrincipalValue);
-
-                if (extractItemDetailsModel.OperationType == OperationType.TransferBySMS)
-                {
-                    lblPhoneFavored.Text = AppMsg.APP0160;
-                    txtPhoneFavored.Text = TextFormatter.PhoneFormat(extractItemDetailsModel.PhoneFavored, true, true, true);
-                    stkPhoneFavored.IsVisible = true;
-                }
-
                 // somente se o json estiver com sucesso igual a true
 
                 if (Convert.ToBoolean(extractItemDetails.Success))
                 {
+                    // The entry's detail model arrives as a JSON string inside the response and is
+                    // deserialized separately here.
+                    extractItemDetailsModel = JsonConvert.DeserializeObject<ExtractItemDetailsModel>(extractItemDetails.ExtractItemDetailsModel);
+
+                    // The overlay stays up until EnableContent runs, either on the normal path or in
+                    // the catch block.
+                    DisabledContent();
+
+                    var noDownloadStatus = new[] { NoteStatus.Canceled, NoteStatus.Error, NoteStatus.Rejected };
+
+                    // The download button shows only when a receipt file name exists and the status is
+                    // none of Canceled, Error or Rejected.
+                    btnDownload.IsVisible = (!string.IsNullOrEmpty(extractItemDetailsModel.ReceiptFileName) && !noDownloadStatus.Contains(extractItemDetailsModel.Status)) ? true : false;
+
+                    txtDescription.Text = extractItemDetailsModel.Description;
+
+                    // When there is no payment date, the list item's entry date is shown instead, in
+                    // the same dd/MM/yyyy format.
+                    if (extractItemDetailsModel.PaymentDate == null)
+                        txtPaymentDate.Text = string.Format("{0:dd/MM/yyyy}", item.EntryDate);
+                    else
+                        txtPaymentDate.Text = string.Format("{0:dd/MM/yyyy}", extractItemDetailsModel.PaymentDate);
+
+                    lblTotalValue.Text = string.Format("{0:C}", extractItemDetailsModel.PrincipalValue);
+
+                    if (extractItemDetailsModel.OperationType == OperationType.TransferBySMS)
+                    {
+                        lblPhoneFavored.Text = AppMsg.APP0160;
+                        txtPhoneFavored.Text = TextFormatter.PhoneFormat(extractItemDetailsModel.PhoneFavored, true, true, true);
+                        stkPhoneFavored.IsVisible = true;
+                    }
+
                     // This branch reads Images.Count without a null check, so a successful
                     // response is expected to carry a list, even an empty one. An exception here
                     // falls to the catch block.

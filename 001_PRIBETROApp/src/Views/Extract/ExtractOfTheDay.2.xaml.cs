@@ -4,6 +4,26 @@ namespace PRIBETRO.App.Views.Extract
 {
     public partial class ExtractOfTheDay : BaseContentPage, PRIBETRO.App.Code.IMainNavigation
     {
+        ToolbarItem lblFilter;
+        StackLayout mainContent;
+        StackLayout stkInicialBalance;
+        StackLayout stkFinalBalance;
+        StackLayout contentEmpty;
+        StackLayout absLoading;
+        ListView listExtract;
+        Image imgContentEmpty;
+        BoxView overlayMask;
+        Label lblIinicialBalance;
+        Label lblGetCurrencyInicialBalance;
+        Label lblContentEmpty;
+        Label lblFilterTitle;
+        Label lblFilterInicialDate;
+        Label lblFilterFinalDate;
+        Label lblFilterInfosOption;
+        Label lblBalance;
+        Label lblGetCurrencyBalance;
+        Label activeIndicator;
+
         /// <summary>
         /// Builds the page in code. The overlay mask is added after the loading panel, so it is
         /// drawn on top of it.
@@ -14,7 +34,7 @@ namespace PRIBETRO.App.Views.Extract
 
             lblFilter = new ToolbarItem();
             lblFilter.Icon = "filter.png";
-            lblFilter.Activated += ToolbarSearch_Clicked;
+            lblFilter.Activated += EventFilter;
             ToolbarItems.Add(lblFilter);
 
             AbsoluteLayout rootLayout = new AbsoluteLayout();
@@ -75,7 +95,7 @@ namespace PRIBETRO.App.Views.Extract
             listExtract.ItemTapped += listExtract_ItemTapped;
             listExtract.SeparatorColor = GetStaticResource<Color>("base-dark-gray");
             listExtract.HasUnevenRows = true;
-            listExtract.ItemTemplate = new DataTemplate(LoadExtractItemTemplate);
+            listExtract.ItemTemplate = new DataTemplate(LoadDataTemplate);
             mainContent.Children.Add(listExtract);
 
             stkFinalBalance = new StackLayout();

@@ -60,7 +60,7 @@ namespace PRIBETRO.App.Views.Extract
         /// <summary>
         /// Method to list extract
         /// </summary>
-        private async void ListExtractAsync(bool defaultFilter)
+        private async void GetItems(bool defaultFilter = true)
         {
             DisabledContent();
             var items = new List<ExtractItemModel>();

@@ -62,37 +62,6 @@ namespace PRIBETRO.App.Views.Extract
             absLoading.IsVisible = false;
             overlayMask.IsVisible = false;
         }
-        private async void GetItems(bool defaultFilter = true)
-        {
-            try
-            {
-                DisabledContent();
-                if (defaultFilter)
-                {
-                    // Clearing the filter first makes ToggleEmptyContent skip the filter summary.
-                    Filter = null;
-                    items = await ExtractApi.GetActivityFile(true);
-                }
-                else
-                {
-                    // Filter must be non-null here. Passing false is only valid after a filter has
-                    // been assigned.
-                    items = await ExtractApi.GetActivityFile(true,
-                                            Filter.Identification,
-                                            Filter.InicialDate,
-                                            Filter.FinalDate,
-                                            Filter.TypeFilter);
-                }
-                ToggleEmptyContent();
-            }
-            catch (Exception exc)
-            {
-                await Logger.Log(exc);
-                // The empty state is refreshed even on failure, before the error page is opened.
-                ToggleEmptyContent();
-                await NavigationService.PushAsync<ErrorPage>(NavigationParam.Param(new Uri($"app://{nameof(ErrorPage)}?BackPage=Unknown")));
-            }
-        }
         private void ToggleEmptyContent()
         {
             // Content stays dimmed behind the loading overlay while the list state is decided, and
@@ -148,28 +117,6 @@ namespace PRIBETRO.App.Views.Extract
             }
             EnableContent();
         }
-        private async void listExtract_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            try
-            {
-                // Blocks a second tap from starting another navigation while a push is still
-                // pending.
-                if (isInCall == false)
-                {
-                    isInCall = true;
-                    Models.Extract.ExtractItemModel extract = (Models.Extract.ExtractItemModel)e.Item;
-                    var navParam = NavigationParam.Param(new Uri($"app://{nameof(ExtractItem)}/"));
-                    navParam.AddParameter(BaseToggleMenu.NAVIGATION_MASTERPAGE_TOGGLE, false);
-                    navParam.AddParameter(BaseToggleMenu.IS_MAINPAGE_ALLOW_BACK, true);
-                    navParam.AddToDiskParameter(nameof(ExtractItemModel), extract);
-                    await NavigationService.PushAsync<ExtractItem>(navParam);
-                }
-            }
-            finally
-            {
-                isInCall = false;
-            }
-        }
         private void Subscribe()
         {
             // This shared flag lets the handler be registered only once, so later instances of
@@ -207,29 +154,6 @@ namespace PRIBETRO.App.Views.Extract
             App.MasterDetailPage.IsPresented = false;
             NavigationService.SetMainPage<Index.Index>();
             return true;
-        }
-        private async void ToolbarSearch_Clicked(object sender, EventArgs e)
-        {
-            try
-            {
-                if (isInCall == false)
-                {
-                    isInCall = true;
-                    // The method returns without navigating when the permission check yields
-                    // false.
-                    var hasPermission = await Permission.HasPermissionOf(FBPermission.Camera).ConfigureNavigation();
-                    if (hasPermission == false)
-                        return;
-                    var navParam = NavigationParam.Param(new Uri($"app://{nameof(ExtractOfTheDayFilter)}/"));
-                    navParam.AddParameter(BaseToggleMenu.NAVIGATION_MASTERPAGE_TOGGLE, false);
-                    navParam.AddParameter(BaseToggleMenu.IS_MAINPAGE_ALLOW_BACK, true);
-                    await NavigationService.PushAsync<ExtractOfTheDayFilter>(navParam);
-                }
-            }
-            finally
-            {
-                isInCall = false;
-            }
         }
         protected override void OnDisappearing()
         {

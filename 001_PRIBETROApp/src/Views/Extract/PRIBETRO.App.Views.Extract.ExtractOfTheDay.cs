@@ -5,11 +5,6 @@ namespace PRIBETRO.App.Views.Extract
 {
     public partial class ExtractOfTheDay : BaseContentPage, IMainNavigation
     {
-		public ExtractOfTheDay()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the row cell for one statement entry. Each label is created twice, once per
         /// layout, because a view can have only one parent.

@@ -6,6 +6,8 @@ using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
 using PRIBETRO.App.Views.Payment.Boleto;
 using PRIBETRO.App.Views.Payment.DARF;
+using PRIBETRO.App.Views.Payment.FGTS;
+using PRIBETRO.App.Views.Payment.GARE;
 using PRIBETRO.App.Views.Payment.GPS;
 using PRIBETRO.App.Views.Transfer;
 using Plugin.Media;
@@ -417,13 +419,21 @@ namespace PRIBETRO.App.Views.UploadImages
                     {
                         MessagingCenter.Send(NotificationPage, "ResumeBoletoImage", inputPaymentImageModel);
                     }
-                    else if (NotificationPage.GetType() == typeof(Transfer))
+                    else if (NotificationPage.GetType() == typeof(Transfer.Transfer))
                     {
                         MessagingCenter.Send(NotificationPage, "TransferImage", inputPaymentImageModel);
                     }
                     else if (NotificationPage.GetType() == typeof(PaymentGps))
                     {
                         MessagingCenter.Send(NotificationPage, "PaymentGpsImage", inputPaymentImageModel);
+                    }
+                    else if (NotificationPage.GetType() == typeof(PaymentGare))
+                    {
+                        MessagingCenter.Send(NotificationPage, "PaymentGareImage", inputPaymentImageModel);
+                    }
+                    else if (NotificationPage.GetType() == typeof(PaymentFgts))
+                    {
+                        MessagingCenter.Send(NotificationPage, "PaymentFgtsImage", inputPaymentImageModel);
                     }
                 }
                 else

@@ -62,7 +62,7 @@ namespace PRIBETRO.App
 
             var result = String.Empty;
             var count = newTextValue.Length - 2;
-            var chars = newTextValue.ToCharArray().Reverse();
+            var chars = Enumerable.Reverse(newTextValue.ToCharArray());
             var teste = String.Empty;
             foreach (var item in chars)
             {
@@ -87,7 +87,7 @@ namespace PRIBETRO.App
             number = Decimal.Parse(result, cultureInfo);
             entry.Value = number;
             // "{0:N}" formats in the current culture with two decimals.
-            var str = String.Format("{0:N}", number) + "%";
+            var str = String.Format("{0:N2}", number) + "%";
 
             return str;
         }

@@ -284,7 +284,7 @@ namespace PRIBETRO.App.Code
 					InterestValue = response.InterestValue ?? 0,
 					FineValue = response.FineValue ?? 0,
 					DiscountValue = response.DiscountValue ?? 0,
-					TotalValue = response.UpdatedValue ?? barcodeInfos.Value + barcodeInfos.InterestValue + barcodeInfos.FineValue - barcodeInfos.DiscountValue,
+					TotalValue = response.UpdatedValue ?? (response.Value ?? barcodeInfos.Value) + (response.InterestValue ?? 0) + (response.FineValue ?? 0) - (response.DiscountValue ?? 0),
 					MaxPaymentValue = response.MaxPaymentValue ?? 0,
 					MinPaymentValue = response.MinPaymentValue ?? 0,
 					DraweeTaxNumber = response.TaxNumberDrawee,

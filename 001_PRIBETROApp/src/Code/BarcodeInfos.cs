@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using PRIBETRO.App.Resources;
 
 namespace PRIBETRO.App.Code
 {
@@ -31,5 +33,30 @@ namespace PRIBETRO.App.Code
         public string DraweeName { get; set; }
         public string BeneficiaryName { get; set; }
         public bool PaymentWasMade { get; set; }
+
+        /// <summary>
+        /// The slip read by the scanner: its 44-digit barcode becomes the digitable line and is looked up
+        /// as a typed line is (BarcodeBuilder.GetInfosCIPByBarcode).
+        /// </summary>
+        public static async Task<BarcodeInfosResult> GetAsync(string barcode)
+        {
+            var module = await ModuleBarcodeHelper.GetModule(barcode);
+            if (module == ModuleCalculatorType.None)
+                return new BarcodeInfosResult { Message = AppMsg.APP0352 };
+
+            var infos = await BarcodeBuilder.GetInfosCIPByBarcode(new BarcodeBuilder().ConvertBarcodeInDigitableLine(barcode, module));
+            if (infos.PaymentWasMade)
+                return new BarcodeInfosResult { Message = AppMsg.APP0748 };
+
+            return new BarcodeInfosResult { Success = true, JsonContent = infos };
+        }
+    }
+
+    /// <summary>
+    /// Outcome of reading a scanned slip: on success JsonContent holds the slip.
+    /// </summary>
+    public class BarcodeInfosResult : JsonBase
+    {
+        public BarcodeInfos JsonContent { get; set; }
     }
 }

@@ -359,7 +359,7 @@ namespace PRIBETRO.App.Services
         /// <summary>
         /// Check if the payment need be automatic authorization 
         /// </summary>
-        public static async Task<JsonCheckAutomaticAuthorization> CheckAutomaticAuthorizationAsync(PaymentType paymentType)
+        public static async Task<JsonCheckAutomaticAuthorization> CheckAutomaticAuthorizationAsync(PaymentType paymentType = PaymentType.Undefined)
         {
             // The PaymentType enum is serialized as its numeric value, because no string enum
             // converter is configured.

@@ -101,6 +101,10 @@ namespace PRIBETRO.App.Views.Payment
                         PaymentItems.Gps.Add(gpsValue);
                     }                    
 
+                    // Without rules from the caller (or an earlier call), they are fetched here.
+                    if (jsonCheckAutomaticAuthorization == null)
+                        await CheckAutomaticAuthorization();
+
                     // The authorise option is shown if at least one queued type has items and
                     // needs no token for that type. The first match in this chain decides, and the
                     // option is hidden only when no type qualifies.

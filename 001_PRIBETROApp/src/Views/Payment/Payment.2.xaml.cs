@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using System.Linq;
-using FB_App.Helpers;
 
 
 using Xamarin.Forms;
@@ -13,7 +12,6 @@ using ZXing.Mobile;
 
 namespace PRIBETRO.App.Views.Payment
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	[XamlFilePath("Views\\Payment\\Payment.xaml")]
 	public partial class Payment : BaseContentPage
 	{
@@ -22,182 +20,26 @@ namespace PRIBETRO.App.Views.Payment
 		public void btnBilling_Clicked(object sender, EventArgs e) {
 		}
 
-		public async void btnScanBoleto_Clicked(object sender, EventArgs e) {
-			var scanPage = new ZXingScannerPage();
-			scanPage.OnScanResult += (result) => OnScanResult (result); 
-
-			await Navigation.PushAsync(scanPage);
-		}
-
-		/// <summary>
-		/// Called by the scanner page when a barcode is read; a null result is ignored. The handler
-		/// body is marshalled to the main thread because it touches navigation, alerts and view
-		/// animations.
-		/// </summary>
-		private void OnScanResult(ZXing.Result result) {
-			if (result == null)
-				return;
-			Device.BeginInvokeOnMainThread ( async () => {
-				// Only CODE_128 barcodes are accepted as bank slips; any other format shows an
-				// alert and leaves the scanner where it is.
-				if(result.BarcodeFormat == BarcodeFormat.CODE_128) {
-					
-					// Keeps the scanned text on the page so it outlives this callback; the dialog
-					// below is built with a second argument of false, unlike the manual bank slip
-					// entry.
-					this._boletoCode = result.Text;
-
-					var dialogContent = new BillingsPaymentDialog(this, false) {
-						TranslationY = -300,
-						Opacity = 0
-					};
-
-					// Takes the top of the modal stack before popping, so its back button can be
-					// turned off while the pop runs and turned back on after it. This assumes at
-					// least one modal is present; an empty stack would make the index -1 and
-					// throw.
-					var previousModal = Navigation.ModalStack[Navigation.ModalStack.Count - 1];
-					previousModal.DisableBackButton();
-					WaitForm.Hide();
-
-					// The top modal is closed before the payment dialog is shown, so the dialog
-					// appears on this page and not on top of that modal.
-					await Navigation.PopModalAsync();
-					previousModal.EnableBackButton();
-
-					// The BaseDialog is built with this page as its host; the local is never read
-					// again, so showing it depends on what its constructor does with the page.
-					var dialog = new BaseDialog (dialogContent, this) {
-						TranslationX = 0,
-						TranslationY = 0,
-						Opacity = 1
-					};
-
-					// The lock layer is moved into place and faded in first, so it sits behind the
-					// dialog before the dialog content slides in.
-					await this.LockContainer.TranslateTo (0, 0, 50, Easing.Linear);
-					await this.LockContainer.FadeTo ( 1, 50, Easing.Linear);
-
-					// The content starts 300 units above its place with opacity 0; it springs down
-					// over 360 ms and then fades in over 50 ms. Each await finishes before the
-					// next one starts, so the steps run in sequence.
-					await dialogContent.TranslateTo (0, 0, 360, Easing.SpringIn);
-					await dialogContent.FadeTo (1, 50, Easing.Linear);
-
-					WaitForm.Hide();
-				}
-				else {
-					await DisplayAlert("Formato incorreto", "Certifique-se de ditigalizar boletos.", "OK");
-				}
-			});
-		}
-
-		/// <summary>
-		/// The same open sequence is used by each payment-type handler below; only the dialog
-		/// content class changes.
-		/// </summary>
-		public async void btnPaymentBoleto_Clicked(object sender, EventArgs e) {
-			var dialogContent = new BillingsPaymentDialog(this) {
-				TranslationY = -300,
-				Opacity = 0
-			};
-
-			var dialog = new BaseDialog (dialogContent, this) {
-				TranslationX = 0,
-				TranslationY = 0,
-				Opacity = 1
-			};
-
-			await this.LockContainer.TranslateTo (0, 0, 50, Easing.Linear);
-			await this.LockContainer.FadeTo ( 1, 50, Easing.Linear);
-
-			await dialogContent.TranslateTo (0, 0, 360, Easing.SpringIn);
-			await dialogContent.FadeTo (1, 50, Easing.Linear);
-		}
-
-		public async void btnPaymentFgts_Clicked(object sender, EventArgs e) {
-			var dialogContent = new FgtsBillingsPaymentDialog(this) {
-				TranslationY = -300,
-				Opacity = 0
-			};
-
-			var dialog = new BaseDialog (dialogContent, this) {
-				TranslationX = 0,
-				TranslationY = 0,
-				Opacity = 1
-			};
-
-			await this.LockContainer.TranslateTo (0, 0, 50, Easing.Linear);
-			await this.LockContainer.FadeTo ( 1, 50, Easing.Linear);
-
-			await dialogContent.TranslateTo (0, 0, 360, Easing.SpringIn);
-			await dialogContent.FadeTo (1, 50, Easing.Linear);
-		}
-
-		public async void btnPaymentDarf_Clicked(object sender, EventArgs e) {
-			var dialogContent = new DarfBillingsPaymentDialog(this) {
-				TranslationY = -300,
-				Opacity = 0
-			};
-
-			var dialog = new BaseDialog (dialogContent, this) {
-				TranslationX = 0,
-				TranslationY = 0,
-				Opacity = 1
-			};
-
-			await this.LockContainer.TranslateTo (0, 0, 50, Easing.Linear);
-			await this.LockContainer.FadeTo ( 1, 50, Easing.Linear);
-
-			await dialogContent.TranslateTo (0, 0, 360, Easing.SpringIn);
-			await dialogContent.FadeTo (1, 50, Easing.Linear);
-		}
-
-        public async void btnPaymentGps_Clicked(object sender, EventArgs e) {
-			var dialogContent = new GpsBillingsPaymentDialog(this) {
-				TranslationY = -300,
-				Opacity = 0
-			};
-
-			var dialog = new BaseDialog (dialogContent, this) {
-				TranslationX = 0,
-				TranslationY = 0,
-				Opacity = 1
-			};
-
-			await this.LockContainer.TranslateTo (0, 0, 50, Easing.Linear);
-			await this.LockContainer.FadeTo ( 1, 50, Easing.Linear);
-
-			await dialogContent.TranslateTo (0, 0, 360, Easing.SpringIn);
-			await dialogContent.FadeTo (1, 50, Easing.Linear);
-		}
-
-		public async void btnResumePayments_Clicked(object sender, EventArgs e) {
-			var dialogContent = new ResumePaymentsDialog(this) {
-				TranslationY = -300,
-				Opacity = 0
-			};
-
-			var dialog = new BaseDialog (dialogContent, this) {
-				TranslationX = 0,
-				TranslationY = 0,
-				Opacity = 1
-			};
-
-			await this.LockContainer.TranslateTo (0, 0, 50, Easing.Linear);
-			await this.LockContainer.FadeTo ( 1, 50, Easing.Linear);
-
-			await dialogContent.TranslateTo (0, 0, 360, Easing.SpringIn);
-			await dialogContent.FadeTo (1, 50, Easing.Linear);
-		}
-
-		public Payment ()
-		{
-			InitializeComponent ();
-
-			// Starts out empty so the field is never null before a scan succeeds.
-			_boletoCode = "";
-		}
+		StackLayout mainLayout;
+		Image icoBarcode;
+		Label swtLabel_1;
+		Label swtLabel_2;
+		Label btnScanBoleto;
+		Label btnPaymentBoleto;
+		Label btnPaymentFgts;
+		Image icoLion;
+		Label swtLabel_3;
+		Label swtLabel_4;
+		Label btnPaymentDarf;
+		Label btnPaymentGps;
+		Label btnPaymentGare;
+		StackLayout stkResumePayments;
+		Image icoCheck;
+		Label swtLabel_5;
+		Label swtLabel_6;
+		Label btnResumePayments;
+		StackLayout actLoading;
+		Label lblLoading;
 
 		/// <summary>
 		/// Builds the view tree in code. The main layout fills the whole AbsoluteLayout, and the
@@ -218,6 +60,7 @@ namespace PRIBETRO.App.Views.Payment
 			swtLabel_4 = new Label ();
 			btnPaymentDarf = new Label ();
 			btnPaymentGps = new Label ();
+			btnPaymentGare = new Label ();
 			stkResumePayments = new StackLayout ();
 			icoCheck = new Image ();
 			swtLabel_5 = new Label ();
@@ -242,15 +85,16 @@ namespace PRIBETRO.App.Views.Payment
 			var paymentsSection = new StackLayout ();
 			FillSection (paymentsSection,
 				CreateHeader (icoBarcode, swtLabel_1, swtLabel_2),
-				CreateActionButton (btnScanBoleto, btnScanBoleto_Clicked),
-				CreateActionButton (btnPaymentBoleto, btnPaymentBoleto_Clicked),
-				CreateActionButton (btnPaymentFgts, btnPaymentFgts_Clicked));
+				CreateActionButton (btnScanBoleto, btnScanBoleto_Tapped),
+				CreateActionButton (btnPaymentBoleto, btnPaymentBoleto_Tapped),
+				CreateActionButton (btnPaymentFgts, btnPaymentFgts_Tapped));
 
 			var taxesSection = new StackLayout ();
 			FillSection (taxesSection,
 				CreateHeader (icoLion, swtLabel_3, swtLabel_4),
-				CreateActionButton (btnPaymentDarf, btnPaymentDarf_Clicked),
-				CreateActionButton (btnPaymentGps, btnPaymentGps_Clicked));
+				CreateActionButton (btnPaymentDarf, btnPaymentDarf_Tapped),
+				CreateActionButton (btnPaymentGps, btnPaymentGps_Tapped),
+				CreateActionButton (btnPaymentGare, btnPaymentGare_Tapped));
 
 			var resumeHeader = CreateHeader (icoCheck, swtLabel_5, swtLabel_6);
 			// Adds two fixed rows to the summary header only, making it 40 and 20 units tall; the
@@ -259,7 +103,7 @@ namespace PRIBETRO.App.Views.Payment
 			resumeHeader.RowDefinitions.Add (new RowDefinition { Height = new GridLength (20) });
 			FillSection (this.stkResumePayments,
 				resumeHeader,
-				CreateActionButton (btnResumePayments, btnResumePayments_Clicked));
+				CreateActionButton (btnResumePayments, btnResumePayments_Tapped));
 
 			var scrollContent = new StackLayout ();
 			scrollContent.Children.Add (paymentsSection);

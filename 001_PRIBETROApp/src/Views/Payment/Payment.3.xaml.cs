@@ -19,17 +19,16 @@ using Application = Xamarin.Forms.Application;
 
 namespace PRIBETRO.App.Views.Payment
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Payment : BaseContentPage
 	{
-        public Payment()
-        {
-            InitializeComponent();
-        }
-
         protected async override void OnAppearing()
         {
+            // Turns the side-menu swipe back on, because leaving through the back button may have
+            // switched it off.
+            App.MasterDetailPage.IsGestureEnabled = true;
             base.OnAppearing();
+            // The scanner overlay and the buttons are laid out for portrait only.
+            DependencyService.Get<Natives.IOrientationHandler>().ForcePortrait();
             try
             {
                 JsonConvert.SerializeObject(string.Empty);
@@ -203,7 +202,8 @@ namespace PRIBETRO.App.Views.Payment
             try
             {
                 // Only Granted opens the scanner at once. Unknown does nothing at all: no request
-                // is made and no message is shown.
+                // is made and no message is shown. The guard flag is cleared once the scanner page
+                // is open or nothing was opened.
                 var permissionStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
                 if (permissionStatus == PermissionStatus.Granted)
                 {
@@ -221,8 +221,6 @@ namespace PRIBETRO.App.Views.Payment
                     else
                     {
                         await DisplayAlert(PRIBETRO.App.Resources.AppMsg.AlertTitle, "Permissão para câmera negada, por favor entre no app de configurações de seu aparelho e conceda a seguinte permissão: Permissão para Câmera", PRIBETRO.App.Resources.AppMsg.APP_AlertActionTextOkay);
-                        // The guard flag is cleared only on denial or error. On the paths that
-                        // open the scanner it stays set.
                         isInCall = false;
                     }
                 }
@@ -232,6 +230,7 @@ namespace PRIBETRO.App.Views.Payment
                 await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
                 isInCall = false;
             }
+            isInCall = false;
         }
 
         /// <summary>
@@ -268,7 +267,7 @@ namespace PRIBETRO.App.Views.Payment
                                     // Pops back to the root before pushing the slip page, so the
                                     // scanner page is not left on the stack under the result.
                                     await Navigation.PopToRootAsync();
-                                    await Navigation.PushAsync(new PaymentBoleto(infos.JsonContent));
+                                    await Navigation.PushAsync(new ResumeBoleto(infos.JsonContent));
                                 }
                                 else
                                 {
@@ -307,8 +306,8 @@ namespace PRIBETRO.App.Views.Payment
             }
             try
             {
-                // Passes this page to the history page.
-                await Navigation.PushAsync(new PaymentHistory(this));
+                // The queued payments are shown by the finalization page.
+                NavigationService.SetMainPage<Finalization>(new NavigationParam("JsonCheckAutomaticAuthorization", JsonCheckAutomaticAuthorization));
             }
             catch (System.Exception ex)
             {

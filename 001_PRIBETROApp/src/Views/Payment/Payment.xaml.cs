@@ -27,9 +27,6 @@ namespace PRIBETRO.App.Views.Payment
 		public Payment()
 		{
 			InitializeComponent();
-			// The token check and inicialize both start here without waiting for each other, so
-			// the authorization check can run before token validation has finished.
-			validateToken();
 			inicialize(true);
 		}
 
@@ -45,41 +42,11 @@ namespace PRIBETRO.App.Views.Payment
 				var isScan = parameters.SingleOrDefault(x => x.Name == "CheckAutomaticAuthorization");
 				if (isScan != null)
 				{
-					validateToken();
 					// Rebuilds the labels and the pending-items panel on every resume that carries
 					// this parameter; its value decides whether the automatic authorization check
 					// runs again.
 					inicialize(Convert.ToBoolean(isScan.Value));
 				}
-			}
-		}
-
-		//valida token
-		async void validateToken()
-		{
-			try
-			{
-				// The page content stays disabled behind the loading indicator until validation
-				// ends; every catch branch enables it again so the screen is never left locked.
-				DisabledContent();
-				TokenRefreshService tokenRefresh = new TokenRefreshService();
-				await tokenRefresh.ValidateToken();
-				EnableContent();
-			}
-			catch (ServiceAuthenticationException ex)
-			{
-				EnableContent();
-			}
-			catch (UnauthorizedAccessException ex)
-			{
-				EnableContent();
-				var id = new NavigationParam("unauthorized", true);
-				NavigationService.SetMainPage<Login>(id);
-			}
-			catch (Exception ex)
-			{
-				EnableContent();
-				await DisplayAlert("Atenção", Messages.UNEXPECT, Messages.OK); return;
 			}
 		}
 
@@ -103,6 +70,7 @@ namespace PRIBETRO.App.Views.Payment
 			btnPaymentDarf.Text = AppMsg.APP0011;
 			btnPaymentGps.Text = AppMsg.APP0287;
 			btnPaymentFgts.Text = AppMsg.APP0286;
+			btnPaymentGare.Text = AppMsg.APP0288;
 
 			swtLabel_5.Text = AppMsg.APP0032;
 			swtLabel_6.Text = AppMsg.APP0254;
@@ -116,11 +84,11 @@ namespace PRIBETRO.App.Views.Payment
 
             // The summary button is shown only when at least one pending item of any of the five
             // kinds exists for payment.
-            if (PRIBETRO.App.Finalization.PaymentItems.Boletos.Count > 0 
-                || PRIBETRO.App.Finalization.PaymentItems.Darfs.Count > 0 
-                || PRIBETRO.App.Finalization.PaymentItems.Gares.Count > 0
-                || PRIBETRO.App.Finalization.PaymentItems.Fgts.Count > 0
-                || PRIBETRO.App.Finalization.PaymentItems.Gps.Count > 0)
+            if (Finalization.PaymentItems.Boletos.Count > 0 
+                || Finalization.PaymentItems.Darfs.Count > 0 
+                || Finalization.PaymentItems.Gares.Count > 0
+                || Finalization.PaymentItems.Fgts.Count > 0
+                || Finalization.PaymentItems.Gps.Count > 0)
             {
                 stkResumePayments.IsVisible = true;
             }
@@ -136,155 +104,6 @@ namespace PRIBETRO.App.Views.Payment
                 CheckAutomaticAuthorization();
             }
             
-        }
-
-		/// <summary>
-		/// pagar darf
-		/// </summary>
-		/// <param name="sender"></param>
-		/// <param name="e"></param>
-		async void btnPaymentDarf_Clicked(object sender, EventArgs e)
-		{
-			// Each payment button clears the pending data only for its own guide type before
-			// opening that flow.
-			PaymentItemService.ClearVariables(PaymentItemService.ServiceType.Darf, App.InfoApp.CustomerId);
-
-			//pression efeito
-			(sender as STLabel).PressionEffect();
-
-			//verifica a conexão de internet
-			var isConnect = await NotConnectionStop("ERR006", "CON0005");
-			// NotConnectionStop returns false when there is no connection; navigation stops there.
-			if (!isConnect) return;
-
-			var id = new NavigationParam("Payment", true);
-			NavigationService.SetMainPage<PaymentDarf>(id);
-		}
-        
-
-        /// <summary>
-        /// pagar Guia GARE SEFAZ
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        async void btnPaymentGare_Clicked(object sender, EventArgs e)
-        {
-            PaymentItemService.ClearVariables(PaymentItemService.ServiceType.Gare, App.InfoApp.CustomerId);
-
-            //pression efeito
-            (sender as STLabel).PressionEffect();
-
-            //verifica a conexão de internet
-            var isConnect = await NotConnectionStop("ERR006", "CON0005");
-            if (!isConnect) return;
-
-            //Pagar Guia - Chama page
-            var id = new NavigationParam("Payment", true);
-            NavigationService.SetMainPage<PaymentGare>(id);
-        }
-
-        /// <summary>
-        /// pagar Guia GPS SEFAZ
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        async void btnPaymentGps_Clicked(object sender, EventArgs e)
-        {
-            PaymentItemService.ClearVariables(PaymentItemService.ServiceType.Gps, App.InfoApp.CustomerId);
-
-            //pression efeito
-            (sender as STLabel).PressionEffect();
-
-            //verifica a conexão de internet
-            var isConnect = await NotConnectionStop("ERR006", "CON0005");
-            if (!isConnect) return;
-
-            var id = new NavigationParam("Payment", true);
-            NavigationService.SetMainPage<PaymentGps>(id);
-        }
-
-        /// <summary>
-        /// pagar Guia FGTS SEFAZ
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        async void btnPaymentFgts_Clicked(object sender, EventArgs e)
-        {
-            PaymentItemService.ClearVariables(PaymentItemService.ServiceType.Fgts, App.InfoApp.CustomerId);
-
-            //pression efeito
-            (sender as STLabel).PressionEffect();
-
-            //verifica a conexão de internet
-            var isConnect = await NotConnectionStop("ERR006", "CON0005");
-            if (!isConnect) return;
-
-            var id = new NavigationParam("Payment", true);
-            NavigationService.SetMainPage<PaymentFgts>(id);
-        }
-
-
-        /// <summary>
-        /// pagar Boleto
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        async void btnPaymentBoleto_Clicked(object sender, EventArgs e)
-		{
-			PaymentItemService.ClearVariables(PaymentItemService.ServiceType.Boleto, App.InfoApp.CustomerId);
-
-			//pression efeito
-			(sender as STLabel).PressionEffect();
-
-			//verifica a conexão de internet
-			var isConnect = await NotConnectionStop("ERR006", "CON0005");
-			if (!isConnect) return;
-
-			var id = new NavigationParam("Payment", true);
-			NavigationService.SetMainPage<PaymentBoleto>(id);
-		}
-
-		/// <summary>
-		/// ler boleto
-		/// </summary>
-		/// <param name="sender"></param>
-		/// <param name="e"></param>
-		async void btnScanBoleto_Clicked(object sender, EventArgs e)
-		{
-			// Clears any earlier slip state for this customer before scanning, so a scan never
-			// mixes with data from a previous slip.
-			PaymentItemService.ClearVariables(PaymentItemService.ServiceType.Boleto, App.InfoApp.CustomerId);
-
-			//pression efeito
-			(sender as STLabel).PressionEffect();
-
-			var isConnect = await NotConnectionStop("ERR006", "CON0005");
-			if (!isConnect) return;
-
-			// Guards against opening a second scanner modal when the button is tapped repeatedly
-			// while the first push is still running.
-			if (isInCall) return;
-			isInCall = true;
-
-			var scanner = InstanceScanner();
-			await Navigation.PushModalAsync(scanner);
-		}
-
-        /// <summary>
-		/// Resume Payments
-		/// </summary>
-		/// <param name="sender"></param>
-		/// <param name="e"></param>
-		async void btnResumePayments_Clicked(object sender, EventArgs e)
-        {
-            //pression efeito
-            (sender as STLabel).PressionEffect();
-
-            //verifica a conexão de internet
-            var isConnect = await NotConnectionStop("ERR006", "CON0005");
-            if (!isConnect) return;
-
-            NavigationService.SetMainPage<PaymentResume>(null);
         }
 
 		/// <summary>
@@ -470,16 +289,6 @@ namespace PRIBETRO.App.Views.Payment
 
 		}
 
-		protected override void OnAppearing()
-		{
-			// Turns the side-menu swipe back on, because leaving through the back button may have
-			// switched it off.
-			App.MasterDetailPage.IsGestureEnabled = true;
-			base.OnAppearing();
-			// The scanner overlay and the buttons are laid out for portrait only.
-			DependencyService.Get<Natives.IOrientationHandler>().ForcePortrait();
-		}
-
 		/// <summary>
 		/// The scanner footer button does the same as the back icon: it resets the main page to a
 		/// fresh Payment with the authorization check enabled.
@@ -491,126 +300,12 @@ namespace PRIBETRO.App.Views.Payment
 			NavigationService.SetMainPage<Payment>(id);
 		}
 
-		/// <summary>
-		/// Always returns true so the platform never pops the page itself; the exit decision runs
-		/// asynchronously on the main thread and either swaps the main page to the dashboard or
-		/// keeps the user here.
-		/// </summary>
-		protected override bool OnBackButtonPressed()
-		{
-			Device.BeginInvokeOnMainThread(async () =>
-			{
-			    var isExit = await checkExitPage();
-				
-				if (isExit)
-				{
-					App.MasterDetailPage.IsGestureEnabled = true;
-					NavigationService.SetMainPage<Dashboard.Dashboard>(null);
-				}
-				else
-				{
-					// Disables the side-menu swipe while the approval modal or redirect started by
-					// checkExitPage is in effect.
-					App.MasterDetailPage.IsGestureEnabled = false;
-				}
-			});
-			return true;
-		}
-
-        /// <summary>
-        /// Returns true only when the automatic authorization check returns null. When it returns
-        /// data, this method navigates on its own (to the approval modal or the dashboard) and
-        /// returns false, so the caller must not navigate a second time.
-        /// </summary>
-        async Task<bool> checkExitPage()
-        {
-            var isExit = false;
-
-            PageBoleto pageBoleto = new PageBoleto();
-            var api = new PRIBETRO.App.Services.API.APIService();
-
-            //variaveis
-            var boletos = await pageBoleto.GetBoletos(App.InfoApp.CustomerId, false);
-            // Matches "open" anywhere in the status, case-insensitively, so values such as "OPEN"
-            // or "reopened" also count as open slips.
-            var boletosOpen = boletos.Where(a => a.boleto_status.ToLowerInvariant().Contains("open")).ToList();
-            var checkAutomaticAuthorization = await api.CheckAutomaticAuthorizationAsync();
-
-            if (checkAutomaticAuthorization != null)
-            {
-                // The same "WayOut" value is handed to both destinations so the next screen can
-                // tell that the user arrived by leaving this page.
-                string wayout = "Emergence";
-
-                if (boletosOpen.Count > 0)
-                {
-                    // Adds to the shared PageParameters dictionary, so a second pass with "WayOut"
-                    // still present would hit a duplicate key if that collection rejects
-                    // duplicates.
-                    PageParameters.Items.Add("WayOut", wayout);
-                    var navParam = new NavigationParam("Titles", boletosOpen);
-
-                    await NavigationService.ShowModalAsync<AutomaticAuthorization>(navParam);
-                    isExit = false;
-                }
-                else
-                {
-                    App.MasterDetailPage.IsGestureEnabled = true;
-                    NavigationService.SetMainPage<Dashboard.Dashboard>(new NavigationParam("WayOut", wayout));
-                    isExit = false;
-                }
-            }else
-            {
-                isExit = true;
-            }
-
-            return isExit;
-        }
-
         //check automatic authorization
         async void CheckAutomaticAuthorization()
         {
-            var customerId = App.InfoApp.CustomerId;
-            var api = new PRIBETRO.App.Services.API.APIService();
-            var walletItemService = new WalletItemService();
-
-            // Fetched before the authorization check because the no-open-slips branch needs these
-            // cards to build the menu.
-            var dashboardCards = await api.GetDashboardCardsAsync(customerId);
-
             // Stored in a static field so other pages can read the latest authorization result
             // without calling the API again.
-            JsonCheckAutomaticAuthorization = await api.CheckAutomaticAuthorizationAsync();
-
-            if (JsonCheckAutomaticAuthorization != null)
-            {
-                // Only an exact, lowercase "pending" status triggers the redirect; any other
-                // status leaves the user on this page.
-                if (JsonCheckAutomaticAuthorization.authorization.status == "pending")
-                {
-
-                    PageBoleto pageBoleto = new PageBoleto();
-
-                    //variaveis
-                    var boletos = await pageBoleto.GetBoletos(App.InfoApp.CustomerId, false);
-                    var boletosOpen = boletos.Where(a => a.boleto_status.ToLowerInvariant().Contains("open")).ToList();
-
-                    // Open slips go to the approval modal; with none open, the user goes to the
-                    // dashboard menu with the slip cards taken from the dashboard response fetched
-                    // above.
-                    if (boletosOpen.Count > 0)
-                    {
-                        var navParam = new NavigationParam("Titles", boletosOpen);
-                        await NavigationService.ShowModalAsync<AutomaticAuthorization>(navParam);
-                    } else
-                    {
-                        var cardsService = walletItemService.GetCards(dashboardCards.cards, NavigatePages.Action.Boleto);
-                        NavigationParam id = new NavigationParam("cardsService", cardsService);
-                        NavigationService.SetMainPage<NavigationPages.DashboardMenu>(id);
-                    }
-
-                }
-            }
+            JsonCheckAutomaticAuthorization = await PaymentService.CheckAutomaticAuthorizationAsync();
         }
 
         //Desabilita campos

@@ -115,7 +115,7 @@ namespace PRIBETRO.App.Views.Payment.Boleto
                
 
                 //Navega para a tela de pagamento.
-                await Navigation.PushAsync(new BoletoPayment.ResumeBoleto(infos));
+                await Navigation.PushAsync(new ResumeBoleto(infos));
             }
             catch (Exception ex)
             {

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PRIBETRO.App.Views.Payment.Boleto
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResumeBoleto : ContentPage
     {
         /// <summary>
@@ -63,13 +62,13 @@ namespace PRIBETRO.App.Views.Payment.Boleto
             this.lblDueDate = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.Element) (this), "lblDueDate");
             
             
-            this.txtDueDate = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.Views.Components.CustomDatePicker>((global::Xamarin.Forms.Element) (this), "txtDueDate");
+            this.txtDueDate = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.CustomDatePicker>((global::Xamarin.Forms.Element) (this), "txtDueDate");
             
             
             this.lblPaymentDate = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.Element) (this), "lblPaymentDate");
             
             
-            this.dtPaymentDate = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.Views.Components.CustomDatePicker>((global::Xamarin.Forms.Element) (this), "dtPaymentDate");
+            this.dtPaymentDate = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.CustomDatePicker>((global::Xamarin.Forms.Element) (this), "dtPaymentDate");
             
             
             this.stkIdentification = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>((global::Xamarin.Forms.Element) (this), "stkIdentification");
@@ -108,43 +107,43 @@ namespace PRIBETRO.App.Views.Payment.Boleto
             this.lblAmountToBePaid = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.Element) (this), "lblAmountToBePaid");
             
             
-            this.txtAmountToBePaid = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.Views.Components.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtAmountToBePaid");
+            this.txtAmountToBePaid = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtAmountToBePaid");
             
             
             this.lblNominalValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.Element) (this), "lblNominalValue");
             
             
-            this.txtNominalValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.Views.Components.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtNominalValue");
+            this.txtNominalValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtNominalValue");
             
             
             this.lblFineValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.Element) (this), "lblFineValue");
             
             
-            this.txtFineValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.Views.Components.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtFineValue");
+            this.txtFineValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtFineValue");
             
             
             this.lblInterestValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.Element) (this), "lblInterestValue");
             
             
-            this.txtInterestValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.Views.Components.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtInterestValue");
+            this.txtInterestValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtInterestValue");
             
             
             this.lblDiscountValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.Element) (this), "lblDiscountValue");
             
             
-            this.txtDiscountValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.Views.Components.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtDiscountValue");
+            this.txtDiscountValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtDiscountValue");
             
             
             this.lblMaxPaymentValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.Element) (this), "lblMaxPaymentValue");
             
             
-            this.txtMaxPaymentValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.Views.Components.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtMaxPaymentValue");
+            this.txtMaxPaymentValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtMaxPaymentValue");
             
             
             this.lblMinPaymentValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.Element) (this), "lblMinPaymentValue");
             
             
-            this.txtMinPaymentValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.Views.Components.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtMinPaymentValue");
+            this.txtMinPaymentValue = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.MoneyEntry>((global::Xamarin.Forms.Element) (this), "txtMinPaymentValue");
             
             
             this.lblTag = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.Element) (this), "lblTag");
@@ -159,10 +158,10 @@ namespace PRIBETRO.App.Views.Payment.Boleto
             this.stkTagsSelect = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>((global::Xamarin.Forms.Element) (this), "stkTagsSelect");
             
             
-            this.btnImages = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.Views.Components.BtnWithBorderRadius>((global::Xamarin.Forms.Element) (this), "btnImages");
+            this.btnImages = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.BtnWithBorderRadius>((global::Xamarin.Forms.Element) (this), "btnImages");
             
             
-            this.btnConfirmPayment = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.Views.Components.BtnWithBorderRadius>((global::Xamarin.Forms.Element) (this), "btnConfirmPayment");
+            this.btnConfirmPayment = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::PRIBETRO.App.BtnWithBorderRadius>((global::Xamarin.Forms.Element) (this), "btnConfirmPayment");
             
             
             this.absLoading = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>((global::Xamarin.Forms.Element) (this), "absLoading");
@@ -276,12 +275,12 @@ namespace PRIBETRO.App.Views.Payment.Boleto
 
                 // When validation fails the method returns without calling EnableContent, so the
                 // content stays disabled on this path.
-                if (!await ValidateForm())
+                if (!await CheckFields())
                     return;
 
                 // When the user declines the schedule prompt, the content is restored before
                 // returning so the page stays usable.
-                if (!await ConfirmPaymentSchedule())
+                if (!await OverCuttingSchedule())
                 {
                     EnableContent();
                     return;

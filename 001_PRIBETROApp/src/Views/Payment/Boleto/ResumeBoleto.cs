@@ -11,8 +11,6 @@ namespace PRIBETRO.App.Views.Payment.Boleto
 {
     public partial class ResumeBoleto : ContentPage
     {
-        bool isInCall;
-
         /// <summary>
         /// Re-entry guard so repeated taps push only one upload page; the flag is cleared in
         /// finally even if navigation throws.
@@ -99,7 +97,8 @@ namespace PRIBETRO.App.Views.Payment.Boleto
         {
              
             // Only same-day payments are checked against the cut-off; any other date passes
-            // without a service call.
+            // without a service call, and the picked date is the one paid.
+            this.ExpectedPaymentDate = null;
             if (dtPaymentDate.Date != DateTime.Now.Date)
                 return true;
 

@@ -64,13 +64,13 @@ namespace PRIBETRO.App.Views.Payment.Boleto
                     txtDueDate.IsEnabled = true;
                 }
 
-                // GetBank and SetInfosDealership are async void and are not awaited. Fields are
-                // filled once their lookups return, after the constructor has finished.
-                GetBank();
+                // LoadBankInfos and LoadConcessionaireInfos are async void and are not awaited.
+                // Fields are filled once their lookups return, after the constructor has finished.
+                LoadBankInfos();
             }
             else if (barcodeInfos.DigitableLine.Length == 48)
             {
-                SetInfosDealership();
+                LoadConcessionaireInfos();
             }
 
             boxTags.GestureRecognizers.Add(new TapGestureRecognizer
@@ -159,11 +159,11 @@ namespace PRIBETRO.App.Views.Payment.Boleto
                     txtDueDate.IsEnabled = true;
                 }
 
-                GetBank();
+                LoadBankInfos();
             }
             else if (barcodeInfos.DigitableLine.Length == 48)
             {
-                SetInfosDealership();
+                LoadConcessionaireInfos();
             }
 
             boxTags.GestureRecognizers.Add(new TapGestureRecognizer
@@ -256,29 +256,6 @@ namespace PRIBETRO.App.Views.Payment.Boleto
             });
         }
 
-        async void GetBank()
-        {
-            var retorno = await new BankWS().GetList(BarcodeInfos.BankCode);
-            if (retorno.objectReturn != null)
-            {
-                if (retorno.success)
-                {
-                    BarcodeInfos.BankName = retorno.objectReturn.name;
-                    var barcode = new BarcodeBuilder();
-                    barcode.SetCodeClean(BarcodeInfos.DigitableLine);
-                    lblBankInfo.Text = BarcodeInfos.BankCode + " - " + BarcodeInfos.BankName;
-                    lblDigitableLine.Text = barcode.SetMaskBoletoBancário();
-                    SetTextFields();
-                    inputPaymentImageModel.Boleto.BankId = retorno.objectReturn.id;
-                    HideOrShowBankInfos(true);
-                }
-                else
-                    SetInfosBank();
-            }
-            else
-                SetInfosBank();
-        }
-
         void HideOrShowBankInfos(bool conditition)
         {
             if (conditition)
@@ -315,54 +292,6 @@ namespace PRIBETRO.App.Views.Payment.Boleto
                 this.lblNominalValue.IsVisible = false;
                 this.txtNominalValue.IsVisible = false;
             }
-        }
-
-        async void SetInfosDealership()
-        {
-            // The three digits after the first are the key for the dealership lookup.
-            var retorno = await new DealershipWS().GetList(BarcodeInfos.DigitableLine.Substring(1, 3));
-            if (retorno.objectReturn != null)
-            {
-                if (retorno.success)
-                {
-                    lblBank.Text = AppMsg.APP0138;
-                    stkConcessionaire.IsVisible = true;
-                    lblConcessionaireInfo.Text = retorno.objectReturn.name;
-
-                    var listConvenios = await App.APIWebClient.GetAsync<ItemsList<Agreement>>(ApplicationUrls.AgreementsList(retorno.objectReturn.id));
-
-                    if (listConvenios.success)
-                    {
-                        // These four digits are matched against the dealership's agreement codes,
-                        // and the first match wins. With no match, or when the agreements call
-                        // fails, AgreementId keeps its earlier value.
-                        var cod = BarcodeInfos.DigitableLine.Substring(4, 4);
-                        foreach (var item in listConvenios.objectReturn.items)
-                        {
-                            if (cod == item.code)
-                            {
-                                BarcodeInfos.AgreementId = item.externalId;
-                                break;
-                            }
-                        }
-                    }
-
-                    var barcode = new BarcodeBuilder();
-                    barcode.SetCodeClean(BarcodeInfos.DigitableLine);
-                    lblConcessionaireInfo.Text = BarcodeInfos.DealershipId + " - " + retorno.objectReturn.name;
-                    lblDigitableLine.Text = barcode.SetMaskConcessionária();
-                    SetTextFields();
-
-                    inputPaymentImageModel.Boleto.DealershipId = retorno.objectReturn.id;
-                    inputPaymentImageModel.Boleto.AgreementId = BarcodeInfos.AgreementId;
-
-                    HideOrShowBankInfos(false);
-                }
-                else
-                    SetInfosBank();
-            }
-            else
-                SetInfosBank();
         }
 
         void SetInfosBank()
@@ -406,46 +335,14 @@ namespace PRIBETRO.App.Views.Payment.Boleto
             txtNominalValue.IsEnabled = false;
         }
 
-        async void btnConfirmPayment_Clicked(object sender, EventArgs e)
+        void btnConfirmPayment_Clicked(object sender, EventArgs e)
         {
-            if (await ValidateForm())
-            {
-                await ConfirmPaymentSchedule();
-            }
+            ConfirmPayment();
         }
 
-        async void btnImages_Clicked(object sender, EventArgs e)
+        void btnImages_Clicked(object sender, EventArgs e)
         {
-            // Tags are rebuilt from the labels on screen so that the image model matches what the
-            // user sees.
-            tags = new List<string>();
-            inputPaymentImageModel.Boleto.Tags = new List<string>();
-            foreach (View view in stkTagsSelect.Children)
-            {
-                if (view is TagLabel)
-                {
-                    TagLabel tag = view as TagLabel;
-                    tags.Add(tag.Tag);
-                    inputPaymentImageModel.Boleto.Tags.Add(tag.Tag);
-                }
-            }
-
-            inputPaymentImageModel.Boleto.PaymentDate = dtPaymentDate.Date.ToString("yyyy-MM-dd");
-            inputPaymentImageModel.Boleto.PayerName = txtPayerName.Text;
-            inputPaymentImageModel.Boleto.DraweeTaxNumber = txtPayerTaxNumber.Text;
-            inputPaymentImageModel.Boleto.BeneficiaryName = txtBeneficiaryName.Text;
-            inputPaymentImageModel.Boleto.BeneficiaryTaxNumber = txtBeneficiaryTaxNumber.Text;
-            // Fields are formatted as currency, and the first three characters ("R$ ") are dropped
-            // before parsing. A displayed zero is mapped straight to zero.
-            inputPaymentImageModel.Boleto.AuthorizedMaximumValuePayment = txtMaxPaymentValue.Text == "R$ 0,00" ? decimal.Zero : Convert.ToDecimal(txtMaxPaymentValue.Text.Remove(0, 3));
-            inputPaymentImageModel.Boleto.AuthorizedMinimumValuePayment = txtMinPaymentValue.Text == "R$ 0,00" ? decimal.Zero : Convert.ToDecimal(txtMinPaymentValue.Text.Remove(0, 3));
-            inputPaymentImageModel.Boleto.NominalValue = Convert.ToDecimal(txtNominalValue.Text.Remove(0, 3));
-            inputPaymentImageModel.Boleto.Interest = Convert.ToDecimal(txtInterestValue.Text.Remove(0, 3));
-            inputPaymentImageModel.Boleto.Fine = Convert.ToDecimal(txtFineValue.Text.Remove(0, 3));
-            inputPaymentImageModel.Boleto.Discount = Convert.ToDecimal(txtDiscountValue.Text.Remove(0, 3));
-            inputPaymentImageModel.Boleto.ExpireAt = txtDueDate.Date.ToString("yyyy-MM-dd");
-
-            await Navigation.PushAsync(new Image.ImagePayment(this, inputPaymentImageModel));
+            CallBarcodeAction();
         }
 
         void taxNumberMask(object sender, EventArgs e)
@@ -502,126 +399,6 @@ namespace PRIBETRO.App.Views.Payment.Boleto
             }
 
             return true;
-        }
-
-        async Task<bool> ValidateForm()
-        {
-            // Amounts are checked against the slip only when the "aceitaValorDivergente" setting
-            // is "0". Any other value accepts whatever the user typed.
-            if (State.RetornaConfig("aceitaValorDivergente") == "0")
-            {
-                decimal txtAmount = Convert.ToDecimal(txtAmountToBePaid.Text.Remove(0, 2));
-                // For a 47-digit slip, the typed amount must equal the displayed total exactly.
-                if (BarcodeInfos.DigitableLine.Length == 47 && txtAmount != Convert.ToDecimal(lblTotalValue.Text.Remove(0, 2)))
-                {
-                    await DisplayAlert(AppMsg.APP0071, AppMsg.APP0103, AppMsg.APP0026);
-                    return false;
-                }
-                else
-                {
-                    // The 48-digit line is cut into three 14-character chunks, skipping indexes
-                    // 0-1, 16, 31 and 46-47, which gives 42 characters. Characters 4 to 14 of that
-                    // string are compared with the amount's digits.
-                    string digitableLine48 = BarcodeInfos.DigitableLine.Substring(2, 14) + BarcodeInfos.DigitableLine.Substring(17, 14) + BarcodeInfos.DigitableLine.Substring(32, 14);
-                    // The amount's digits are padded to 11 to match the 11-character slice. For
-                    // example, 123.45 becomes "12345" and then "00000012345". The separators
-                    // dropped depend on the current culture's decimal formatting.
-                    string amountDigits = Convert.ToString(txtAmount).Replace(".", "").Replace(",", "").PadLeft(11, '0');
-
-                    // The length check only guards the comparison shape. The amount mismatch alone
-                    // triggers the alert.
-                    if (BarcodeInfos.DigitableLine.Length == 48 && (digitableLine48.Length == amountDigits.Length) && digitableLine48.Substring(4, 11) != amountDigits)
-                    {
-                        await DisplayAlert(AppMsg.APP0071, AppMsg.APP0103, AppMsg.APP0026);
-                        return false;
-                    }
-                }
-            }
-
-            return true;
-        }
-
-        public async Task<bool> ConfirmPaymentSchedule()
-        {
-            // This flag drops taps that arrive while a submission is in flight, so the same slip
-            // is not posted twice.
-            if (!isInCall)
-            {
-                isInCall = true;
-                var taxNumberConverted = System.Text.RegularExpressions.Regex.Replace(txtPayerTaxNumber.Text, @"[^\d]", "");
-
-                var calc = new CalcDV();
-
-                var referenceCode = CalcDV.ReferenceCode();
-
-                var objModel = new PaymentBank
-                {
-                    paymentChannel = new PaymentBase.PaymentChannel
-                    {
-                        id = Guid.Parse(State.RetornaConfig("canalPagamento"))
-                    },
-                    paymentDate = dtPaymentDate.Date.ToString("yyyy-MM-dd"),
-                    referenceCode = referenceCode,
-                    codeCheckDigit = calc.Execute(referenceCode),
-                    value = Convert.ToDecimal(txtAmountToBePaid.Text.Remove(0, 3)),
-                    netValue = Convert.ToDecimal(lblTotalValue.Text.Remove(0, 3)),
-                    barcode = BarcodeInfos.DigitableLine,
-                    bank = new PaymentBank.BankClass
-                    {
-                        code = BarcodeInfos.BankCode
-                    },
-                    payer = new PaymentBase.Payer
-                    {
-                        taxNumber = taxNumberConverted,
-                        name = txtPayerName.Text.Trim(),
-                        mail = App.lstSettings.FirstOrDefault(x => x.key == "usuario").value 
-                    },
-                    actionType = 1,
-                    actionDate = DateTime.Now,
-                    tags = tags
-                };
-
-                // The image and partial-due-date data travel with the payment only when one of
-                // these two settings is "1". Otherwise the server never receives them.
-                if (State.RetornaConfig("informarVencimentoParcial") == "1" || State.RetornaConfig("informarImagemPagamento") == "1")
-                {
-                    inputPaymentImageModel.Boleto.TaxNumberConverted = taxNumberConverted;
-                    objModel.inputPaymentSchedule = inputPaymentImageModel;
-                }
-
-                // The payment is first posted as a simulation. The model the server returns, not
-                // objModel, is what gets posted as the real payment.
-                var obj = await App.APIWebClient.PostAsync(ApplicationUrls.PaymentBankSimulations, JsonConvert.SerializeObject(objModel));
-                var retorno = await App.APIWebClient.PostAsync(ApplicationUrls.PaymentBank, JsonConvert.SerializeObject(obj.objectReturn.model));
-                var json = App.ConfigJson(retorno.returnMessage);
-
-                Core.Accounting.Payment objRetorno = new Core.Accounting.Payment();
-                bool mostrarMsg = false;
-                if (json.success == false)
-                {
-                    mostrarMsg = true;
-                    objRetorno.success = json.success;
-                    objRetorno.returnMessage = json.returnMessage;
-                    objRetorno.messages = json.messages;
-                    objRetorno.messagesAttribute = json.messagesAttribute;
-                }
-
-                // The parsed reply is wrapped in a synthetic 200 response so that App.ConfigReturn
-                // can report it. Messages are shown only when the server reported failure.
-                var success = await App.ConfigReturn(new System.Net.Http.HttpResponseMessage() { StatusCode = HttpStatusCode.OK, Content = new StringContent(json.ToString(), Encoding.UTF8, "application/json") }, mostrarMsg, objRetorno, AppMsg.APP0138);
-
-                // The flag is cleared whether or not the server accepted the payment, so the user
-                // can try again after a rejection.
-                isInCall = false;
-
-                if (success == true)
-                {
-                    await this.DisplayRootAlert(AppMsg.ERR0007, AppMsg.APP0142, AppMsg.APP0070);
-                    return true;
-                }
-            }
-
-            return false;
         }
     }
 }

@@ -8,6 +8,20 @@ namespace PRIBETRO.App.Views.Payment.DARF
 {
     public partial class ConfirmPaymentDarf : ContentPage
     {
+        PaymentDarfModel model;
+        InputPaymentImageModel images;
+
+        /// <summary>
+        /// Shows the DARF typed on PaymentDarf (bound to the layout) before it is queued.
+        /// </summary>
+        public ConfirmPaymentDarf(PaymentDarfModel model, InputPaymentImageModel images)
+        {
+            InitializeComponent();
+            this.model = model;
+            this.images = images;
+            BindingContext = model;
+        }
+
         /// <summary>
         /// Blinks the subtitle twice between full and half opacity, ending fully opaque; each
         /// FadeTo is awaited so the steps run in sequence, about 2.5 seconds total.
@@ -67,6 +81,9 @@ namespace PRIBETRO.App.Views.Payment.DARF
 
             // Re-enabled so the button works again if this page is shown once more.
             btnConfirmar.IsEnabled = true;
+
+            // Back to the payment menu, so including another payment does not show this page again.
+            await Navigation.PopToRootAsync();
         }
     }
 }

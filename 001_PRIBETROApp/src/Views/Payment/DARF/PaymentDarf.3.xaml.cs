@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PRIBETRO.App.Views.Payment.DARF
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PaymentDarf : ContentPage
     {
         /// <summary>

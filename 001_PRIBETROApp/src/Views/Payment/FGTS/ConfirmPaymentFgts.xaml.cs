@@ -1,4 +1,9 @@
+using System;
 using System.Linq;
+using PRIBETRO.App.Code;
+using PRIBETRO.App.Models.Payment;
+using PRIBETRO.App.Resources;
+using PRIBETRO.App.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -7,9 +12,85 @@ namespace PRIBETRO.App.Views.Payment.FGTS
     [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ConfirmPaymentFgts : ContentPage
 	{
+		InputPaymentFgtsModel model;
+		InputPaymentImageModel images;
+
+		StackLayout MainContent;
+		StackLayout pageSubtitle;
+		Label lblpageSubtitle;
+		Label lblInfosPayment;
+		Label lblFgtsIdentifier;
+		Label txtFgtsIdentifier;
+		Label lblContributorTaxNumber;
+		Label txtContributorTaxNumber;
+		Label lblCodeRevenue;
+		Label txtCodeRevenue;
+		Label lblDigitableLine;
+		Label txtDigitableLine;
+		Label lblPaymentDate;
+		Label lblPaymentDateValue;
+		Label lblSocialConnectivityCode;
+		Label txtSocialConnectivityCode;
+		Label lblSocialConnectivityDigit;
+		Label txtSocialConnectivityDigit;
+		Label lblPrincipalValue;
+		Label txtPrincipalValue;
+		Label lblInfos;
+		Label lblDescription;
+		Label txtDescription;
+		Label lblTags;
+		StackLayout stkTags;
+		BtnWithBorderRadius btnConfirmar;
+		StackLayout absLoading;
+		Label lblLoading;
+		BoxView overlayMask;
+
 		public ConfirmPaymentFgts ()
 		{
 			InitializeComponent ();
+		}
+
+		/// <summary>
+		/// Shows the FGTS typed on PaymentFgts (bound to the labels) before it is queued.
+		/// </summary>
+		public ConfirmPaymentFgts (InputPaymentFgtsModel model, InputPaymentImageModel images) : this ()
+		{
+			this.model = model;
+			this.images = images;
+			BindingContext = model;
+
+			Title = AppMsg.APP0314;
+			lblpageSubtitle.Text = AppMsg.APP0034;
+			lblInfosPayment.Text = AppMsg.APP0034;
+			lblFgtsIdentifier.Text = AppMsg.APP0311;
+			lblContributorTaxNumber.Text = AppMsg.APP0340;
+			lblCodeRevenue.Text = AppMsg.APP0017;
+			lblDigitableLine.Text = AppMsg.APP0137;
+			lblPaymentDate.Text = AppMsg.APP0183;
+			lblSocialConnectivityCode.Text = AppMsg.APP0316;
+			lblSocialConnectivityDigit.Text = AppMsg.APP0317;
+			lblPrincipalValue.Text = AppMsg.APP0318;
+			lblInfos.Text = AppMsg.APP0025;
+			lblDescription.Text = AppMsg.APP0059;
+			lblTags.Text = AppMsg.APP0109;
+			btnConfirmar.Text = AppMsg.APP0028;
+			lblLoading.Text = AppMsg.APP0026;
+		}
+
+		/// <summary>
+		/// Queues the FGTS on Finalization, as the other payment kinds are.
+		/// </summary>
+		async void btnConfirmar_Clicked (object sender, EventArgs e)
+		{
+			model.PersonGroupId = LoginProvider.CurrentPersonGroupId;
+			model.UseIpAddress = IPProvider.IP;
+			model.Images = images.Images;
+
+			App.MasterDetailPage.IsPresented = false;
+			NavigationService.SetMainPage<Finalization> (
+				new NavigationParam ("InputPaymentFgtsModel", model),
+				new NavigationParam ("JsonCheckAutomaticAuthorization", Payment.JsonCheckAutomaticAuthorization));
+			await Navigation.PopToRootAsync ();
 		}
 
 		private void InitializeComponent ()

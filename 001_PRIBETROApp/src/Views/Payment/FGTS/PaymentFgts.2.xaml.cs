@@ -12,7 +12,6 @@ using ZXing.Net.Mobile.Forms;
 
 namespace PRIBETRO.App.Views.Payment.FGTS
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PaymentFgts : ContentPage
     {
         #region InitComponentRuntime
@@ -79,13 +78,6 @@ namespace PRIBETRO.App.Views.Payment.FGTS
             // turn it back on, or the screen is left with no way to submit.
             btnToPay.IsEnabled = false;
 
-            // Separators are stripped before the line is matched to a module and turned into a
-            // barcode, so "1234.5 678" and "12345678" give the same result. This runs before any
-            // field check, so it happens even when validation later rejects the form.
-            string digitableLine = digitableLineCompleted.Replace(".", "").Replace(" ", "");
-            var myModule = await ModuleBarcodeHelper.GetModule(digitableLine);
-            BarcodeInfos myBarcode = barcodeBuilder.ConvertDigitableLineInBarcode(digitableLine, myModule);
-
             if (String.IsNullOrEmpty(txtFgtsIdentifier.Text))
             {
                 await DisplayAlert(AppMsg.APP_AlertTitleError, AppMsg.APP0315, AppMsg.APP_AlertActionTextOkay);
@@ -150,6 +142,13 @@ namespace PRIBETRO.App.Views.Payment.FGTS
                 btnToPay.IsEnabled = true;
                 return;
             }
+
+            // Separators are stripped before the line is matched to a module and turned into a
+            // barcode, so "1234.5 678" and "12345678" give the same result. This runs once the
+            // line fields are known to be filled.
+            string digitableLine = digitableLineCompleted.Replace(".", "").Replace(" ", "");
+            var myModule = await ModuleBarcodeHelper.GetModule(digitableLine);
+            BarcodeInfos myBarcode = barcodeBuilder.ConvertDigitableLineInBarcode(digitableLine, myModule);
 
             // Only a date before today is rejected, so paying on today's date passes.
             if (dtPaymentDate.Date < DateTime.Today)

@@ -305,7 +305,7 @@ namespace PRIBETRO.App.Views.Payment.FGTS
                         txtLinhaDigitavel4.Text = txtLinhaDigitavel4.Text.Substring(0, 12);
                         // Only the bank-bill branch shows an error message on failure. A failed
                         // utility check just keeps the button disabled.
-                        if (await ValidadeBoletoConcessionaria(digitableLineCompleted))
+                        if (await validateModuleDigitableTen(digitableLineCompleted))
                         {
                             btnToPay.IsEnabled = true;
                             txtLinhaDigitavel4.Unfocus();
@@ -317,7 +317,7 @@ namespace PRIBETRO.App.Views.Payment.FGTS
                 else if (!string.IsNullOrEmpty(txtLinhaDigitavel4.Text) && txtLinhaDigitavel4.Text.Length >= 14)
                 {
                     txtLinhaDigitavel4.Text = txtLinhaDigitavel4.Text.Substring(0, 14);
-                    if (await ValidateBoletoBancario(digitableLineCompleted))
+                    if (await validateModuleDigitableEleven(digitableLineCompleted))
                     {
                         // Unfocusing here closes the entry so the pay button can take focus.
                         btnToPay.IsEnabled = true;

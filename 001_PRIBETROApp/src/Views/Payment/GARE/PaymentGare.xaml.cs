@@ -87,13 +87,6 @@ namespace PRIBETRO.App.Views.Payment.GARE {
             });
         }
 
-        async private void btnToPay_Clicked(object sender, EventArgs e)
-        {
-        }
-        async private void btnImages_Clicked(object sender, EventArgs e)
-        {
-        }
-
         private void txtCodeRevenue_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Setting entry.Text raises TextChanged again; when the masked text equals the typed

@@ -5,8 +5,10 @@ using Xamarin.Forms.Xaml;
 using ZXing.Net.Mobile.Forms;
 using ZXing.Mobile;
 using Newtonsoft.Json.Linq;
-using static PRIBETRO.App.Common.Common;
-using static PRIBETRO.App.Common.StringConstants;
+using PRIBETRO.App.Code;
+using PRIBETRO.App.Models.Payment;
+using PRIBETRO.App.Resources;
+using PRIBETRO.App.Services;
 
 namespace PRIBETRO.App.Views.Payment.GPS
 {
@@ -15,7 +17,8 @@ namespace PRIBETRO.App.Views.Payment.GPS
     {
 		#region "Attributes"
 
-		private PaymentCode paymentCode;
+		private InputPaymentGpsModel paymentCode;
+		private InputPaymentImageModel images;
 
 		#endregion
 
@@ -55,12 +58,30 @@ namespace PRIBETRO.App.Views.Payment.GPS
 
 		#region "Constructor"
 
-		public ConfirmPaymentGps(PaymentCode paymentCode)
+		public ConfirmPaymentGps(InputPaymentGpsModel paymentCode, InputPaymentImageModel images)
 		{
 			InitializeComponent();
 			// Set after the labels exist so their bindings resolve against this slip. Binding
-			// paths must match PaymentCode property names.
+			// paths must match InputPaymentGpsModel property names.
 			this.BindingContext = this.paymentCode = paymentCode;
+			this.images = images;
+
+			Title = AppMsg.APP0337;
+			lblpageSubtitle.Text = AppMsg.APP0034;
+			lblInfosPayment.Text = AppMsg.APP0034;
+			lblContributorTaxNumber.Text = AppMsg.APP0015;
+			lblPaymentDate.Text = AppMsg.APP0183;
+			lblDueDate.Text = AppMsg.APP0022;
+			lblPaymentCode.Text = AppMsg.APP0303;
+			lblJurisdictionDate.Text = AppMsg.APP0341;
+			lblPrincipalValue.Text = AppMsg.APP0324;
+			lblOtherValues.Text = AppMsg.APP0325;
+			lblFineInterestValue.Text = AppMsg.APP0326;
+			lblInfos.Text = AppMsg.APP0025;
+			lblDescription.Text = AppMsg.APP0059;
+			lblTags.Text = AppMsg.APP0109;
+			btnConfirmar.Text = AppMsg.APP0028;
+			lblLoading.Text = AppMsg.APP0026;
 		}
 
 		#endregion
@@ -263,10 +284,17 @@ namespace PRIBETRO.App.Views.Payment.GPS
 			};
 		}
 
-		private void btnConfirmar_Clicked(object sender, EventArgs e)
+		private async void btnConfirmar_Clicked(object sender, EventArgs e)
 		{
-			// The next page gets the same PaymentCode instance. PushAsync is not awaited.
-			Navigation.PushAsync(new PlayerGpsValuesPage(this.paymentCode));
+			// The GPS joins the payment queue on Finalization, as the other payment kinds do.
+			paymentCode.UseIpAddress = IPProvider.IP;
+			paymentCode.Images = images.Images;
+
+			App.MasterDetailPage.IsPresented = false;
+			NavigationService.SetMainPage<Finalization>(
+				new NavigationParam("InputPaymentGpsModel", paymentCode),
+				new NavigationParam("JsonCheckAutomaticAuthorization", Payment.JsonCheckAutomaticAuthorization));
+			await Navigation.PopToRootAsync();
 		}
 	}
 }

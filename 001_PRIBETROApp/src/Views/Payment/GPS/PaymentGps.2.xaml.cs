@@ -90,7 +90,7 @@ namespace PRIBETRO.App.Views.Payment.GPS
             }
 
             if (Convert.ToInt16(txtJurisdictionDate.Text.Substring(0, 2)) == 0 
-                || Convert.ToInt16(txtJurisdictionDate.Text.Substring(0, 2)) > 99)
+                || Convert.ToInt16(txtJurisdictionDate.Text.Substring(0, 2)) > 12)
             {
                 await DisplayAlert(AppMsg.APP_AlertTitleError, AppMsg.APP0038, AppMsg.APP_AlertActionTextOkay); btnToPay.IsEnabled = true;
                 return;

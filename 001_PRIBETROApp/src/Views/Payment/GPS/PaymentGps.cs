@@ -13,7 +13,6 @@ using Plugin.ContactService.Shared;
 
 namespace PRIBETRO.App.Views.Payment.GPS
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PaymentGps : ContentPage
     {
         InputPaymentImageModel inputPaymentImageModel;
@@ -205,52 +204,6 @@ namespace PRIBETRO.App.Views.Payment.GPS
             {
                 txtFineInterestValue.Focus();
             }
-        }
-
-        async void btnImages_Clicked(object sender, EventArgs e)
-        {
-            // When Start returns true the handler stops here and neither the image form nor the
-            // payment step opens.
-            if (await LogonService.Start(true))
-                return;
-
-            await Navigation.PushModalAsync(new PaymentGpsImageForm(this));
-        }
-
-        async void btnToPay_Clicked(object sender, EventArgs e)
-        {
-            if (await LogonService.Start(true))
-                return;
-            
-            // Without a username no account number can be set, so the user is alerted and nothing
-            // is pushed.
-            if (CurrentUser.Username == null)
-            {
-                await DisplayAlert(AppMsg.APP0074, AppMsg.APP0312, AppMsg.APP0076);
-                return;
-            }
-
-            var stateTaxForm = new InputStateTaxModel();
-            stateTaxForm.AccountNumber = CurrentUser.Username;
-            
-            stateTaxForm.ContributorTaxNumber = txtContributorTaxNumber.Text;
-            // Dates are sent as fixed "yyyy-MM-dd" strings, independent of the device culture.
-            stateTaxForm.PaymentDate = dtPaymentDate.Date.ToString("yyyy-MM-dd");
-            stateTaxForm.DueDate = dtDueDate.Date.ToString("yyyy-MM-dd");
-            stateTaxForm.PaymentCode = txtPaymentCode.Text;
-            // The mask's slash is removed again, so the form carries only the digits, e.g.
-            // "032024"; a null Text would throw here.
-            stateTaxForm.JurisdictionDate = txtJurisdictionDate.Text.Replace("/", "");
-            // Empty amounts are sent as "0" rather than blank; non-empty text is passed on as
-            // typed.
-            stateTaxForm.PrincipalValue = (string.IsNullOrEmpty(txtPrincipalValue.Text) ? "0" : txtPrincipalValue.Text);
-            stateTaxForm.OtherValues = (string.IsNullOrEmpty(txtOtherValues.Text) ? "0" : txtOtherValues.Text);
-            stateTaxForm.FineInterestValue = (string.IsNullOrEmpty(txtFineInterestValue.Text) ? "0" : txtFineInterestValue.Text);
-            stateTaxForm.Description = txtDescription.Text;
-            stateTaxForm.Tags = tags;
-            stateTaxForm.InputPaymentImage = inputPaymentImageModel;
-            
-            await Navigation.PushAsync(new InformationDetailsStateTax(this, stateTaxForm));
         }
 
         void txtJurisdictionDate_TextChanged(object sender, TextChangedEventArgs e)

@@ -17,8 +17,6 @@ namespace PRIBETRO.App.Views.Payment.GPS
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PaymentGps : ContentPage
     {
-        package paymentToSave, paymentBd;
-
         string jurisdictionDateSelected = "";
         string dueDateSelected = "";
         string paymentDateSelected = "";
@@ -56,16 +54,6 @@ namespace PRIBETRO.App.Views.Payment.GPS
         Label lblLoading;
         BoxView overlayMask;
 
-
-        public PaymentGps(package _paymentBd,package _paymentToSave)
-        {
-            // The controls are built before the packages are stored, so nothing during layout
-            // construction may read paymentBd or paymentToSave.
-            InitializeComponent();
-
-            paymentBd = _paymentBd;
-            paymentToSave = _paymentToSave;
-        }
 
         void InitializeComponent()
         {

@@ -4,6 +4,18 @@ namespace PRIBETRO.App.Views.Favored
 {
     public partial class FavoredCreate : ContentPage
     {
+        private Label lblAccount, lblScGarritia, lblSearchTaxNumber, lblInfoTaxNumber, lblPhoneNumberX, lblInfoPhoneNumberX;
+        private Label lblNameSearch, txtNameSearch, lblSameOwnership, lblName, lblTaxNumber, lblBankCode, lblAccountType;
+        private Label lblBankBranch, lblBankAccount, lblLoading;
+        private Entry txtSearchTaxNumber, txtPhoneNumberX, txtName, txtTaxNumber, txtBankCode, txtBankBranch, txtBankAccount, txtBankAccountDigit;
+        private ItemRadio radioGarritia, radioBank, cpfSearch, phoneSearch, radioOtherOwnership, radioSameOwnership;
+        private FilterRadio filterRadioFavoredType, transferTypeId;
+        private StackLayout stkNameSearch, stkGarritiaInfos, stkBankInfos, mainContent, absLoading;
+        private Button btnBankCode;
+        private CustomPicker pickerAccountType;
+        private BtnWithBorderRadius btnCreate;
+        private BoxView overlayMask;
+
         /// <summary>
         /// Builds the page in code; app resources must define every looked-up key or casts throw.
         /// </summary>
@@ -122,10 +134,12 @@ namespace PRIBETRO.App.Views.Favored
             lblSameOwnership = new Label { TextColor = darkGray, HorizontalOptions = LayoutOptions.FillAndExpand };
 
             radioOtherOwnership = new ItemRadio { HorizontalOptions = LayoutOptions.FillAndExpand };
+            radioOtherOwnership.Clicked += radioOwnership_Clicked;
             radioOtherOwnership.SetValue(Button.BorderRadiusProperty, 10);
             radioOtherOwnership.SetValue(Button.PaddingProperty, radioPadding);
 
             radioSameOwnership = new ItemRadio { HorizontalOptions = LayoutOptions.FillAndExpand };
+            radioSameOwnership.Clicked += radioOwnership_Clicked;
             radioSameOwnership.SetValue(Button.BorderRadiusProperty, 10);
             radioSameOwnership.SetValue(Button.PaddingProperty, radioPadding);
 

@@ -146,13 +146,13 @@ namespace PRIBETRO.App.Views.Favored
                     switch (Type)
                     {
                         case FavoredType.Direta:
-                            ValidateTaxNumber();
+                            btnSearchTaxNumberClicked(sender, e);
                             break;
                         case FavoredType.Bank:
-                            CreateBankFavoredModel();
+                            btnCreateClicked(sender, e);
                             break;
                         case FavoredType.Other:
-                            ValidatePhoneNumber();
+                            btnSearchPhoneNumberClicked(sender, e);
                             break;
                     }
                 }

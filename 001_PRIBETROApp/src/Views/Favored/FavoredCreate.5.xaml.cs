@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PRIBETRO.App.Views.Favored
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FavoredCreate : ContentPage
     {
         private async void btnSearchTaxNumberClicked(object sender, EventArgs e)
@@ -124,7 +123,7 @@ namespace PRIBETRO.App.Views.Favored
                         // AskToCreateFavored off the main thread.
                         DisplayAlert(AppMsg.APP0206, AppMsg.APP0207, AppMsg.APP_AlertTextActionYes, AppMsg.APP_AlertTextActionNo).ContinueWith(delegate (Task<bool> x)
                         {
-                            AskToCreateFavored(x.Result);
+                            ValidateTaxNumberAsync(x.Result);
                         });
                     });
                 }

@@ -10,14 +10,40 @@ using Xamarin.Forms.Xaml;
 
 namespace PRIBETRO.App.Views.Favored
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FavoredDetails : ContentPage
     {
         private bool isInCall = false;
 
-        public FavoredDetails()
+        private FavoredModel Favored;
+
+        public FavoredDetails(FavoredModel favored, bool isGarritia) : this()
         {
-            InitializeComponent();
+            Favored = favored;
+
+            Title = AppMsg.APP0160;
+            lblName.Text = AppMsg.APP0161;
+            lblTaxNumber.Text = AppMsg.APP0162;
+            lblBankCode.Text = AppMsg.APP0077;
+            lblAccountType.Text = AppMsg.APP0169;
+            lblBankBranch.Text = AppMsg.APP0056;
+            lblBankAccount.Text = AppMsg.APP0163;
+            lblOwnership.Text = AppMsg.APP0188;
+            btnTransfer.Text = AppMsg.APP0165;
+            lblLoading.Text = AppMsg.APP0026;
+        }
+
+        private void DisabledContent()
+        {
+            mainContent.Opacity = 0.2;
+            absLoading.IsVisible = true;
+            overlayMask.IsVisible = true;
+        }
+
+        private void EnableContent()
+        {
+            mainContent.Opacity = 1;
+            absLoading.IsVisible = false;
+            overlayMask.IsVisible = false;
         }
 
         protected override async void OnAppearing()
@@ -32,7 +58,7 @@ namespace PRIBETRO.App.Views.Favored
             {
                 if (Favored != null)
                 {
-                    if (Favored.Type == FavoredType.BANKINGACCOUNT)
+                    if (Favored.Type == FavoredType.Bank)
                     {
                         stkFavoredBankInfos.IsVisible = true;
 
@@ -71,7 +97,7 @@ namespace PRIBETRO.App.Views.Favored
         {
             // Only bank-account payees can be edited; other types get an explanatory alert
             // instead.
-            if (Favored.Type == FavoredType.BANKINGACCOUNT)
+            if (Favored.Type == FavoredType.Bank)
             {
                 // isInCall is shared by edit, delete and transfer, so a second tap on any of these
                 // buttons is ignored until the first navigation or dialog finishes.

@@ -52,11 +52,11 @@ namespace PRIBETRO.App.Views.Favored
 			BackgroundColor = Color.White;
 
 			btnEditFavored = new ToolbarItem { Icon = "editIcon.png" };
-			btnEditFavored.Activated += EditFavored_Clicked;
+			btnEditFavored.Activated += BtnEditFavored_Clicked;
 			ToolbarItems.Add(btnEditFavored);
 
 			btnDeleteFavored = new ToolbarItem { Icon = "removeFavored.png" };
-			btnDeleteFavored.Activated += btnDeleteFavored_Clicked;
+			btnDeleteFavored.Activated += BtnDeleteFavored_Clicked;
 			ToolbarItems.Add(btnDeleteFavored);
 
 			var root = new AbsoluteLayout
@@ -109,7 +109,7 @@ namespace PRIBETRO.App.Views.Favored
 			mainContent.Children.Add(clipped);
 
 			btnTransfer = new BtnWithBorderRadius { Style = GetResource<Style>("buttonStyle") };
-			btnTransfer.Clicked += btnTransfer_Clicked;
+			btnTransfer.Clicked += BtnTransfer_Clicked;
 
 			var footer = new StackLayout
 			{
@@ -188,95 +188,6 @@ namespace PRIBETRO.App.Views.Favored
 			// Falls back to the application dictionary when the page dictionary lacks the key; a
 			// key found in neither throws, and a stored value of another type fails the cast.
 			return (T)Application.Current.Resources[key];
-		}
-
-        public void EditFavored_Clicked(Object sender, EventArgs e)
-        {
-            try
-            {
-                Navigation.PushAsync(new FavoredEdit(this.lblCode.Text.ToString().Trim()));
-            }
-            catch (Exception ex)
-            {
-                DependencyService.Get<IMessage>().Toast("Ocorreu um problema ao editar o favorecido.");
-            }
-        }
-
-        private async void btnDeleteFavored_Clicked(Object sender, EventArgs e)
-		{
-			try
-			{
-				// Accepts only text that int.TryParse takes, so letters, punctuation or an empty
-				// string fail.
-				Func<String, Boolean> IsValid = delegate (String texto)
-				{
-					int outInt;
-					return int.TryParse(texto, out outInt);
-				};
-
-                // The overlay and spinner cover the page until the deletion finishes; only the
-                // confirmed path and the catch hide them again.
-                absLoading.IsVisible = overlayMask.IsVisible = true;
-
-				if (!Funcoes.Funcoes.CheckInternet())
-					DependencyService.Get<IMessage>().ShortAlert(Mensagens.SemConexao);
-				else if (string.IsNullOrEmpty(lblTaxNumber.Text.Trim()) || !IsValid(lblTaxNumber.Text.Trim()))
-					DependencyService.Get<IMessage>().ShortAlert("O CPF/CNPJ deve ser informado corretamente.");
-				else
-				{
-					Boolean confirmar = await DisplayAlert("Deletar", "Deseja realmente deletar o favorecido?", "Sim", "Não");
-
-					if (confirmar)
-					{
-						// The tax number text is parsed as an int after the check above; a value
-						// too large for int fails that check, so it never reaches the service.
-						var retorno = await new FavoredService().Delete(Convert.ToInt32(lblTaxNumber.Text.Trim()));
-						// The overlay is hidden on the main thread because the awaited service
-						// call may resume elsewhere.
-						Device.BeginInvokeOnMainThread(async () =>
-						{
-							absLoading.IsVisible = overlayMask.IsVisible = false;
-						});
-						// A null reply is treated as a failure; only sucesso equal to 1 counts as
-						// deleted and closes the page.
-						if (retorno != null)
-						{
-							if (retorno.sucesso == 1)
-							{
-								DependencyService.Get<IMessage>().ShortAlert("Favorecido deletado com sucesso!");
-								await Navigation.PopAsync();
-							}
-							else
-								DependencyService.Get<IMessage>().ShortAlert(retorno.mensagem);
-						}
-						else
-							DependencyService.Get<IMessage>().ShortAlert("Problemas na atualização do cadastro do favorecido.");
-					}
-				}
-			}
-			catch (Exception exc)
-			{
-                absLoading.IsVisible = overlayMask.IsVisible = false;
-				DependencyService.Get<IMessage>().ShortAlert("Problemas na exclusão do favorecido. Tente novamente.");
-			}
-		}
-
-		async void btnTransfer_Clicked(Object sender, EventArgs e)
-		{
-            absLoading.IsVisible = overlayMask.IsVisible = true;
-
-			// The transfer page gets the name, tax number and payee type texts, plus a view model
-			// whose Codigo is the tax number parsed as int.
-			await Navigation.PushAsync(new FavoredTransfer(lblName.Text, lblTaxNumber.Text, lblFavoredType.Text, new FavoredViewModel
-			{
-				Codigo = Convert.ToInt32(lblTaxNumber.Text),
-				Nome = lblName.Text,
-			}));
-
-            // Only the mask is hidden here; the spinner stays visible until the page is popped.
-            overlayMask.IsVisible = false;
-
-			await Navigation.PopAsync();
 		}
 	}
 }

@@ -8,11 +8,6 @@ namespace PRIBETRO.App.Views.Transfer
 {
     public partial class Transfer : ContentPage
     {
-        private NetworkResources _network = new NetworkResources();
-        private RestApi _restApi = RestApi.Instance;
-        private Datacontext _datacontext = Datacontext.Instance;
-        private NetworkImage _networkImage = new NetworkImage();
-
         private StackLayout mainContent;
         private StackLayout pageSubtitle;
         private Label lblpageSubtitle;
@@ -50,30 +45,6 @@ namespace PRIBETRO.App.Views.Transfer
         private Label activeIndicator;
         private BoxView overlayMask;
 
-        public Transfer()
-        {
-            InitializeComponent();
-            verifyNetworkConection();
-            // Image upload is offered only when the flag equals exactly "1".
-            btnImages.IsVisible = FormTransfer.AllowTransferTimelineImage == "1" ? true : false;
-
-            txtValue.LabelText = lblValue.Text.Replace(":", "");
-            // The requested value is stored with a dot and shown with a comma as decimal
-            // separator.
-            txtValue.Value = FormTransfer.RequestedValue.Replace(".", ",");
-
-            txtDescription.Placeholder = lblDescription.Text.Replace(":", "");
-
-            txtRateValue.LabelText = lblRateValue.Text.Replace(":", "");
-            // The fee is fixed at zero and cannot be edited on this page.
-            txtRateValue.Value = "0,00";
-            txtRateValue.IsEnabled = false;
-
-            lblInfos.Text = "Beneficiário";
-            lblName.Text = Resource.LabelName;
-            lblTaxNumber.Text = Resource.LabelTaxNumber;
-        }
-
         /// <summary>
         /// Builds the page layout
         /// </summary>
@@ -90,7 +61,6 @@ namespace PRIBETRO.App.Views.Transfer
             NavigationPage.SetHasBackButton(this, false);
 
             var cancelItem = new ToolbarItem { Text = "Cancelar" };
-            cancelItem.Clicked += ToolbarItem_Clicked;
             ToolbarItems.Add(cancelItem);
 
             var darkGray = getResource<Color>("base-dark-gray");
@@ -239,14 +209,14 @@ namespace PRIBETRO.App.Views.Transfer
             };
 
             btnImages = new BtnWithBorderRadius { Style = getResource<Style>("secondaryButtonStyle") };
-            btnImages.Clicked += btnImages_Clicked;
+            btnImages.Clicked += OnClick_btnImages;
 
             btnTransfer = new BtnWithBorderRadius
             {
                 IsEnabled = false,
                 Style = getResource<Style>("buttonStyle")
             };
-            btnTransfer.Clicked += btnTransfer_Clicked;
+            btnTransfer.Clicked += OnClick_btnSave;
 
             var buttonsBar = new StackLayout
             {
@@ -337,83 +307,6 @@ namespace PRIBETRO.App.Views.Transfer
         }
 
         /// <summary>
-        /// Handler Toolbar item click
-        /// </summary>
-        /// <param name="sender">Class who invokes</param>
-        /// <param name="e">Stack of params</param>
-        private void ToolbarItem_Clicked(object sender, EventArgs e)
-        {
-            Navigation.PopModalAsync();
-        }
-
-        /// <summary>
-        /// Mask for filling the tax number
-        /// </summary>
-        private void maskTaxNumber()
-        {           
-            // Lengths 7 to 14 get the CPF mask and 15 or more get the CNPJ mask; shorter text is
-            // left as it is. Text must not be null here.
-            if (txtTaxNumber.Text.Length >= 7 && txtTaxNumber.Text.Length < 15)
-                txtTaxNumber.Text = MaskHelper.GetMask(txtTaxNumber.Text, MaskHelper.CpfMask);
-            else if (txtTaxNumber.Text.Length >= 15)
-                txtTaxNumber.Text = MaskHelper.GetMask(txtTaxNumber.Text, MaskHelper.CnpjMask);
-        }
-
-        /// <summary>
-        /// Get banck name
-        /// </summary>
-        /// <param name="accountTransferTypes">List of transfers types</param>
-        private async void getBankName(List<AccountTransferTypeDto> accountTransferTypes)
-        {
-            // With an empty list nothing is loaded and the transfer button keeps its current
-            // state.
-            if (accountTransferTypes.Count() > 0)
-            {
-                absLoading.IsVisible = true;
-
-                // Only the first transfer type in the list is used for the bank lookup.
-                var accountTransferBankDetails = await new AccountTransferBll().GetAccountForBank(accountTransferTypes[0], FormTransfer.BankCode);
-
-                // Labels and the button are updated on the main thread because this runs after an
-                // await.
-                Device.BeginInvokeOnMainThread(() =>
-                {
-                    if (accountTransferBankDetails != null)
-                    {
-                        txtBankCode.Text = accountTransferBankDetails.Code;
-                        txtAccountType.Text = accountTransferBankDetails.DisplayString;
-                    }
-
-                    absLoading.IsVisible = false;
-
-                    // The button is enabled even when the lookup returned null.
-                    btnTransfer.IsEnabled = true;
-
-                });
-            }
-        }
-
-        /// <summary>
-        /// Verify the network conecction
-        /// </summary>
-        private void verifyNetworkConection()
-        {
-            // The transfer button starts disabled and is enabled only after the connectivity check
-            // passes.
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                if (!_network.IsConnected)
-                {
-                    Notifications.ShowAlerta(Resource.NetworkMessage, Notification.Error);
-                }
-                else
-                {
-                    btnTransfer.IsEnabled = true;
-                }
-            });
-        }
-
-        /// <summary>
         /// Handler TapGestureRecognizer item tap
         /// </summary>
         /// <param name="sender">Class who invokes</param>
@@ -421,276 +314,6 @@ namespace PRIBETRO.App.Views.Transfer
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
             dtDate.Focus();
-        }
-
-        /// <summary>
-        /// Handler Button Transfer
-        /// </summary>
-        /// <param name="sender">Class who invokes</param>
-        /// <param name="e">Stack of params</param>
-        private async void btnTransfer_Clicked(object sender, EventArgs e)
-        {
-            // An empty description blocks the flow before any password or PIN prompt is shown.
-            if (!string.IsNullOrEmpty(txtDescription.Text))
-            {
-                // Without a stored local password the password page is skipped and the PIN step
-                // starts at once.
-                if (new LocalAccountBll().isPasswordSet())
-                    await Navigation.PushModalAsync(new Password(onSuccessPassword));
-                else
-                    onSuccessPassword();
-            }
-            else
-            {
-                Device.BeginInvokeOnMainThread(delegate
-                {
-                    Notifications.ShowAlerta("Favor preencher todos os campos corretamente.");
-                });
-            }
-        }
-
-        /// <summary>
-        /// Handler btnImages Clicked
-        /// </summary>
-        /// <param name="sender">Class who invokes</param>
-        /// <param name="e">Stack of params</param>
-        private async void btnImages_Clicked(object sender, EventArgs e)
-        {
-            await Navigation.PushModalAsync(new TimelineImages());
-        }
-
-        /// <summary>
-        /// Method execute on password validation success
-        /// </summary>
-        private void onSuccessPassword()
-        {
-            // The form values are stored before the PIN pad event is raised, because the later
-            // transfer steps read them from FormTransfer.
-            FormTransfer.AccountDescription = txtDescription.Text;            
-            FormTransfer.AccountDate = dtDate.Date;
-            FormTransfer.DocumentNumberForDestAccount = txtTaxNumber.Text;
-
-            EventService.Instance.NotifyPlease(EventTypes.PinPadTransferir, new PinpadEventArgs
-            {
-                OnSuccess = onSuccessPinpad
-            });
-        }
-
-        /// <summary>
-        /// Method event call method cofirmation password on server
-        /// </summary>
-        private void onSuccessPinpad()
-        {
-            confirmPassword();
-        }
-
-        /// <summary>
-        /// Confirms the password on the server
-        /// </summary>
-        private void confirmPassword()
-        {
-            absLoading.IsVisible = true;
-            new AccountBll().ConfirmPassword(onConfirmPassword);
-        }
-
-        /// <summary>
-        /// Checks whether have amountTransferred, if not exists transfer money, if exists navigate to preview
-        /// </summary>
-        private void onConfirmPassword(bool success, string message)
-        {
-            // A failed server confirmation hides the overlay and shows the message, ending the
-            // flow without a transfer.
-            if (!success)
-            {
-                absLoading.IsVisible = false;
-                Notifications.ShowAlerta(message, Notification.Warning);
-                return;
-            }
-
-            // With no AmountTransferred the transfer runs now; with a value the flow goes to the
-            // preview instead, and the overlay is hidden first because the preview is opened
-            // without a transfer.
-            if (!FormTransfer.AmountTransferred.HasValue)
-            {
-                onSuccessTranfer();                
-            }
-            else
-            {
-                absLoading.IsVisible = false;
-                transferConfirm();
-            }
-        }
-
-        /// <summary>
-        /// Fills the empty description with the beneficiary name label
-        /// </summary>
-        private void setFocusNextField(object sender, EventArgs args)
-        {
-            var field = ((View)sender);
-
-            // The exact type name is compared, so subclasses of Entry, such as MoneyEntry, are not
-            // matched here.
-            if (field.GetType().Name == "Entry")
-            {
-                var entry = ((Entry)sender);
-
-                // An empty description is filled with the name label's text when the user moves
-                // on.
-                if (field.StyleId == "txtDescription" && string.IsNullOrEmpty(entry.Text))
-                    entry.Text = entry.Text + lblName.Text;
-            }
-        }
-
-        /// <summary>
-        /// Method on success transfer
-        /// </summary>
-        private void onSuccessTranfer()
-        {
-            Device.BeginInvokeOnMainThread(async () =>
-            {
-                // The spinner is awaited before the overlay is shown and the transfer starts; the
-                // result arrives in onTransfer.
-                await AppHelper.ShowSpinner();
-                absLoading.IsVisible = true;
-                new TransferBll().DoTransfer(onTransfer);
-            });
-        }
-
-        /// <summary>
-        /// Fills the transfer data and navigates to the preview
-        /// </summary>
-        private void transferConfirm()
-        {
-            // This check is always true when called from onConfirmPassword, which calls this
-            // method only when AmountTransferred has a value.
-            var notify = FormTransfer.AmountTransferred != null;
-
-            if (notify)
-            {
-                Notifications.ShowAlerta("Confira os dados antes de prosseguir, os dados da tela serão preenchidos com os dados da mastercard, favor preencher os outros dados internos do banco Exemplo.", Notification.Info);
-            }
-
-            // The beneficiary fields are copied from the labels into FormTransfer before the
-            // preview opens, so the preview reads these values.
-            FormTransfer.BankCode = txtBankCode.Text;
-            FormTransfer.BankBranch = txtBankBranch.Text;
-            FormTransfer.BankAccount = txtBankAccount.Text;
-            FormTransfer.Document = txtTaxNumber.Text;
-            FormTransfer.DestAccountName = txtName.Text;
-            FormTransfer.DestAccountOwner = txtOwnership.Text;
-
-            App.Navigation.PushModalAsync(new TransferPreview());
-
-            Device.BeginInvokeOnMainThread(() =>
-            {                
-                absLoading.IsVisible = false;
-            });
-        }
-
-        /// <summary>
-        /// Method executed on transfer result
-        /// </summary>
-        private async void onTransfer(Core.Enum.ResultStatus success, string message)
-        {            
-            // On error the spinner and overlay are hidden on the main thread and the handler
-            // returns before any balance check or navigation.
-            if (success == Core.Enum.ResultStatus.Error)
-            {
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    await AppHelper.HideSpinner();
-                    absLoading.IsVisible = false;
-                    Notifications.ShowAlerta(message);
-                });
-
-                return;
-            }
-
-            // Verify account and card balance
-            await new AccountBll().VerifyTallyBalance();
-
-            // Pages are cleared before the receipt is pushed, so the receipt is not stacked on top
-            // of this form.
-            AppHelper.ClearNavigationPages();
-
-            // A missing bank code, or one that differs from Settings.BankCode, opens the receipt
-            // as a modal page; only a matching code pushes it onto the navigation stack.
-            if (String.IsNullOrEmpty(FormTransfer.BankCode) || FormTransfer.BankCode.Trim() != Settings.BankCode)
-            {
-                await Navigation.PushModalAsync(new TransferReceipt(true));
-            }
-            else
-            {
-                await Navigation.PushAsync(new TransferReceipt(false));
-            }
-
-            Device.BeginInvokeOnMainThread(async () =>
-            {
-                await AppHelper.HideSpinner();
-                absLoading.IsVisible = false;              
-            });
-        }
-
-        /// <summary>
-        /// Entry unfocused
-        /// </summary>
-        private void txtValue_Unfocused(object sender, FocusEventArgs e)
-        {
-            // The entered value and the fee are summed before RequestedValue is overwritten, so
-            // the stored amount includes the fee. Example: "100,00" plus "2,50" gives 102.50,
-            // stored as "102.50".
-            decimal result = Convert.ToDecimal(txtValue.Value.Replace(".", ",")) + Convert.ToDecimal(txtRateValue.Value.Replace(".", ","));
-
-            // The field is reformatted from the previous RequestedValue, read before the new sum
-            // is written on the next line, so the displayed amount does not include the fee just
-            // added.
-            txtValue.Value = FormatHelper.MoneyFormat(Convert.ToDecimal(FormTransfer.RequestedValue), true);
-
-            // RequestedValue is kept with a dot as decimal separator, while the screen fields use
-            // a comma; the constructor and this handler both convert between the two.
-            FormTransfer.RequestedValue = result.ToString("0.00").Replace(",", ".");
-        }
-
-        /// <summary>
-        /// Verify if all fields of form is filled
-        /// </summary>
-        private void formIsFilled(object sender, EventArgs args)
-        {
-            new FormHelper().isFormFilled();
-        }
-
-        /// <summary>
-        /// Method executed on grouping finished
-        /// </summary>
-        /// <param name="tags">Selected tags</param>
-        private void onGroupingFinished(string tags)
-        {
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                // The tags are stored and the shown tags cleared before they are loaded again.
-                FormTransfer.SelectedTags = tags;
-                stkTagsSelect.Children.Clear();
-                new TransferRulesGroupBll().getTags();
-            });
-        }
-
-        /// <summary>
-        /// Method executed when the rules group is not found in cache
-        /// </summary>
-        private void onNotFoundRulesGroup()
-        {
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                absLoading.IsVisible = false;
-
-                // The rules cache is refreshed and the bank fields are shown, so the user can
-                // continue without cached rules.
-                _datacontext.UpdateTransferTypeRulesCache();
-
-                stkInfoBankType.IsVisible = true;
-
-                btnTransfer.IsEnabled = true;
-            });
         }
     }
 }

@@ -17,13 +17,11 @@ namespace PRIBETRO.App.Views.Transfer
 {
     public partial class Transfer : ContentPage
     {
-        //--Monta a tela
-        protected override void OnAppearing()
+        //--Liga o botão Cancelar e a consulta da tarifa (uma vez, pelo construtor)
+        private void SubscribeButtons()
         {
-            base.OnAppearing();
-
-            //--Botão TransferThisAcount
-            btnTransfer.Clicked += async (sender, e) =>
+            //--Botão Cancelar
+            ToolbarItems[0].Clicked += async (sender, e) =>
             {
                 //-- Pergunta se deseja cancelar a transferencia
                 if (await DisplayAlert("Cancelar transferência", "Deseja cancelar a transferência para este favorecido?", "Sim", "Não"))
@@ -40,8 +38,8 @@ namespace PRIBETRO.App.Views.Transfer
                 }
             };
 
-            //--Botão Tranferir agora
-            btnTransfer.Clicked += async (sender, e) =>
+            //--Tarifa, ao sair do campo valor
+            txtValue.Unfocused += async (sender, e) =>
             {
                 // Any failure here lands in the catch: a text the currency parser rejects, the
                 // bank list call, the rate query, or a result with Success false. The alert then

@@ -15,6 +15,8 @@ using PRIBETRO.App.Views.Authorizations;
 using PRIBETRO.App.Views.UploadImages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using BankModel = PRIBETRO.App.Models.Bank.BankModel;
+using JsonBank = PRIBETRO.App.Models.Bank.JSON.JsonBank;
 
 namespace PRIBETRO.App.Views.Transfer
 {
@@ -39,7 +41,7 @@ namespace PRIBETRO.App.Views.Transfer
                 // This bank list is used only by the no-token branch for new non-Bank payees,
                 // where a failed list aborts to the error page.
                 JsonBank jsonBank = await FavoredService.GetBankListAsync();
-                var confirmation = await ConfirmTransferSchedule();
+                var confirmation = await BuscarDataTransferenciaCreditoDia();
 
                 if (!confirmation)
                 {
@@ -56,9 +58,9 @@ namespace PRIBETRO.App.Views.Transfer
                     value += text;
                 }
                 string text2 = txtDescription.Text ?? string.Empty;
-                // A payee of type Bank is sent as an internal transfer. Every other payee type
-                // goes out as a money transfer.
-                PaymentType paymentType = (this.Favored.Type == FavoredType.Bank) ? PaymentType.internalTransfer : PaymentType.moneyTransferOut;
+                // A payee of type Bank (another bank) goes out as a money transfer. Every other
+                // payee type is an internal transfer.
+                PaymentType paymentType = (this.Favored.Type == FavoredType.Bank) ? PaymentType.MoneyTransferOut : PaymentType.InternalTransfer;
                 // Identifier is a fresh Guid on each tap, so each attempt is sent as a separate
                 // request.
                 MoneyTransferModel model = new MoneyTransferModel
@@ -69,7 +71,7 @@ namespace PRIBETRO.App.Views.Transfer
                     PersonGroupId = LoginProvider.CurrentPersonGroupId,
                     Value = (Convert.ToDecimal(value) / 100M),
                     DueDate = DateTime.Now.Date,
-                    PaymentDate = ((paymentType != PaymentType.internalTransfer) ? dtDate.Date : (this.ExpectedTransferDate ?? dtDate.Date)),
+                    PaymentDate = ((paymentType != PaymentType.MoneyTransferOut) ? dtDate.Date : (this.ExpectedTransferDate ?? dtDate.Date)),
                     Tags = tags,
                     Description = text2,
                     Identifier = Guid.NewGuid().ToString(),
@@ -162,7 +164,7 @@ namespace PRIBETRO.App.Views.Transfer
                     // this page.
                     transfer.FavoredId = this.Favored.FavoredId.Value;
 
-                    if (this.Favored.Type != FavoredType.Bank)
+                    if (this.Favored.Type == FavoredType.Bank)
                     {
                         JsonMoneyTransferOut jsonMoneyTransferOut = await PaymentService.GenerateMoneyTransferOutAsync(transfer);
                         if (jsonMoneyTransferOut.Success)
@@ -232,10 +234,10 @@ namespace PRIBETRO.App.Views.Transfer
 
         private async void OnClick_btnImages(object sender, EventArgs e)
         {
-            // A Bank payee uses the internal transfer image type, matching the payment type chosen
-            // on save.
+            // A payee of this bank uses the internal transfer image type, matching the payment
+            // type chosen on save.
             ImageType imageType = ImageType.Transfer;
-            if (this.Favored.Type == FavoredType.Bank)
+            if (this.Favored.Type != FavoredType.Bank)
             {
                 imageType = ImageType.InternalTransfer;
             }

@@ -51,6 +51,7 @@ namespace PRIBETRO.App.Views.Transfer
             });
 
             Subscribe();
+            SubscribeButtons();
 
             if (favored != null)
             {
@@ -212,7 +213,7 @@ namespace PRIBETRO.App.Views.Transfer
 
             if (Favored != null)
             {
-                if(Favored.Type != FavoredType._Internal)
+                if(Favored.Type != FavoredType.Direta)
                 {
                     txtBankCode.Text = Favored.BankName;
                     // First() throws if Favored.AccountType has no matching key in the account
@@ -231,36 +232,12 @@ namespace PRIBETRO.App.Views.Transfer
                     txtOwnership.Text = Favored.Ownership.Substring(0, 1).ToUpper() + Favored.Ownership.Substring(1).ToLower();
                 }
                 // Bank fields are filled and shown only for non-internal payees.
-                stkInfoBankType.IsVisible = Favored.Type != FavoredType._Internal;
+                stkInfoBankType.IsVisible = Favored.Type != FavoredType.Direta;
             }
 
             EnableContent();
         }
 
-        //request confirmation for scheduled transfer
-        public async Task<bool> ConfirmTransferSchedule()
-        {
-            // DisplayAlert here is called without await and takes callbacks, so this method
-            // returns before the user answers; answer is read while still false.
-            var answer = false;
-
-            this.DisplayAlert(AppMsg.APP0037, AppMsg.APP0770 + txtDate.Text + " ?", AppMsg.APP0033, AppMsg.APP0066,
-            async () =>
-            {
-                answer = true;
-                // DateTime.Parse throws if txtDate.Text is not a date in the current culture's
-                // format.
-                ExpectedTransferDate = DateTime.Parse(txtDate.Text);
-
-                isInCall = false;
-            },
-            async () =>
-            {
-                isInCall = false;
-            });
-
-            return answer;
-        }
         private async void GetTransferRateValue()
         {
         }
@@ -313,12 +290,6 @@ namespace PRIBETRO.App.Views.Transfer
             {
                 txtDescription.Focus();
             }
-        }
-
-        //metodo que chama a overlay de images
-        async void btnImages_Clicked(object sender, EventArgs e)
-        {
-            await Navigation.PushAsync(new TransferImage());
         }
 
         private void txtValue_Unfocused(object sender, FocusEventArgs e)

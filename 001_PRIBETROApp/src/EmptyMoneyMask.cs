@@ -68,7 +68,7 @@ namespace PRIBETRO.App
             var result = String.Empty;
             decimal number;
             var count = newTextValue.Length - 2;
-            var chars = newTextValue.ToCharArray().Reverse();
+            var chars = Enumerable.Reverse(newTextValue.ToCharArray());
             var teste = String.Empty;
             foreach (var item in chars)
             {
@@ -92,7 +92,7 @@ namespace PRIBETRO.App
             }
             number = Decimal.Parse(result, cultureInfo);
             entry.Value = number;
-            var str = String.Format("{0:N}", number);
+            var str = String.Format("{0:N2}", number);
             // Group separators are removed before comparing with MaximumValue.
             if (Convert.ToDecimal(str.Replace(".", "")) > entry.MaximumValue)
             {

@@ -70,7 +70,7 @@ namespace PRIBETRO.App
 
             var value = decimal.Parse(textFinal, cultureInfo);
             entry.Value = value;
-            return NumberFormatInfo.CurrentInfo.CurrencySymbol + string.Format("{0:N}", value);           
+            return NumberFormatInfo.CurrentInfo.CurrencySymbol + string.Format("{0:N2}", value);           
         }
     }
 }

@@ -13,6 +13,8 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 using Page = Xamarin.Forms.Page;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using Entry = Xamarin.Forms.Entry;
 
 namespace PRIBETRO.App.Views.Favored
 {
@@ -121,7 +123,7 @@ namespace PRIBETRO.App.Views.Favored
                     // Only two account types are mapped here: Current goes to index 0 and anything
                     // else to index 1. The save path casts SelectedIndex straight back to
                     // BankingDataAccountType, so the picker order must match the enum values.
-                    if((int)PRIBETRO.App.Code.BankingDataAccountType.Current == (int)Favored.AccountType)
+                    if((int)PRIBETRO.App.Code.BankingDataAccountType.Normal == (int)Favored.AccountType)
                     {
                         pickerAccountType.SelectedIndex = 0;
                     }

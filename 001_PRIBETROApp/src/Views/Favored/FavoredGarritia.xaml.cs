@@ -44,11 +44,11 @@ namespace PRIBETRO.App.Views.Favored
 			listViewFavored.ItemAppearing += (object sender, ItemVisibilityEventArgs e) =>
 			{
 				// Skips while a request is in flight so scrolling cannot queue overlapping pages,
-				// and guards items[Count - 1] against an empty collection.
-				if (isLoading || items.Count == 0) return;
+				// and guards the last shown row against an empty list.
+				if (isLoading || FavoredsAndContacts == null || FavoredsAndContacts.Count == 0) return;
 				// Paging trigger: reaching the last loaded entry advances the offset by one page,
 				// so with size 300 the second request starts at 300 and the third at 600.
-				if (e.Item == items[items.Count - 1])
+				if (e.Item == FavoredsAndContacts[FavoredsAndContacts.Count - 1])
 				{
 					index += size;
 					GetFavored();
@@ -103,9 +103,9 @@ namespace PRIBETRO.App.Views.Favored
 			try
 			{
 				DisabledContent();
-				// MergeContacts removes matched contacts from this list, so each load starts from
-				// a new one.
-				contacts = new List<Contact>();
+				// MergeContacts removes matched contacts from this list, so each load reads the
+				// address book again (empty when the permission is refused).
+				contacts = await GetPermission() ? await GetContact() : new List<Contact>();
 				favoreds = await GetGarritiaFavored();
 
 				FavoredsAndContacts = MergeContacts(favoreds, contacts);

@@ -6,6 +6,7 @@ using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using Page = Xamarin.Forms.Page;
+using Application = Xamarin.Forms.Application;
 
 namespace PRIBETRO.App.Views.Favored
 {

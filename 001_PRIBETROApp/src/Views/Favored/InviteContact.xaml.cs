@@ -44,7 +44,7 @@ namespace PRIBETRO.App.Views.Favored
             lblName.Text = favored.Name;
             InviteContactDescription.Text = AppMsg.InviteContactDescription;
 
-            if (favored.Number == "Número cadastrado incorretamente" || favored.Number == "Número cadastrado incorretamente")
+            if (favored.Number == "Número cadastrado incorretamente" || favored.Number == "Número não cadastrado")
             {
                 favored.Number = string.Empty;
                 lblPhoneDesc.IsVisible = true;

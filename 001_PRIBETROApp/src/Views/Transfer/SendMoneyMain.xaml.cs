@@ -119,9 +119,9 @@ namespace PRIBETRO.App.Views.Transfer
 
             activeIndicator.Text = "Estamos gerando o seu QRCode...";
 
-            // QrCode gets the localized caption, Offline gets the coupon caption, and every other
+            // Regular (QR code) gets the localized caption, Offline gets the coupon caption, and every other
             // kind gets the generic proceed caption.
-            btnGenerate.Text = TransferType == TransferType.QrCode ? AppMsg.generateQrCode : TransferType == TransferType.Offline ? "Gerar Cupom" : "Prosseguir";
+            btnGenerate.Text = TransferType == TransferType.Regular ? AppMsg.generateQrCode : TransferType == TransferType.Offline ? "Gerar Cupom" : "Prosseguir";
 
             iconCheck1.Source = ImageSource.FromResource("PRIBETRO.App.Images.Buttons.btnCheckIcon.png");
             iconCheck2.Source = ImageSource.FromResource("PRIBETRO.App.Images.Buttons.btnCheckIcon.png");

@@ -7,6 +7,7 @@ using PRIBETRO.App.Code;
 using PRIBETRO.App.Models.Payment;
 using PRIBETRO.App.Resources;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 

@@ -19,11 +19,13 @@ namespace PRIBETRO.App.Views.Favored
     {
         private void setTextSearchCreateFavored()
         {
-            // The tax number typed in the search step is carried over into the creation form.
-            txtTaxNumber.Text = txtSearchTaxNumber.Text;
+            // The tax number typed in the search step is carried over into the creation form,
+            // after radioType_Clicked has cleared the fields.
+            var taxNumber = txtSearchTaxNumber.Text;
 
             filterRadioFavoredType.OnItemRadioTypeCheckedChanged(radioBank, null);
             radioType_Clicked(radioBank, null);
+            txtTaxNumber.Text = taxNumber;
             EnableContent();
         }
         private void ShowPhoneNumberRequiredAlert()

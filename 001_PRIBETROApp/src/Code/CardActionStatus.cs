@@ -8,5 +8,6 @@ namespace PRIBETRO.App.Code
         Created,
         Processed,
         Error,
+        IsProcessing,
     }
 }

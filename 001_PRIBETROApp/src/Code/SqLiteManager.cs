@@ -57,7 +57,7 @@ namespace PRIBETRO.App.Code
         public int Insert<T>(T row)
         {
             // check if this table exists in the current database
-            if (!this.TableExists<Type>(typeof(T)))
+            if (!this.TableExists<T>(typeof(T).Name))
             {
                 // table does NOT exist so lets create it now
                 _Connection.CreateTable<T>();
@@ -187,7 +187,7 @@ namespace PRIBETRO.App.Code
         {
             // Takes the branch only when the table check passes. Otherwise a failed SqLiteObject
             // is returned instead of querying.
-            if (TableExists<Type>(typeof(T)))
+            if (TableExists<T>(typeof(T).Name))
             {
                 var Type = new SQLite.TableMapping(typeof(T));
                 // Get looks the row up by primary key, so a row with this id is expected to exist.

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using PRIBETRO.App.Views.Money.Cards.CardBinding;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using CardModel = PRIBETRO.App.Models.Card.CardModel;
 
 namespace PRIBETRO.App.Views.Card
 {
@@ -80,10 +81,10 @@ namespace PRIBETRO.App.Views.Card
             if (tokenOk)
             {
                 DisableFront();
-                // The holder lookup runs for a standard card opened with a model, or for any card
+                // The holder lookup runs for a named card opened with a model, or for any card
                 // when the page was opened by the token-received constructor. It replaces model
                 // with server data, so later steps use the looked-up holder.
-                if ((model != null && _cardSubType == CardSubType.Standard) || isReceivedToken)
+                if ((model != null && _cardSubType == CardSubType.Named) || isReceivedToken)
                 {
                     CardHolderContact CheckData = await GetCardHolderContactByTokenAndIdentifier();
                     if (CheckData == null)

@@ -201,7 +201,7 @@ namespace PRIBETRO.App.Views.Card
         /// </summary>
         void StoreDefaultColorsEntry(Entry entry)
         {
-            DefaultEntryColor = DefaultEntryColor ?? entry.BackgroundColor;
+            DefaultEntryColor = DefaultEntryColor ?? entry.TextColor;
             DefaultEntryBackgroundColor = DefaultEntryBackgroundColor ?? entry.BackgroundColor;
         }
 

@@ -269,6 +269,14 @@ namespace PRIBETRO.App.Views.Index
                 itemsInMenu.Add(moneyItem);
             #endregion
 
+            #region Create PIN
+            var createPinItem = new StackLayout { Orientation = StackOrientation.Horizontal, HeightRequest = 30 }; //StackLayout
+            createPinItem.Children.Add(new BoxView { Color = menuItemIndicatorColor, WidthRequest = 3, Opacity = 30 });
+            createPinItem.Children.Add(new Label { TextColor = Color.White, Text = "PIN offline", VerticalTextAlignment = TextAlignment.Center, FontSize = 14 });
+            createPinItem.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => Handle_CreatePINClicked()) });
+            itemsInMenu.Add(createPinItem);
+            #endregion
+
             #region Help
             var HelpItem = new StackLayout { Orientation = StackOrientation.Horizontal, HeightRequest = 30 }; //StackLayout
             HelpItem.Children.Add(new BoxView { Color = menuItemIndicatorColor, WidthRequest = 3, Opacity = 30 });

@@ -11,8 +11,10 @@ using PRIBETRO.App.Views.Card;
 using PRIBETRO.App.Views.Index;
 using PRIBETRO.App.Views.User;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using CardModel = PRIBETRO.App.Models.Money.Card.CardModel;
 
 namespace PRIBETRO.App.Views.Money
 {

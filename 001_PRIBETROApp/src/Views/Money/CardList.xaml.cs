@@ -8,6 +8,7 @@ using Plugin.Permissions.Abstractions;
 
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using PlatformConfiguration = Xamarin.Forms.PlatformConfiguration;
 
 using ZXing.Net.Mobile.Forms;
 

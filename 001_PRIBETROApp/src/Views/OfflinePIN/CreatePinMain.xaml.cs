@@ -6,6 +6,7 @@ using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
 using PRIBETRO.App.Views.Index;
 using PRIBETRO.App.Tables;
+using PRIBETRO.App.Code;
 
 namespace PRIBETRO.App.Views.OfflinePIN
 {
@@ -67,6 +68,7 @@ namespace PRIBETRO.App.Views.OfflinePIN
                 tabela.VersionNumber = deviceInfo.GetVersion();
                 tabela.VendorIdentifier = deviceInfo.GetVendorIdentifier();
                 tabela.Pin = PINEntry.Text;
+                new SqLiteManager().Insert(tabela);
 
                 // The form is disabled before the modal is added, so the PIN field and button
                 // cannot be used again while the confirmation is shown.
@@ -82,9 +84,9 @@ namespace PRIBETRO.App.Views.OfflinePIN
             PINEntry.IsEnabled = true;
             overlayMask.IsVisible = false;
             btnPrimary.IsEnabled = true;
-            // Re-enables the form before the main page is swapped, so this screen is left in its
-            // usable state.
-            absoluteLayout.Children.RemoveAt(1);
+            // Re-enables the form and removes the modal (added after the form and the mask) before
+            // the main page is swapped, so this screen is left in its usable state.
+            absoluteLayout.Children.RemoveAt(2);
         }
 
         public void DisableFront() {

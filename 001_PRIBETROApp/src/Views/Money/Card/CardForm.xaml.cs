@@ -11,9 +11,74 @@ namespace PRIBETRO.App.Views.Money.Card
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CardForm : ContentPage
     {
+        StackLayout MainContent, pageSubtitle, absLoading;
+        Label lblpageSubtitle, lblInfosCard, lblBarcode, lblFullName, lblMotherName, lblHolderTaxNumber, lblIdentityDocument,
+            lblNationality, lblMail, lblPhone, lblGender, lblMaritalStatus, lblBirthDate, lblLoading;
+        Entry txtBarcode, txtFullName, txtMotherName, txtHolderTaxNumber, txtIdentityDocument, txtNationality, txtMail, txtPhone;
+        BindablePicker pickerGender, pickerMaritalStatus;
+        CustomDatePicker dtBirthDate;
+        BtnWithBorderRadius btnBindUnnamedCard;
+        BoxView overlayMask;
+
         public CardForm()
         {
             InitializeComponent();
+            Initialize();
+        }
+
+        /// <summary>
+        /// Opened from the card verification with the card, CPF and phone already typed there.
+        /// </summary>
+        public CardForm(string identifierCard, string cpf, string cellphone) : this()
+        {
+            txtBarcode.Text = identifierCard;
+            txtHolderTaxNumber.Text = cpf;
+            txtPhone.Text = cellphone;
+        }
+
+        private void Initialize()
+        {
+            Title = PRIBETRO.App.Resources.AppMsg.APP0815;
+            lblpageSubtitle.Text = "Informe os dados do titular do cartão.";
+            lblInfosCard.Text = "Dados do titular";
+            lblBarcode.Text = PRIBETRO.App.Resources.AppMsg.APP0757;
+            lblFullName.Text = "Nome completo";
+            lblMotherName.Text = "Nome da mãe";
+            lblHolderTaxNumber.Text = PRIBETRO.App.Resources.AppMsg.APP0758;
+            lblIdentityDocument.Text = "Documento de identidade";
+            lblNationality.Text = "Nacionalidade";
+            lblMail.Text = "E-mail";
+            lblPhone.Text = PRIBETRO.App.Resources.AppMsg.App_ViewHelpPhoneLabel;
+            lblGender.Text = "Sexo";
+            lblMaritalStatus.Text = "Estado civil";
+            lblBirthDate.Text = "Data de nascimento";
+            lblLoading.Text = PRIBETRO.App.Resources.AppMsg.APP0026;
+            btnBindUnnamedCard.Text = PRIBETRO.App.Resources.AppMsg.APP0721;
+
+            // The pickers show the texts and give back the enum values.
+            pickerGender.Source = Code.GenderTypeClass.GetGenderType().ToDictionary(g => g.Value, g => g.Key);
+            pickerMaritalStatus.Source = Code.MaritalStatusTypeClass.GetMaritalStatus().ToDictionary(g => g.Value, g => g.Key);
+        }
+
+        private void TxtHolderTaxNumber_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            Code.Utils.EntryOnlyNumbers(ref sender, e);
+        }
+
+        private void txtPhone_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            Code.Utils.EntryOnlyNumbers(ref sender, e);
+        }
+
+        /// <summary>
+        /// A finished field moves the focus on to the next one.
+        /// </summary>
+        private void Value_Completed(object sender, EventArgs e)
+        {
+            var fields = new View[] { txtBarcode, txtFullName, txtMotherName, txtHolderTaxNumber, txtIdentityDocument, txtNationality, txtMail, txtPhone, pickerGender, pickerMaritalStatus, dtBirthDate };
+            var next = Array.IndexOf(fields, sender) + 1;
+            if (next > 0 && next < fields.Length)
+                fields[next].Focus();
         }
 
         /// <summary>
@@ -157,7 +222,7 @@ namespace PRIBETRO.App.Views.Money.Card
 
             var buttonLayout = new StackLayout { Padding = new Thickness(25) };
             btnBindUnnamedCard = new BtnWithBorderRadius();
-            btnBindUnnamedCard.Clicked += BtnBindUnnamedCard_Clicked;
+            btnBindUnnamedCard.Clicked += btnBindUnnamedCard_OnClicked;
             btnBindUnnamedCard.Style = (Style)GetStaticResource("buttonStyle");
             buttonLayout.Children.Add(btnBindUnnamedCard);
             MainContent.Children.Add(buttonLayout);

@@ -8,6 +8,7 @@ using PRIBETRO.App.Resources;
 using PRIBETRO.App.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace PRIBETRO.App.Views.Money.Cards

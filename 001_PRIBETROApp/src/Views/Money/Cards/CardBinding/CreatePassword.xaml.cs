@@ -11,6 +11,7 @@ using PRIBETRO.App.Services;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using CardModel = PRIBETRO.App.Models.Card.CardModel;
 
 namespace PRIBETRO.App.Views.Money.Cards.CardBinding
 {

@@ -100,7 +100,7 @@ namespace PRIBETRO.App.Views.Money.Cards.CardBinding
                     var resultActiveCard = await GetCardActionStatus();
                     // Only an activation already in process opens the processing screen; any other
                     // status, or a failed status call, shows the not-active alert instead.
-                    if(resultActiveCard.Success && resultActiveCard.Status == CardActionStatus.InProcess)
+                    if(resultActiveCard.Success && resultActiveCard.Status == CardActionStatus.IsProcessing)
                     {
                         await Navigation.PushAsync(new IsProcessingCardAction(AppMsg.ActivateCard));
                         EnableFront();
@@ -162,7 +162,7 @@ namespace PRIBETRO.App.Views.Money.Cards.CardBinding
                 FullName = model.Name,
                 Login = model.Login,
                 CardIdentifier = model.Identifier,
-                PersonGroupId = LoginProvider.SocialSecurity != null ? LoginProvider.CurrentPersonGroupId : User.PersonGroups.FirstOrDefault().PersonGroupId
+                PersonGroupId = LoginProvider.SocialSecurity != null ? LoginProvider.CurrentPersonGroupId : (long)User.PersonGroups.FirstOrDefault().PersonGroupId
             };
         }
         public async Task<CardModel> GetCardInformationByIdentifierPooling()
@@ -180,15 +180,16 @@ namespace PRIBETRO.App.Views.Money.Cards.CardBinding
                         if (cardResult.Success)
                         {
                             card = JsonConvert.DeserializeObject<CardModel>(cardResult.Message);
-                            // NumberOfTries starts at 1 and only grows after a successful lookup
-                            // of an inactive card, so with MaxNumberOfTries 5 the loop makes six
-                            // successful checks at most, about 15 seconds of waiting at 3000 ms
-                            // each. A failed lookup does not count, so a service that keeps
-                            // failing keeps the loop running.
+                            // NumberOfTries starts at 1 and grows after each lookup that does not
+                            // find the card active, failed ones included, so with MaxNumberOfTries
+                            // 5 the loop makes six checks at most, about 15 seconds of waiting at
+                            // 3000 ms each.
                             if (card.Status == CardStatus.Active || NumberOfTries > MaxNumberOfTries) 
                                 break;
                             NumberOfTries++;
                         }
+                        else if (NumberOfTries++ > MaxNumberOfTries)
+                            break;
                         // The delay also runs after failed lookups, so those are retried every
                         // 3000 ms as well.
                         await Task.Delay(DelayInMilliseconds);
@@ -213,7 +214,7 @@ namespace PRIBETRO.App.Views.Money.Cards.CardBinding
             return new JsonGetCardActionStatus
             {
                 Login = model.Login,
-                PersonGroupId = this.User.PersonGroups.FirstOrDefault().PersonGroupId,
+                PersonGroupId = (long)this.User.PersonGroups.FirstOrDefault().PersonGroupId,
                 IdentifierCard = model.Identifier,
                 Action = CardActionType.Activate
             };

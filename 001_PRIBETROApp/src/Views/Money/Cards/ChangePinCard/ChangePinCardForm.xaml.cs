@@ -46,7 +46,6 @@ namespace PRIBETRO.App.Views.Money.Cards.ChangePinCard
 
       this.Title = CurrentPinVisible ? PRIBETRO.App.Resources.AppMsg.APP0779 : PRIBETRO.App.Resources.AppMsg.APP0812;
       this.CardModel = cardModel;
-      this.Title = PRIBETRO.App.Resources.AppMsg.APP0779;
 
       this.lblLoading.Text = PRIBETRO.App.Resources.AppMsg.APP0026;
       this.btnChangePinCard.Text = PRIBETRO.App.Resources.AppMsg.ActionConfirmation;
@@ -199,10 +198,10 @@ namespace PRIBETRO.App.Views.Money.Cards.ChangePinCard
         {
           var CardActionStatusResult = await this.GetCardActionStatus();
 
-          // Only a successful status query reporting InProgress diverts to the processing page. If
+          // Only a successful status query reporting IsProcessing diverts to the processing page. If
           // the status query itself fails, the change request is still sent.
           if (CardActionStatusResult.Success
-              && CardActionStatusResult.Status == CardActionStatus.InProgress)
+              && CardActionStatusResult.Status == CardActionStatus.IsProcessing)
           {
             await this.Navigation.PushAsync(new PRIBETRO.App.Views.Card.IsProcessingCardAction(this.Title));
             // Returning here skips EnableFront, so this page stays masked underneath the pushed

@@ -19,10 +19,11 @@ namespace PRIBETRO.App.Code
         public static IEnumerable<Page> Stack => stack.ToList();
 
         /// <summary>
-        /// A navigation page stands for the page at its root.
+        /// A navigation page stands for the page it shows, so one with other pages pushed on top of that page
+        /// is not reused (NavigationService resumes its CurrentPage).
         /// </summary>
         private static Type PageType(Page page) =>
-            page is NavigationPage navigationPage ? navigationPage.RootPage.GetType() : page.GetType();
+            page is NavigationPage navigationPage ? navigationPage.CurrentPage.GetType() : page.GetType();
 
         public static bool PageExistsInStack(Type type) => stack.Any(page => PageType(page) == type);
 

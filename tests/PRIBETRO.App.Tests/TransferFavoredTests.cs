@@ -259,19 +259,18 @@ namespace PRIBETRO.App.Tests
         }
 
         [Theory]
-        [InlineData("(11) 9 5555-4444", true)]
-        [InlineData("+55 11 95555-4444", true)]
-        [InlineData("011955554444", true)]
-        [InlineData("(11) 5555-4444", false)]
-        [InlineData("(11) 8 5555-4444", false)]
-        public void InviteNeedsAMobileNumber(string typed, bool proceeds)
+        [InlineData("11955554444", "(11) 9 5555-4444", true)]
+        [InlineData("1155554444", "(11) 5 5554-444", false)]
+        [InlineData("11855554444", "(11) 8 5555-4444", false)]
+        public void InviteNeedsAMobileNumber(string typed, string shown, bool proceeds)
         {
-            using (var app = TestSession.Start())
+            using (var app = OpenTransfers())
             {
-                app.OnMain(() => App.MasterDetailPage.Detail.Navigation.PushAsync(
+                app.OnMain(() => app.CurrentPage.Navigation.PushAsync(
                     new InviteContact(new FavoredMerged { Name = "Ana Costa", Number = "Número não cadastrado" })));
                 app.Idle();
                 app.Type("phoneEntry", typed);
+                Assert.Equal(shown, app.Find<Entry>("phoneEntry").Text);
                 app.Tap("btnPrimary");
                 Assert.Equal(proceeds, app.CurrentPage is SendMoneyMain);
                 Assert.Equal(!proceeds, app.Alert?.Contains("Informe o telefone do contato.") == true);

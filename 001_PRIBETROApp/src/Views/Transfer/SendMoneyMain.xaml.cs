@@ -89,13 +89,14 @@ namespace PRIBETRO.App.Views.Transfer
         }
 
         /// <summary>
-        /// Adds the quick-button amount to the current entry text, e.g. "10" plus 5 gives "15". It
-        /// relies on Convert.ToDecimal reading the text as it stands under the current culture.
+        /// Adds the quick-button amount to the current entry text, e.g. "10,00" plus 5 gives "15,00". It
+        /// relies on Convert.ToDecimal reading the text as it stands under the current culture; the sum is
+        /// written with its two decimals, so the mask does not read a bare "10" as cents.
         /// </summary>
         void IncreaseTotalValue(double val)
         {
             var fgds = Convert.ToDecimal(val);
-            entrySendMoneyValue.Text = (Convert.ToDecimal(entrySendMoneyValue.Text) + fgds).ToString();
+            entrySendMoneyValue.Text = (Convert.ToDecimal(entrySendMoneyValue.Text) + fgds).ToString("F2");
         }
 
         void ScaleUpDownAnimation(Label el)

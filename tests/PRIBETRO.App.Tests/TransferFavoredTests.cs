@@ -272,8 +272,13 @@ namespace PRIBETRO.App.Tests
                 app.Type("phoneEntry", typed);
                 Assert.Equal(shown, app.Find<Entry>("phoneEntry").Text);
                 app.Tap("btnPrimary");
-                Assert.Equal(proceeds, app.CurrentPage is SendMoneyMain);
-                Assert.Equal(!proceeds, app.Alert?.Contains("Informe o telefone do contato.") == true);
+                if (proceeds)
+                    Assert.IsType<SendMoneyMain>(app.CurrentPage);
+                else
+                {
+                    Assert.Contains("Informe o telefone do contato.", app.Alert);
+                    app.Answer("OK");
+                }
             }
         }
 

@@ -1,0 +1,29 @@
+using PRIBETRO.App.Views.User;
+using Xunit;
+
+namespace PRIBETRO.App.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void AppStartsOnWelcomeAndSignInOpensSignIn()
+        {
+            using (var app = TestSession.Start())
+            {
+                Assert.IsType<Welcome>(app.CurrentPage);
+                app.Tap("btnSignIn");
+                Assert.IsType<SignIn>(app.CurrentPage);
+            }
+        }
+
+        [Fact]
+        public void SignedInUserLandsOnTheDashboardWithTheSeededBalance()
+        {
+            using (var app = TestSession.SignedIn())
+            {
+                Assert.IsType<PRIBETRO.App.Views.Index.Index>(app.CurrentPage);
+                Assert.Contains("R$ 12.480,35", app.Render());
+            }
+        }
+    }
+}

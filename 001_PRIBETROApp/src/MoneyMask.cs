@@ -56,7 +56,7 @@ namespace PRIBETRO.App
                 textClenRevert += item.ToString();
 
             // Walks right to left, placing "," before the last two digits: "12345" gives "123,45",
-            // and a two-digit "45" becomes "0,45".
+            // a two-digit "45" becomes "0,45" and a single "5" becomes "0,05".
             for (var characterPosition = textClenRevert.Length; characterPosition != 0 ; characterPosition--)
             {
                 if (characterPosition == newDecimalSeparatorPosition)
@@ -66,6 +66,8 @@ namespace PRIBETRO.App
 
                 if (textClenRevert.Length == 2 && characterPosition == 1)
                     textFinal = "0" + "," + textFinal;
+                else if (textClenRevert.Length == 1)
+                    textFinal = "0,0" + textFinal;
             }
 
             var value = decimal.Parse(textFinal, cultureInfo);

@@ -95,13 +95,28 @@ namespace PRIBETRO.Stubs.Host
             });
         }
 
-        /// <summary>Focuses the entry (by x:Name or placeholder), clears it and types the text one letter at a time.</summary>
+        /// <summary>
+        /// Focuses the entry (by x:Name or placeholder), clears it and types the text one letter at a time. As with
+        /// the phone's keyboard, the app handles each letter before the next comes, and when the app moves the focus
+        /// to another entry (Focus()) the next letters go there.
+        /// </summary>
         public void Type(string entryNameOrPlaceholder, string text)
         {
+            InputView input = null;
+            InputView moved = null;
+            List<InputView> inputs = null;
+            EventHandler<VisualElement.FocusRequestArgs> follow = (sender, args) =>
+            {
+                if (args.Focus && sender is InputView next)
+                {
+                    moved = next;
+                    args.Result = true;
+                }
+            };
             Do(() =>
             {
                 RequireNoAlert();
-                var input = (InputView)FindOnScreen(entryNameOrPlaceholder, e => e is InputView, e => true);
+                input = (InputView)FindOnScreen(entryNameOrPlaceholder, e => e is InputView, e => true);
                 RequireEnabled(input, entryNameOrPlaceholder);
                 if (input.IsReadOnly)
                 {
@@ -110,17 +125,57 @@ namespace PRIBETRO.Stubs.Host
 
                 Focus(input);
                 input.Text = "";
+                inputs = Inputs(Screen.Top(Root())).ToList();
+                inputs.ForEach(i => i.FocusChangeRequested += follow);
+            });
+            try
+            {
                 foreach (char letter in text ?? "")
                 {
-                    string current = input.Text ?? "";
-                    if (current.Length >= input.MaxLength)
+                    bool full = false;
+                    Do(() =>
+                    {
+                        if (moved != null && moved != input)
+                        {
+                            input = moved;
+                            Focus(input);
+                        }
+
+                        moved = null;
+                        string current = input.Text ?? "";
+                        full = current.Length >= input.MaxLength;
+                        if (!full)
+                        {
+                            input.Text = current + letter;
+                        }
+                    });
+                    if (full)
                     {
                         break;
                     }
-
-                    input.Text = current + letter;
                 }
-            });
+            }
+            finally
+            {
+                main.Invoke(() => inputs.ForEach(i => i.FocusChangeRequested -= follow));
+            }
+        }
+
+        // Every entry of the page, shown or not.
+        private static IEnumerable<InputView> Inputs(Element e)
+        {
+            if (e is InputView input)
+            {
+                yield return input;
+            }
+
+            foreach (var child in ((IElementController)e).LogicalChildren)
+            {
+                foreach (var found in Inputs(child))
+                {
+                    yield return found;
+                }
+            }
         }
 
         /// <summary>Presses the keyboard's enter key in the entry (Completed) or search bar (SearchButtonPressed).</summary>

@@ -665,8 +665,8 @@ namespace PRIBETRO.App.Views.Payment.Boleto
                         }
                         else
                         {
+                            // ValidateBoletoBancario has already shown the error.
                             btnContinuar.IsEnabled = false;
-                            showMessageErrorInNumberStructure();
                         }
                     }
                 }

@@ -303,8 +303,8 @@ namespace PRIBETRO.App.Views.Payment.FGTS
                     if (!string.IsNullOrEmpty(txtLinhaDigitavel4.Text) && txtLinhaDigitavel4.Text.Length >= 12)
                     {
                         txtLinhaDigitavel4.Text = txtLinhaDigitavel4.Text.Substring(0, 12);
-                        // Only the bank-bill branch shows an error message on failure. A failed
-                        // utility check just keeps the button disabled.
+                        // The check shows its own error message on failure; the button stays
+                        // disabled.
                         if (await validateModuleDigitableTen(digitableLineCompleted))
                         {
                             btnToPay.IsEnabled = true;
@@ -327,7 +327,6 @@ namespace PRIBETRO.App.Views.Payment.FGTS
                     else
                     {
                         btnToPay.IsEnabled = false;
-                        showMessageErrorInNumberStructure();
                     }
                 }
             }

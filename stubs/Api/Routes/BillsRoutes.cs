@@ -33,20 +33,25 @@ namespace PRIBETRO.Stubs.Api.Routes
         }
 
         /// <summary>
-        /// Status text of a bill to pay; BillsToPayList colours rows by comparing it with AppMsg
-        /// (APP0215, APP0178, APP0176, APP0179, APP0361, APP0214, APP0210, APP0209).
+        /// Status text of a bill to pay, equal to the AppMsg text BillsToPayList colours it by: APP0215
+        /// "Autorizado" (paid), APP0178 "Cancelado", APP0176 "Rejeitado", APP0179 "Erro", APP0361 "Em
+        /// processamento", APP0214 "Agendado" (authorized, not yet due), APP0210 "Atrasado", APP0213 "Vence
+        /// hoje", APP0209 "A vencer".
         /// </summary>
         static string PayStatus(ItemToPay b)
         {
             switch (b.Status)
             {
                 case 3:
-                case 5: return "Pago";
+                case 5: return "Autorizado";
                 case 7: return "Cancelado";
                 case 4: return "Rejeitado";
                 case 8: return "Erro";
                 case 2: return "Em processamento";
-                default: return b.WasAuthorized ? "Autorizado" : b.DueDate.Date < DateTime.Today ? "Atrasado" : "A vencer";
+                default:
+                    if (b.WasAuthorized)
+                        return "Agendado";
+                    return b.DueDate.Date < DateTime.Today ? "Atrasado" : b.DueDate.Date == DateTime.Today ? "Vence hoje" : "A vencer";
             }
         }
 

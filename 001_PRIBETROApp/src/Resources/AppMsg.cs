@@ -198,9 +198,9 @@ namespace PRIBETRO.App.Resources
         public static string APP0223 => "A data de vencimento não pode ser anterior a hoje.";
         public static string APP0225 => "Total cancelado";
         public static string APP0226 => "Total cancelado";
-        public static string APP0227 => "Próximos 7 dias";
-        public static string APP0228 => "Vencidos";
-        public static string APP0229 => "Rejeitados";
+        public static string APP0227 => "Pagos hoje";
+        public static string APP0228 => "Vencem hoje";
+        public static string APP0229 => "Próximos 7 dias";
         public static string APP0231 => "Este número já está cadastrado como favorecido.";
         public static string APP0232 => "Filtros rápidos";
         public static string APP0233 => "Transferência interna";
@@ -242,7 +242,7 @@ namespace PRIBETRO.App.Resources
         public static string APP0279 => "Transferência interna realizada com sucesso.";
         public static string APP0280 => "CPF/CNPJ do beneficiário inválido.";
         public static string APP0281 => "CPF/CNPJ do pagador inválido.";
-        public static string APP0282 => "Até o fim do mês";
+        public static string APP0282 => "Não autorizados";
         public static string APP0283 => "A receber";
         public static string APP0284 => "Tempo de conexão esgotado.";
         public static string APP0286 => "Pagar FGTS";

@@ -173,7 +173,7 @@ namespace PRIBETRO.App.Resources
         public static string APP0195 => "CPF/CNPJ inválido.";
         public static string APP0196 => "Não foi possível ler o QR Code.";
         public static string APP0198 => "Salvar";
-        public static string APP0199 => "Braralia";
+        public static string APP0199 => "Garritia";
         public static string APP0200 => "Outros bancos";
         public static string APP0201 => "Organize seus pagamentos com tags.";
         public static string APP0202 => "Nova tag";

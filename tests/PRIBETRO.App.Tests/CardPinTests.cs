@@ -22,16 +22,6 @@ namespace PRIBETRO.App.Tests
     /// </summary>
     public class CardPinTests
     {
-        public CardPinTests()
-        {
-            // The app keeps the pages it built for the detail area and the signed-in user in statics;
-            // each test starts a new app in the same process.
-            var built = typeof(NavigatorHelper).GetField("stack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-            ((System.Collections.IList)built.GetValue(null)).Clear();
-            LoginProvider.SetSocialSecurity(null);
-            LoginProvider.SetLoginToken(null);
-        }
-
         static Stubs.Api.Card StoredCard(string identifier) => ApiServer.Store.Cards.Single(c => c.IdentifierCard == identifier);
 
         static string LastCode => ApiServer.Store.SentMessages.Last().Code;

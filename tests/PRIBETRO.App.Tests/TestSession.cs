@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Reflection;
 using System.IO;
 using PRIBETRO.App.Code;
 using PRIBETRO.Stubs.Host;
@@ -18,8 +20,14 @@ namespace PRIBETRO.App.Tests
             var data = Path.Combine(Path.GetTempPath(), "pribetro-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("PRIBETRO_DATA", data);
+            // The app keeps its message subscriptions, the pages built for the detail area and the
+            // signed-in user in statics; each test starts a new app in the same process.
             foreach (var flag in typeof(FilterMessage).GetProperties())
                 flag.SetValue(null, false);
+            var built = typeof(NavigatorHelper).GetField("stack", BindingFlags.NonPublic | BindingFlags.Static);
+            ((IList)built.GetValue(null)).Clear();
+            LoginProvider.SetSocialSecurity(null);
+            LoginProvider.SetLoginToken(null);
             return AppSession.Start();
         }
 

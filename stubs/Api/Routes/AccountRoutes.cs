@@ -44,13 +44,10 @@ namespace PRIBETRO.Stubs.Api.Routes
             return Http.Ok(new { HasAccessToViewBankStatementPortal = m.ViewStatement });
         }
 
-        /// <summary>
-        /// The balance; Message carries it too, as "1234.56" (BillsToPaySummary shows Message).
-        /// </summary>
         static object GetBalance(Req r)
         {
             var account = r.Account();
-            return Http.Ok(new { account.Balance }, account.Balance.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+            return Http.Ok(new { account.Balance });
         }
 
         /// <summary>

@@ -235,6 +235,21 @@ namespace PRIBETRO.Stubs.Host
             });
         }
 
+        /// <summary>Scrolls a list to its end, as a finger does: its last row comes on screen (ItemAppearing).</summary>
+        public void Scroll(string listName)
+        {
+            var list = Find<ListView>(listName);
+            Do(() =>
+            {
+                RequireNoAlert();
+                var rows = list.TemplatedItems;
+                if (rows.Count > 0)
+                {
+                    ((IListViewController)list).SendCellAppearing(rows[rows.Count - 1]);
+                }
+            });
+        }
+
         /// <summary>Opens the side menu (MasterDetailPage.IsPresented).</summary>
         public void OpenMenu()
         {

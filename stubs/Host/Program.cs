@@ -6,7 +6,7 @@ namespace PRIBETRO.Stubs.Host
 {
     public static class Program
     {
-        private const string Help = "comandos: tap <texto ou nome> | type <entrada> <texto> | complete <entrada> | pick <lista> <item> | answer <botão> | back | menu | show | quit";
+        private const string Help = "comandos: tap <texto ou nome> | type <entrada> <texto> | complete <entrada> | pick <lista> <item> | answer <botão> | scroll <lista> | back | menu | show | quit";
 
         public static int Main(string[] args)
         {
@@ -57,6 +57,9 @@ namespace PRIBETRO.Stubs.Host
                                 break;
                             case "answer":
                                 session.Answer(Unquote(rest));
+                                break;
+                            case "scroll":
+                                session.Scroll(Unquote(rest));
                                 break;
                             case "back":
                                 session.Back();

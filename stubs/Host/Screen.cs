@@ -66,7 +66,16 @@ namespace PRIBETRO.Stubs.Host
 
         public static IEnumerable<ToolbarItem> ToolbarItems(Page page)
         {
-            // Android shows the toolbar items of the current page, and those of the pages holding it.
+            // Android shows the toolbar items of the current page (with those of a tabbed page's current
+            // tab), and those of the pages holding it.
+            if (page is TabbedPage tabs && tabs.CurrentPage != null)
+            {
+                foreach (var item in tabs.CurrentPage.ToolbarItems)
+                {
+                    yield return item;
+                }
+            }
+
             for (Element e = page; e != null; e = e.Parent)
             {
                 if (e is Page p)
@@ -248,7 +257,8 @@ namespace PRIBETRO.Stubs.Host
 
         private static void Walk(Element e, List<Element> found)
         {
-            if (e is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0))
+            // A transparent button laid over a field still takes the finger (FavoredCreate's bank field).
+            if (e is VisualElement visual && (!visual.IsVisible || (visual.Opacity <= 0 && !(e is Button))))
             {
                 return;
             }

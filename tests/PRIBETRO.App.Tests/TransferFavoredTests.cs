@@ -33,14 +33,7 @@ namespace PRIBETRO.App.Tests
             File.WriteAllLines(file, contacts);
             ContactServiceSettings.ContactsFile = file;
 
-            var app = TestSession.Start();
-            app.Tap("Entrar");
-            app.Type("txtLogin", "52998224725");
-            app.Type("txtPwd", "senha123");
-            app.Tap("btnLogin");
-            app.Answer("OK");
-            app.Tap("btnLogin");
-            app.Tap("Maria Silva Souza");
+            var app = TestSession.SignedIn();
             app.OpenMenu();
             app.Tap("Transferência");
             Assert.IsType<TransferMain>(app.CurrentPage);
@@ -155,7 +148,7 @@ namespace PRIBETRO.App.Tests
                 app.Tap("Souza Comércio de Alimentos Ltda");
                 app.Tap("btnTransfer");
                 Assert.IsType<Transfer>(app.CurrentPage);
-                app.Type("txtValue", "50");
+                app.Type("txtValue", "5000");
                 app.Type("txtDescription", "Aluguel");
                 Assert.Equal("R$50,00", app.Find<Entry>("txtValue").Text);
                 Assert.Equal("R$0,00", app.Find<Entry>("txtRateValue").Text);

@@ -393,6 +393,7 @@ namespace PRIBETRO.Stubs.Host
 
         private void Load(Func<Application> createApplication)
         {
+            main.ForgetOperations();
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => Open(args));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Open(args));
             HeadlessForms.Services.UriOpened += UriOpened;

@@ -63,6 +63,17 @@ namespace PRIBETRO.Stubs.Host.Platform
         }
 
         // Called by AsyncVoidMethodBuilder: an async void handler started / finished on this context.
+        /// <summary>
+        /// A new app starts: handlers of the one before that still wait (on an alert nobody answers) no longer count.
+        /// </summary>
+        public void ForgetOperations()
+        {
+            lock (gate)
+            {
+                operations = 0;
+            }
+        }
+
         public override void OperationStarted()
         {
             lock (gate)

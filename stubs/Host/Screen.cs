@@ -32,11 +32,20 @@ namespace PRIBETRO.Stubs.Host
                     return Top(masterDetail.IsPresented ? masterDetail.Master : masterDetail.Detail);
                 case FlyoutPage flyout:
                     return Top(flyout.IsPresented ? flyout.Flyout : flyout.Detail);
-                case NavigationPage navigation when navigation.CurrentPage != null:
-                    return Top(navigation.CurrentPage);
+                case NavigationPage navigation when Shown(navigation) != null:
+                    return Top(Shown(navigation));
                 default:
                     return page;
             }
+        }
+
+        /// <summary>
+        /// The page the navigation shows: the top of its stack, as the Android renderer pushes every page of the
+        /// stack. (A page pushed while its NavigationPage is still being built leaves CurrentPage on the root.)
+        /// </summary>
+        public static Page Shown(NavigationPage navigation)
+        {
+            return ((INavigationPageController)navigation).Pages.LastOrDefault() ?? navigation.CurrentPage;
         }
 
         /// <summary>The elements the user sees on the page, in screen order: toolbar items, tabs, views, list rows.</summary>
@@ -380,7 +389,7 @@ namespace PRIBETRO.Stubs.Host
                     AddShown(flyout.Detail, pages);
                     break;
                 case NavigationPage navigation:
-                    AddShown(navigation.CurrentPage, pages);
+                    AddShown(Shown(navigation), pages);
                     break;
                 case TabbedPage tabs:
                     AddShown(tabs.CurrentPage, pages);

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using PRIBETRO.App.Code;
 using PRIBETRO.Stubs.Host;
 using Xunit;
@@ -18,9 +20,20 @@ namespace PRIBETRO.App.Tests
             var data = Path.Combine(Path.GetTempPath(), "pribetro-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("PRIBETRO_DATA", data);
+            ResetStatics();
+            return AppSession.Start();
+        }
+
+        /// <summary>
+        /// A new app process starts with the app's static state empty: the subscription flags, the pages
+        /// NavigationService keeps (they belong to the previous session's menu page) and the open-error-alert flag.
+        /// </summary>
+        public static void ResetStatics()
+        {
             foreach (var flag in typeof(FilterMessage).GetProperties())
                 flag.SetValue(null, false);
-            return AppSession.Start();
+            ((IList)typeof(NavigatorHelper).GetField("stack", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            BaseContentPageDisplayStatus.displayAlert = false;
         }
 
         /// <summary>

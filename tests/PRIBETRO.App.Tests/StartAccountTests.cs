@@ -160,7 +160,7 @@ namespace PRIBETRO.App.Tests
         }
 
         [Fact]
-        public void ReceivedCardBranchOpensTheCardPages()
+        public void ReceivedCardBranchOpensTheCardPagesAndAKnownHolderIsSentToSignIn()
         {
             using (var app = TestSession.Start())
             {
@@ -172,6 +172,14 @@ namespace PRIBETRO.App.Tests
                 app.Back();
                 app.Tap("btnDidntReceiveToken");
                 Assert.IsType<PRIBETRO.App.Views.Card.CardVerification>(app.CurrentPage);
+                app.Type("txtCPF", Maria);
+                app.Type("txtBarcode", "400100103");
+                app.Type("txtCellphone", "11987654321");
+                app.Tap("btnCheck");
+                Assert.IsType<UserHasLogin>(app.CurrentPage);
+                app.Tap("btnGoToLogin");
+                Assert.IsType<SignIn>(app.CurrentPage);
+                Assert.Equal("529.982.247-25", app.OnMain(() => app.Find<Entry>("txtLogin").Text));
             }
         }
 
@@ -252,14 +260,17 @@ namespace PRIBETRO.App.Tests
                     Assert.Equal(page, app.CurrentPage.GetType().Name);
                 }
 
-                lock (ApiServer.Store)
-                    ApiServer.Store.Accounts.Single(a => a.PersonGroupId == 1).Balance -= 100m;
+                // As AuthorizeTransactions does; the bank settles the payment after the first reload.
                 app.OnMain(() =>
                 {
                     PRIBETRO.App.Services.NavigationService.SetMainPage<IndexPage>(new NavigationParam("IsAuthorized", true));
                     return 0;
                 });
+                Assert.True(app.WaitUntil(() => app.Find<StackLayout>("MainContent").Opacity == 1));
+                lock (ApiServer.Store)
+                    ApiServer.Store.Accounts.Single(a => a.PersonGroupId == 1).Balance -= 100m;
                 Assert.True(app.WaitUntil(() => app.Find<Label>("lblCurrentBalance").Text == "R$ 12.380,35", 12000));
+                Assert.True(app.Idle(12000));
             }
         }
 

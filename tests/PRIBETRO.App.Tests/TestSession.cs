@@ -26,7 +26,8 @@ namespace PRIBETRO.App.Tests
 
         /// <summary>
         /// A new app process starts with the app's static state empty: the subscription flags, the pages
-        /// NavigationService keeps (they belong to the previous session's menu page) and the open-error-alert flag.
+        /// NavigationService keeps (they belong to the previous session's menu page), the open-error-alert flag and
+        /// the signed-in user.
         /// </summary>
         public static void ResetStatics()
         {
@@ -34,6 +35,8 @@ namespace PRIBETRO.App.Tests
                 flag.SetValue(null, false);
             ((IList)typeof(NavigatorHelper).GetField("stack", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             BaseContentPageDisplayStatus.displayAlert = false;
+            foreach (var property in typeof(LoginProvider).GetProperties())
+                property.SetValue(null, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null);
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using PRIBETRO.App.Code;
 using PRIBETRO.App.Models.Payment;
 using PRIBETRO.App.Resources;
@@ -31,11 +30,9 @@ namespace PRIBETRO.App.Tests
 
         public PaymentTests()
         {
-            // The queue, the last token rules and the pages kept for the menu live in statics for the app's
-            // life; each test is a new app.
+            // The queue and the last token rules live in statics for the app's life; each test is a new app.
             Finalization.PaymentItems = new PaymentItemsModel();
             PaymentPage.JsonCheckAutomaticAuthorization = null;
-            ((System.Collections.IList)typeof(NavigatorHelper).GetField("stack", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
 
         static AppSession OpenPayments()
@@ -276,6 +273,26 @@ namespace PRIBETRO.App.Tests
                 Assert.Empty(Finalization.PaymentItems.Boletos);
                 Assert.Equal(12480.35m - 850m - 312.60m, ApiServer.Store.Accounts.First(a => a.Id == 1).Balance);
                 Assert.Equal(5, ApiServer.Store.ItemsToPay.First(b => b.Id == 102).Status);
+            }
+        }
+
+        [Fact]
+        public void QueueOfAKindWithoutTokenIsPaidAtOnce()
+        {
+            using (var app = TestSession.SignedIn())
+            {
+                ApiServer.Store.PersonGroups.First(g => g.Id == 1).PaymentTypesWithoutToken.Add((int)PaymentType.BoletoOut);
+                app.OpenMenu();
+                app.Tap("Pagamentos");
+                TypeSlip(app, CondoLine);
+                ConfirmSlip(app);
+                Assert.True(app.Find<Xamarin.Forms.Button>("btnAuthorizePayment").IsVisible);
+
+                app.Tap("btnFinish");
+                app.Tap("btnConfirm");
+                Assert.IsType<PaymentResultList>(app.CurrentPage);
+                Assert.Contains(AppMsg.APP0741, app.Render());
+                Assert.Equal(12480.35m - 850m, ApiServer.Store.Accounts.First(a => a.Id == 1).Balance);
             }
         }
 

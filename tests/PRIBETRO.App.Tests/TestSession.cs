@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
-using System.Reflection;
 using System.IO;
+using System.Reflection;
 using PRIBETRO.App.Code;
 using PRIBETRO.Stubs.Host;
 using Xunit;
@@ -20,15 +20,23 @@ namespace PRIBETRO.App.Tests
             var data = Path.Combine(Path.GetTempPath(), "pribetro-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("PRIBETRO_DATA", data);
-            // The app keeps its message subscriptions, the pages built for the detail area and the
-            // signed-in user in statics; each test starts a new app in the same process.
+            ResetStatics();
+            return AppSession.Start();
+        }
+
+        /// <summary>
+        /// A new app process starts with the app's static state empty: the subscription flags, the pages
+        /// NavigationService keeps (they belong to the previous session's menu page), the open-error-alert flag and
+        /// the signed-in user.
+        /// </summary>
+        public static void ResetStatics()
+        {
             foreach (var flag in typeof(FilterMessage).GetProperties())
                 flag.SetValue(null, false);
-            var built = typeof(NavigatorHelper).GetField("stack", BindingFlags.NonPublic | BindingFlags.Static);
-            ((IList)built.GetValue(null)).Clear();
-            LoginProvider.SetSocialSecurity(null);
-            LoginProvider.SetLoginToken(null);
-            return AppSession.Start();
+            ((IList)typeof(NavigatorHelper).GetField("stack", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            BaseContentPageDisplayStatus.displayAlert = false;
+            foreach (var property in typeof(LoginProvider).GetProperties())
+                property.SetValue(null, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null);
         }
 
         /// <summary>

@@ -306,7 +306,7 @@ namespace PRIBETRO.App.Tests
         [InlineData("52998224725", "529.982.247-25", true)]
         [InlineData("529.982.247-24", "529.982.247-24", false)]
         [InlineData("1234567890", "123.456.789-0", false)]
-        [InlineData("123456789099", "123.456.789-09", true)]
+        [InlineData("123.456.789-09", "123.456.789-09", true)]
         public void SignInMasksTheCpfAndChecksItsDigits(string typed, string shown, bool valid)
         {
             using (var app = TestSession.Start())

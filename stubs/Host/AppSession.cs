@@ -133,7 +133,7 @@ namespace PRIBETRO.Stubs.Host
                 foreach (char letter in text ?? "")
                 {
                     bool full = false;
-                    Do(() =>
+                    main.Invoke(() =>
                     {
                         if (moved != null && moved != input)
                         {
@@ -149,6 +149,9 @@ namespace PRIBETRO.Stubs.Host
                             input.Text = current + letter;
                         }
                     });
+
+                    // What the letter queued on the main thread (e.g. the rest of a handler after an await) runs first.
+                    main.Invoke(() => { });
                     if (full)
                     {
                         break;
@@ -159,6 +162,8 @@ namespace PRIBETRO.Stubs.Host
             {
                 main.Invoke(() => inputs.ForEach(i => i.FocusChangeRequested -= follow));
             }
+
+            Do(() => { });
         }
 
         // Every entry of the page, shown or not.

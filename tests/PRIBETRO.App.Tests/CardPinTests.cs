@@ -11,6 +11,7 @@ using PRIBETRO.App.Views.OfflinePIN;
 using PRIBETRO.App.Views.User;
 using PRIBETRO.Stubs.Api;
 using PRIBETRO.Stubs.Host;
+using CreatePassword = PRIBETRO.App.Views.Money.Cards.CardBinding.CreatePassword;
 using Entry = Xamarin.Forms.Entry;
 using Xamarin.Forms;
 using Xunit;
@@ -220,6 +221,48 @@ namespace PRIBETRO.App.Tests
                 VerifyCard(app, "400100103", "52998224725");
                 Assert.IsType<UserHasLogin>(app.CurrentPage);
                 Assert.Equal(0, StoredCard("400100103").Status);
+            }
+        }
+
+        [Fact]
+        public void CardHolderWithoutLoginActivatesTheCardAndCreatesTheLogin()
+        {
+            using (var app = TestSession.Start())
+            {
+                app.Tap("btnNewUser");
+                app.Tap("btnReceivedCard");
+                app.Tap("btnDidntReceiveToken");
+                VerifyCard(app, "400100105", "28643159042");
+                Assert.IsType<CardTokenValidator>(app.CurrentPage);
+                app.Type("txtToken", LastCode);
+                app.Tap("btnValidateToken");
+
+                Assert.True(app.WaitUntil(() => app.CurrentPage is CreatePassword));
+                Assert.Contains("Rafael Mendes Costa", app.Render());
+                app.Type("txtNewPwd", "abc123");
+                app.Type("txtNewPwdConfirm", "abc123");
+                app.Tap("btnSaveChange");
+                Assert.True(app.WaitUntil(() => app.CurrentPage is CreateCardPassword));
+                app.Type("txtNewPwd", "1357");
+                app.Type("txtNewPwdConfirm", "1357");
+                app.Tap("btnSaveChange");
+                Assert.Equal("Sucesso" + Environment.NewLine + "Senha do cartão cadastrada com sucesso.", app.Alert);
+                app.Answer("OK");
+                Assert.IsType<SignIn>(app.CurrentPage);
+
+                Assert.Equal(1, StoredCard("400100105").Status);
+                Assert.Equal("1357", StoredCard("400100105").Pin);
+                var user = ApiServer.Store.FindUser("28643159042");
+                Assert.Equal("abc123", user.Password);
+                Assert.Equal(3L, user.Groups.Single().PersonGroupId);
+
+                app.Type("txtLogin", "28643159042");
+                app.Type("txtPwd", "abc123");
+                app.Tap("btnLogin");
+                app.Answer("OK");
+                app.Tap("btnLogin");
+                Assert.IsType<PRIBETRO.App.Views.Index.Index>(app.CurrentPage);
+                Assert.Contains("Rafael Mendes Costa", app.Render());
             }
         }
 

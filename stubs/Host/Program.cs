@@ -6,7 +6,7 @@ namespace PRIBETRO.Stubs.Host
 {
     public static class Program
     {
-        private const string Help = "comandos: tap <texto ou nome> | type <entrada> <texto> | complete <entrada> | pick <lista> <item> | answer <botão> | scroll <lista> | back | menu | show | quit";
+        private const string Help = "comandos: tap <texto ou nome> | type <entrada> <texto> | complete <entrada> | pick <lista> <item> | answer <botão> | scroll <lista> | scan <código> | photo <arquivo> | contacts <arquivo> | back | menu | show | quit";
 
         public static int Main(string[] args)
         {
@@ -57,6 +57,17 @@ namespace PRIBETRO.Stubs.Host
                                 break;
                             case "answer":
                                 session.Answer(Unquote(rest));
+                                break;
+                            case "scan":
+                                // What is in front of the camera the next time the app scans.
+                                session.OnMain(() => ZXing.Net.Mobile.Forms.ScannerSettings.NextResult = Unquote(rest));
+                                session.Idle();
+                                break;
+                            case "photo":
+                                Plugin.Media.MediaSettings.PhotoPath = Unquote(rest);
+                                break;
+                            case "contacts":
+                                Plugin.ContactService.ContactServiceSettings.ContactsFile = Unquote(rest);
                                 break;
                             case "scroll":
                                 session.Scroll(Unquote(rest));

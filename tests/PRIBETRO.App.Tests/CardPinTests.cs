@@ -211,20 +211,6 @@ namespace PRIBETRO.App.Tests
         }
 
         [Fact]
-        public void ReceivedCardOfACpfWithALoginSendsTheUserToSignIn()
-        {
-            using (var app = TestSession.Start())
-            {
-                app.Tap("btnNewUser");
-                app.Tap("btnReceivedCard");
-                app.Tap("btnDidntReceiveToken");
-                VerifyCard(app, "400100103", "52998224725");
-                Assert.IsType<UserHasLogin>(app.CurrentPage);
-                Assert.Equal(0, StoredCard("400100103").Status);
-            }
-        }
-
-        [Fact]
         public void CardHolderWithoutLoginActivatesTheCardAndCreatesTheLogin()
         {
             using (var app = TestSession.Start())

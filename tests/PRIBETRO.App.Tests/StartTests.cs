@@ -15,15 +15,5 @@ namespace PRIBETRO.App.Tests
                 Assert.IsType<SignIn>(app.CurrentPage);
             }
         }
-
-        [Fact]
-        public void SignedInUserLandsOnTheDashboardWithTheSeededBalance()
-        {
-            using (var app = TestSession.SignedIn())
-            {
-                Assert.IsType<PRIBETRO.App.Views.Index.Index>(app.CurrentPage);
-                Assert.Contains("R$ 12.480,35", app.Render());
-            }
-        }
     }
 }

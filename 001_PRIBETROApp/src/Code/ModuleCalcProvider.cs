@@ -63,7 +63,7 @@ namespace PRIBETRO.App.Code
         /// <summary>
         /// Rest of the sum of the digits weighted 2 to 9 from the right (then 2 again) divided by 11.
         /// </summary>
-        static int Mod11Rest(string number)
+        internal static int Mod11Rest(string number)
         {
             int sum = 0;
             int weight = 2;

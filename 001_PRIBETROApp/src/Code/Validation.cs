@@ -47,14 +47,7 @@ namespace PRIBETRO.App.Code
 
         static int CnpjDigit(string number)
         {
-            int sum = 0;
-            int weight = 2;
-            for (int i = number.Length - 1; i >= 0; i--)
-            {
-                sum += (number[i] - '0') * weight;
-                weight = weight == 9 ? 2 : weight + 1;
-            }
-            int rest = sum % 11;
+            int rest = ModuleCalcProvider.Mod11Rest(number);
             return rest < 2 ? 0 : 11 - rest;
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using PRIBETRO.App.Code;
-using PRIBETRO.App.Models.Payment;
 using PRIBETRO.App.Resources;
 using PRIBETRO.App.Views.Payment;
 using PRIBETRO.App.Views.Payment.Boleto;
@@ -27,13 +26,6 @@ namespace PRIBETRO.App.Tests
         const string EnergyLine = "836900000016874500481005304025060126024110001005";
         const string FgtsBarcode = "85890000001764001791234567890123456100000001";
         const string FgtsLine = "858900000018764001791231456789012341561000000012";
-
-        public PaymentTests()
-        {
-            // The queue and the last token rules live in statics for the app's life; each test is a new app.
-            Finalization.PaymentItems = new PaymentItemsModel();
-            PaymentPage.JsonCheckAutomaticAuthorization = null;
-        }
 
         static AppSession OpenPayments()
         {

@@ -26,8 +26,8 @@ namespace PRIBETRO.App.Tests
 
         /// <summary>
         /// A new app process starts with the app's static state empty: the subscription flags, the pages
-        /// NavigationService keeps (they belong to the previous session's menu page), the open-error-alert flag and
-        /// the signed-in user.
+        /// NavigationService keeps (they belong to the previous session's menu page), the open-error-alert flag,
+        /// the signed-in user, the payment queue and the last token rules.
         /// </summary>
         public static void ResetStatics()
         {
@@ -37,6 +37,8 @@ namespace PRIBETRO.App.Tests
             BaseContentPageDisplayStatus.displayAlert = false;
             foreach (var property in typeof(LoginProvider).GetProperties())
                 property.SetValue(null, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null);
+            Views.Payment.Finalization.PaymentItems = new Models.Payment.PaymentItemsModel();
+            Views.Payment.Payment.JsonCheckAutomaticAuthorization = null;
         }
 
         /// <summary>

@@ -86,7 +86,7 @@ namespace PRIBETRO.App
             }
             number = Decimal.Parse(result, cultureInfo);
             entry.Value = number;
-            // "{0:N}" formats in the current culture with two decimals.
+            // "{0:N2}" formats in the current culture with two decimals.
             var str = String.Format("{0:N2}", number) + "%";
 
             return str;

@@ -14,7 +14,7 @@ namespace PRIBETRO.App.Code
         private static readonly HttpClient Client = new HttpClient();
 
         /// <summary>
-        /// Address of the REST service; the platform project sets it at start.
+        /// Address of the REST service, set before the app starts (MainActivity names none; the Host sets it).
         /// </summary>
         public static string BaseAddress { get; set; }
 

@@ -63,8 +63,6 @@ namespace PRIBETRO.App.Code
                 _Connection.CreateTable<T>();
             }
 
-            // The table is created only when TableExists reports false, so a false answer for an
-            // existing table sends it to CreateTable again.
             return _Connection.Insert(row);
         }
 

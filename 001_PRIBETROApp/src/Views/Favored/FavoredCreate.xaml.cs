@@ -375,7 +375,7 @@ namespace PRIBETRO.App.Views.Favored
         /// <summary>
         /// Order 0 means the payee is someone else, and the fields are left editable. Otherwise the
         /// current user's name and tax number are filled in and locked. Ownership 0 or 1 is later
-        /// mapped in CreateBankFavoredModel.
+        /// sent by btnCreateClicked.
         /// </summary>
         private void radioOwnership_Clicked(object sender, EventArgs e)
         {

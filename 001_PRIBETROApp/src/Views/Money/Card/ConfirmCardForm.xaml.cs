@@ -89,7 +89,7 @@ namespace PRIBETRO.App.Views.Money.Card
 		/// </summary>
 		void RemoveMasks()
 		{
-			model.HolderTaxNumber = model.HolderTaxNumber;
+			model.HolderTaxNumber = Regex.Replace(model.HolderTaxNumber, "[^0-9]", string.Empty);
 			model.Phone = Regex.Replace(model.Phone, "[^0-9]", string.Empty);
 		}
 

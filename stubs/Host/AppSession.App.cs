@@ -36,7 +36,8 @@ namespace PRIBETRO.Stubs.Host
 
         /// <summary>
         /// Starts the app as MainActivity does. Without an address the Api stand-in is started in this process
-        /// (and stopped with the session).
+        /// (and stopped with the session), a new bank that knows no device, so the app gets a new data folder too
+        /// unless PRIBETRO_DATA names one.
         /// </summary>
         public static AppSession Start(string apiAddress = null)
         {
@@ -45,6 +46,11 @@ namespace PRIBETRO.Stubs.Host
             WebApplication api = null;
             if (apiAddress == null)
             {
+                if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PRIBETRO_DATA")))
+                {
+                    Environment.SetEnvironmentVariable("PRIBETRO_DATA", Directory.CreateTempSubdirectory("pribetro-").FullName);
+                }
+
                 api = ApiServer.Start();
                 apiAddress = ApiServer.AddressOf(api);
             }

@@ -310,7 +310,7 @@ namespace PRIBETRO.Stubs.Host
             });
         }
 
-        /// <summary>Opens the side menu (MasterDetailPage.IsPresented).</summary>
+        /// <summary>Opens the side menu (MasterDetailPage.IsPresented) with a swipe, where the app lets it (IsGestureEnabled).</summary>
         public void OpenMenu()
         {
             Do(() =>
@@ -318,10 +318,10 @@ namespace PRIBETRO.Stubs.Host
                 RequireNoAlert();
                 switch (Root())
                 {
-                    case MasterDetailPage masterDetail:
+                    case MasterDetailPage masterDetail when masterDetail.IsGestureEnabled:
                         masterDetail.IsPresented = true;
                         break;
-                    case FlyoutPage flyout:
+                    case FlyoutPage flyout when flyout.IsGestureEnabled:
                         flyout.IsPresented = true;
                         break;
                     default:

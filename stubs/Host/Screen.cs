@@ -145,18 +145,30 @@ namespace PRIBETRO.Stubs.Host
             return null;
         }
 
-        /// <summary>The view whose tap recognizers a tap on <paramref name="e"/> reaches: itself or the nearest parent with one.</summary>
+        /// <summary>
+        /// The view whose tap recognizers a tap on <paramref name="e"/> reaches, as a finger touches the top view
+        /// first: one with recognizers laid over it or over a parent (a later child of the same grid covering its
+        /// cell; the outermost wins), else itself or the nearest parent with one.
+        /// </summary>
         public static View TapTarget(Element e)
         {
+            View found = null;
             for (; e != null && !(e is Page) && !(e is Cell); e = e.Parent)
             {
-                if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
-                {
-                    return view;
-                }
+                var over = e is View under && e.Parent is Grid grid
+                    ? grid.Children.SkipWhile(c => c != under).Skip(1).LastOrDefault(c => c.IsVisible && c.Opacity > 0 && !c.InputTransparent && Covers(c, under) && c.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                    : null;
+                found = over ?? found ?? (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? view : null);
             }
 
-            return null;
+            return found;
+        }
+
+        // Whether the grid cells of the view on top take in the first cell of the view under it.
+        private static bool Covers(View top, View under)
+        {
+            return Grid.GetRow(top) <= Grid.GetRow(under) && Grid.GetRow(under) < Grid.GetRow(top) + Grid.GetRowSpan(top)
+                && Grid.GetColumn(top) <= Grid.GetColumn(under) && Grid.GetColumn(under) < Grid.GetColumn(top) + Grid.GetColumnSpan(top);
         }
 
         public static ListView ListOf(Cell cell)

@@ -92,6 +92,10 @@ namespace PRIBETRO.App.Tests
                 Assert.Contains("primeiro acesso", app.Alert);
                 app.Answer("OK");
                 Assert.IsType<FirstAccess>(app.CurrentPage);
+                app.Back();
+                Assert.True(app.OnMain(() => app.Find<Button>("btnLogin").IsEnabled && app.Find<StackLayout>("stkLoginInfo").IsEnabled));
+                app.Tap("btnLogin");
+                app.Answer("OK");
                 app.Type("txtNewPwd", "nova123");
                 app.Type("txtNewPwdConfirm", "nova12");
                 Assert.False(app.OnMain(() => app.Find<Button>("btnSaveChange").IsEnabled));
@@ -99,6 +103,9 @@ namespace PRIBETRO.App.Tests
                 app.Tap("btnSaveChange");
                 Assert.True(Shows<IndexPage>(app));
                 Assert.Equal("nova123", ApiServer.Store.FindUser(Joao).Password);
+                app.OpenMenu();
+                Assert.DoesNotContain("Extrato", app.Render());
+                Assert.Contains("111.444.777-35", app.Render());
 
                 Menu(app, "Sair");
                 app.Answer("Sim");
@@ -156,6 +163,27 @@ namespace PRIBETRO.App.Tests
                 app.Tap("btnBackToLogin");
                 Assert.IsType<SignIn>(app.CurrentPage);
                 Assert.Equal("390.533.447-05", app.OnMain(() => app.Find<Entry>("txtLogin").Text));
+            }
+        }
+
+        [Fact]
+        public void NewAccountSendsThePickedCountrysCode()
+        {
+            using (var app = TestSession.Start())
+            {
+                app.Tap("btnNewUser");
+                app.Tap("btnSMSTransfer");
+                app.Type("txtToken", "482915");
+                app.Tap("btnValidateToken");
+                app.Tap("Prefix");
+                app.Tap("Estados Unidos");
+                app.Type("txtName", "Carla Nunes");
+                app.Type("txtTaxNumber", "39053344705");
+                app.Type("txtPhoneNumber", "2025550123");
+                app.Tap("btnCreateAccount");
+                Assert.IsType<SMSStatusPage>(app.CurrentPage);
+                Assert.Equal("12025550123", ApiServer.Store.FindUser("39053344705").PhoneNumber);
+                Assert.Equal("12025550123", ApiServer.Store.SentMessages.Last().To);
             }
         }
 
@@ -232,6 +260,10 @@ namespace PRIBETRO.App.Tests
                     Assert.Equal(page, app.CurrentPage.GetType().Name);
                 }
 
+                Menu(app, "TROCAR CONTA");
+                Assert.IsType<Client>(app.CurrentPage);
+                app.Tap("Maria Silva Souza");
+
                 Menu(app, "Sair");
                 Assert.Contains("Deseja realmente sair", app.Alert);
                 app.Answer("Sim");
@@ -239,6 +271,7 @@ namespace PRIBETRO.App.Tests
                 Assert.IsType<Welcome>(app.OnMain(() => App.MasterDetailPage.Detail.Navigation.NavigationStack[0]));
                 Assert.IsType<SignIn>(app.CurrentPage);
                 Assert.False(app.OnMain(() => App.MasterDetailPage.IsGestureEnabled));
+                Assert.Throws<InvalidOperationException>(() => app.OpenMenu());
             }
         }
 
@@ -319,6 +352,11 @@ namespace PRIBETRO.App.Tests
                 Assert.Equal(shown, app.OnMain(() => app.Find<Entry>("txtLogin").Text));
                 Assert.Equal(valid, app.OnMain(() => app.Find<Button>("btnLogin").IsEnabled));
                 Assert.Equal(valid, TextFormatter.TaxNumberValidatior(shown));
+                app.Type("txtPwd", "12345");
+                Assert.False(app.OnMain(() => app.Find<Button>("btnLogin").IsEnabled));
+                app.Type("txtPwd", "123456");
+                app.Type("txtLogin", typed.Substring(1));
+                Assert.False(app.OnMain(() => app.Find<Button>("btnLogin").IsEnabled));
             }
         }
 

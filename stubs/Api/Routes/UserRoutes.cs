@@ -212,7 +212,7 @@ namespace PRIBETRO.Stubs.Api.Routes
                 throw new ApiError("CPF inválido.");
             if (string.IsNullOrEmpty(name))
                 throw new ApiError("Informe o nome completo.");
-            if (phone.Length < 12)
+            if (phone.Length < 11)
                 throw new ApiError("Número de celular inválido.");
             if (s.FindUser(taxNumber) != null)
                 throw new ApiError("Já existe um usuário para este CPF.");

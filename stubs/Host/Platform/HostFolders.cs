@@ -1,5 +1,6 @@
 // Stands in for the Android app's private data folder: PRIBETRO under the user's local data folder, or the folder
-// named by the PRIBETRO_DATA environment variable (tests give each run a fresh one).
+// named by the PRIBETRO_DATA environment variable (tests, and a run that starts its own Api stand-in, give each run
+// a fresh one).
 using System;
 using System.IO;
 

@@ -148,7 +148,7 @@ namespace PRIBETRO.App.Views.User
             taxNumberMask(sender, e);
 
             // Validation runs only when the masked text is complete at 14 characters; shorter text
-            // just clears loginOk and leaves the button state as it was.
+            // clears loginOk and disables the button.
             if (((Entry)sender).Text.Length == 14)
             {
                 if (TextFormatter.TaxNumberValidatior(((Entry)sender).Text.ToString()))
@@ -177,6 +177,7 @@ namespace PRIBETRO.App.Views.User
             else
             {
                 loginOk = false;
+                DisableLoginButton();
             }
         }
 
@@ -203,8 +204,7 @@ namespace PRIBETRO.App.Views.User
         void Password_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Six characters is the only password rule here. A shorter password clears pwdOk
-            // without disabling the button, so the button is disabled again only by the next
-            // change to the login field.
+            // and disables the button.
             if (((Entry)sender).Text.Length >= 6)
             {
                 pwdOk = true;
@@ -217,6 +217,7 @@ namespace PRIBETRO.App.Views.User
             else
             {
                 pwdOk = false;
+                DisableLoginButton();
             }
         }
 
@@ -444,6 +445,7 @@ namespace PRIBETRO.App.Views.User
                                AppMsg.AppAlertDescriptionFirstAccess,
                                AppMsg.APP_AlertActionTextOkay);
 
+                        EnableFront();
                         await Navigation.PushAsync(new FirstAccess(txtPwd.Text));
                     }
 

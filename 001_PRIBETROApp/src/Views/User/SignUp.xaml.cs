@@ -227,7 +227,7 @@ namespace PRIBETRO.App.Views.User
 						CodeActivation = "",
 						BusinessUnitId = this.BusinessUnitId,
                         IP = ipAdressDevice,
-                        PhoneNumber = (this.txtPhoneNumber.Text.Length >= 13 && this.txtPhoneNumber.Text.StartsWith("55")) ? this.txtPhoneNumber.Text : "55" + this.txtPhoneNumber.Text
+                        PhoneNumber = (this.txtPhoneNumber.Text.Length >= 13 && this.txtPhoneNumber.Text.StartsWith("55")) ? this.txtPhoneNumber.Text : Pattern.Prefix.TrimStart('+') + this.txtPhoneNumber.Text
 					});
 
                     // An empty or null reply counts as a transport failure. Any other reply is

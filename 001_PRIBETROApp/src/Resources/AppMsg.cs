@@ -185,7 +185,7 @@ namespace PRIBETRO.App.Resources
         public static string APP0209 => "A vencer";
         public static string APP0210 => "Atrasado";
         public static string APP0212 => "Somente favorecidos com conta bancária podem ser editados.";
-        public static string APP0213 => "Vence hoje";
+        public static string APP0213 => "Vencido";
         public static string APP0214 => "Agendado";
         public static string APP0215 => "Autorizado";
         public static string APP0216 => "Marcar todos";

@@ -117,7 +117,8 @@ namespace PRIBETRO.Stubs.Api.Routes
             var model = new
             {
                 EntryId = e.Id, e.Description, PrincipalValue = Math.Abs(e.Value), PaymentDate = bill?.PaymentDate ?? e.Date,
-                Tags = e.Tags, Status = bill?.Status ?? 5, e.PhoneFavored, e.OperationType
+                Tags = e.Tags, Status = bill?.Status ?? 5, e.PhoneFavored, e.OperationType,
+                ReceiptFileName = Store.IsPaid(bill?.Status ?? 5) ? BillsRoutes.ReceiptUrl(r, "Entry", e.Id) : null
             };
             var images = e.PaymentId == 0 ? new List<PaymentImage>() : s.Images.Where(i => i.NoteId == e.PaymentId).ToList();
             return Http.Ok(new

@@ -30,13 +30,68 @@ namespace PRIBETRO.Stubs.Api.Routes
             Http.Post(app, store, "/Payment/GetSpecificPaymentImage", GetSpecificPaymentImage);
             Http.Post(app, store, "/Receivement/GetReceiveItems", GetReceiveItems);
             Http.Post(app, store, "/Receivement/GetReceiveDetail", GetReceiveDetail);
+            app.MapGet("/Receipt/{kind}/{id}", (RequestDelegate)(ctx => Receipt(ctx, store)));
+        }
+
+        /// <summary>
+        /// Address of the receipt of a paid bill ("Payment") or a settled statement entry ("Entry") on the host the
+        /// app called; the phone opens it in its browser, so the route takes no session.
+        /// </summary>
+        public static string ReceiptUrl(Req r, string kind, long id)
+        {
+            return $"{r.Http.Request.Scheme}://{r.Http.Request.Host}/Receipt/{kind}/{id}";
+        }
+
+        /// <summary>
+        /// The receipt, a small text document built from the paid bill or the settled entry its address names.
+        /// </summary>
+        static Task Receipt(HttpContext ctx, Store store)
+        {
+            var kind = ctx.Request.RouteValues["kind"]?.ToString();
+            long.TryParse(ctx.Request.RouteValues["id"]?.ToString(), out var id);
+            var lines = new List<string>();
+            lock (store)
+            {
+                var bill = kind == "Payment" ? store.ItemsToPay.FirstOrDefault(b => b.Id == id) : null;
+                var entry = kind == "Entry" ? store.Entries.FirstOrDefault(e => e.Id == id) : null;
+                if (entry != null)
+                {
+                    var account = store.Accounts.First(a => a.Id == entry.AccountId);
+                    var paid = entry.PaymentId == 0 ? null : store.ItemsToPay.FirstOrDefault(b => b.Id == entry.PaymentId);
+                    if (paid == null || Store.IsPaid(paid.Status))
+                        lines.AddRange(new[]
+                        {
+                            "Comprovante", entry.Description, entry.Name, entry.Details,
+                            (entry.Value < 0 ? "Débito: " : "Crédito: ") + Math.Abs(entry.Value).ToString("C", Store.PtBr),
+                            "Data: " + entry.Date.ToString("dd/MM/yyyy HH:mm"),
+                            $"Agência {account.BankBranch} - conta {account.BankAccount}-{account.BankAccountDigit}",
+                            paid == null ? null : "Autenticação: " + paid.PaymentAuthentication
+                        });
+                }
+                else if (bill != null && Store.IsPaid(bill.Status))
+                    lines.AddRange(new[]
+                    {
+                        "Comprovante de pagamento", Store.PaymentKinds[bill.Type].Name, bill.Name,
+                        "Valor: " + bill.Value.ToString("C", Store.PtBr),
+                        "Pago em: " + bill.PaymentDate?.ToString("dd/MM/yyyy HH:mm"),
+                        "Autorizado por: " + bill.UserAuthorization,
+                        "Autenticação: " + bill.PaymentAuthentication
+                    });
+            }
+            ctx.Response.ContentType = "text/plain; charset=utf-8";
+            if (lines.Count == 0)
+            {
+                ctx.Response.StatusCode = 404;
+                return ctx.Response.WriteAsync("Comprovante não encontrado.");
+            }
+            return ctx.Response.WriteAsync(string.Join("\n", lines.Where(l => l != null).Distinct()) + "\n");
         }
 
         /// <summary>
         /// Status text of a bill to pay, equal to the AppMsg text BillsToPayList colours it by: APP0215
         /// "Autorizado" (paid), APP0178 "Cancelado", APP0176 "Rejeitado", APP0179 "Erro", APP0361 "Em
-        /// processamento", APP0214 "Agendado" (authorized, not yet due), APP0210 "Atrasado", APP0213 "Vence
-        /// hoje", APP0209 "A vencer".
+        /// processamento", APP0214 "Agendado" (authorized, not yet due), APP0213 "Vencido" (overdue), APP0209 "A
+        /// vencer".
         /// </summary>
         static string PayStatus(ItemToPay b)
         {
@@ -51,7 +106,7 @@ namespace PRIBETRO.Stubs.Api.Routes
                 default:
                     if (b.WasAuthorized)
                         return "Agendado";
-                    return b.DueDate.Date < DateTime.Today ? "Atrasado" : b.DueDate.Date == DateTime.Today ? "Vence hoje" : "A vencer";
+                    return b.DueDate.Date < DateTime.Today ? "Vencido" : "A vencer";
             }
         }
 
@@ -135,14 +190,15 @@ namespace PRIBETRO.Stubs.Api.Routes
             if (b.Type == 2 && details["PeriodCalculation"] == null)
                 details["PeriodCalculation"] = new DateTime(b.DueDate.Year, b.DueDate.Month, 1).AddMonths(-1);
             if (b.Type == 4 && details["JurisdictionDate"] == null)
-                details["JurisdictionDate"] = b.DueDate.AddMonths(-1).ToString("MM/yyyy");
+                details["JurisdictionDate"] = b.DueDate.AddMonths(-1).ToString("MMyyyy");
 
             var model = JsonSerializer.SerializeToNode(new
             {
                 Type = (long)b.Type, TypeDescription = Store.PaymentKinds[b.Type].Name, b.Value, b.DueDate, PaymentId = b.Id,
                 Description = b.Description ?? b.Name, Tags = b.Tags, b.WasAuthorized, b.AuthorizationDate, b.UserAuthorization,
                 b.Status, StatusReasonList = b.StatusReasons, b.PaymentAuthentication, CreationDate = (DateTime?)b.CreationDate,
-                b.CancellationDate, IsScheduled = Store.IsOpen(b.Status) && b.WasAuthorized, IsReceipt = Store.IsPaid(b.Status)
+                b.CancellationDate, IsScheduled = Store.IsOpen(b.Status) && b.WasAuthorized, IsReceipt = Store.IsPaid(b.Status),
+                ReceiptUrl = Store.IsPaid(b.Status) ? ReceiptUrl(r, "Payment", b.Id) : null
             }, Http.Json).AsObject();
             model[Store.PaymentKinds[b.Type].Section] = details;
             return Http.Ok(new { ItemToPayDetails = model });
@@ -190,13 +246,20 @@ namespace PRIBETRO.Stubs.Api.Routes
 
         /// <summary>
         /// Stores the images of a bill (NoteId): an image with a known PaymentImageId is replaced, others are added.
+        /// A retaken photo comes as a new entry beside the stored entry of its slot (NumberImage), flagged
+        /// WasChanged: the new entry replaces that stored image, and the flagged entry itself is not saved.
         /// </summary>
         static object SavePaymentImage(Req r)
         {
             var s = r.Store;
             var group = r.Group();
-            foreach (var image in r.List("Images"))
+            var images = r.List("Images");
+            foreach (var image in images)
             {
+                var flagged = images.Where(i => i.Long("PaymentImageId") != 0 && i.Bool("WasChanged") == true && i.Int("NumberImage") == image.Int("NumberImage"));
+                if (flagged.Contains(image) && images.Any(i => i.Long("PaymentImageId") == 0 && i.Int("NumberImage") == image.Int("NumberImage")))
+                    continue;
+                var id = image.Long("PaymentImageId") != 0 ? image.Long("PaymentImageId") : flagged.Select(i => i.Long("PaymentImageId")).FirstOrDefault();
                 var bill = BillOf(r, image.Long("NoteId"), group);
                 var base64 = image.Str("Base64");
                 try
@@ -207,7 +270,7 @@ namespace PRIBETRO.Stubs.Api.Routes
                 {
                     throw new ApiError("Imagem inválida.");
                 }
-                var stored = s.Images.FirstOrDefault(i => i.Id == image.Long("PaymentImageId") && i.NoteId == bill.Id);
+                var stored = s.Images.FirstOrDefault(i => i.Id == id && i.NoteId == bill.Id);
                 if (stored == null)
                 {
                     if (s.Images.Count(i => i.NoteId == bill.Id) >= 2)
@@ -235,7 +298,8 @@ namespace PRIBETRO.Stubs.Api.Routes
         }
 
         /// <summary>
-        /// Bills to receive by filter, one page (index, size) as a JSON string; TotalValue is the page's sum.
+        /// Bills to receive by filter, one page (index, size) as a JSON string; TotalValue is the page's sum. "A receber"
+        /// (2) is what is neither received nor cancelled, whatever its due date.
         /// </summary>
         static object GetReceiveItems(Req r)
         {
@@ -247,7 +311,7 @@ namespace PRIBETRO.Stubs.Api.Routes
             var to = r.Date("toDate");
 
             var found = r.Store.ItemsToReceive.Where(x => x.PersonGroupId == group.Id
-                    && Store.IsOfKind(kind, x.Status, x.DueDate)
+                    && (kind == 2 ? !Store.IsPaid(x.Status) && x.Status != 7 : Store.IsOfKind(kind, x.Status, x.DueDate))
                     && (x.CustomerName ?? "").Contains(payer, StringComparison.OrdinalIgnoreCase)
                     && InRange(DateOf(x, dateType), from, to))
                 .OrderByDescending(x => DateOf(x, dateType)).ThenByDescending(x => x.Id).ToList();

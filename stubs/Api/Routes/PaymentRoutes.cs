@@ -270,7 +270,7 @@ namespace PRIBETRO.Stubs.Api.Routes
                     {
                         ContributorTaxNumber = Store.Digits(i.Str("ContributorTaxNumber")), PrincipalValue = i.Dec("PrincipalValue"),
                         FineInterestValue = i.Dec("FineInterestValue"), OtherValues = i.Dec("OtherValues"), PaymentCode = i.Str("PaymentCode"),
-                        JurisdictionDate = i.Str("JurisdictionDate")
+                        JurisdictionDate = Store.Digits(i.Str("JurisdictionDate"))
                     };
                     break;
                 case Gare:

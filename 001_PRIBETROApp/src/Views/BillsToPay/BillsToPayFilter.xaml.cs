@@ -60,6 +60,9 @@ namespace PRIBETRO.App.Views.BillsToPay
 
             dtBeginEspecific.Date = filters.FromDate;
             dtEndEspecific.Date = filters.ToDate;
+            DatepickerFromDate = filters.FromDate;
+            DatepickerToDate = filters.ToDate;
+            IndexDatePickerSelected = filters.IndexEspecifcData;
 
             // Indexes 0 to 6 match linkDatePicker1 to linkDatePicker7; any other value leaves the
             // image unchanged.
@@ -147,6 +150,9 @@ namespace PRIBETRO.App.Views.BillsToPay
 
             dtBeginEspecific.Date = filters.FromDate;
             dtEndEspecific.Date = filters.ToDate;
+            DatepickerFromDate = filters.FromDate;
+            DatepickerToDate = filters.ToDate;
+            IndexDatePickerSelected = filters.IndexEspecifcData;
 
             if (filters.IndexEspecifcData == 0)
             {
@@ -327,7 +333,7 @@ namespace PRIBETRO.App.Views.BillsToPay
                 }
                 else
                 {
-                    // Quick-range dates hold today's date until a range strip is tapped.
+                    // Quick-range dates hold the opened filter's dates until a range strip is tapped.
                     fromDate = DatepickerFromDate;
                     toDate = DatepickerToDate;
                 }

@@ -62,6 +62,9 @@ namespace PRIBETRO.App.Views.BillsToReceive
             // switching to exact mode starts from the last filter.
             dtBeginEspecific.Date = filters.FromDate;
             dtEndEspecific.Date = filters.ToDate;
+            DatepickerFromDate = filters.FromDate;
+            DatepickerToDate = filters.ToDate;
+            IndexDatePickerSelected = filters.IndexEspecifcData;
 
             // The saved preset index only picks the strip image. Values outside 0..6 leave the
             // image unset.

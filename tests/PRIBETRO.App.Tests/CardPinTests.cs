@@ -305,11 +305,18 @@ namespace PRIBETRO.App.Tests
                 app.Tap("Ok");
                 Assert.IsType<PRIBETRO.App.Views.Index.Index>(app.CurrentPage);
 
+                app.OpenMenu();
+                app.Tap("PIN offline");
+                app.Type("PINEntry", "5678");
+                app.Tap("btnPrimary");
+                app.Tap("Ok");
+                Assert.IsType<PRIBETRO.App.Views.Index.Index>(app.CurrentPage);
+
                 var file = Path.Combine(Environment.GetEnvironmentVariable("PRIBETRO_DATA"), "FB_Database.db3");
                 using (var db = new SQLite.SQLiteConnection(file))
                 {
                     var row = db.Table<Tables.DeviceInfo>().Single();
-                    Assert.Equal("1234", row.Pin);
+                    Assert.Equal("5678", row.Pin);
                     Assert.False(string.IsNullOrEmpty(row.VendorIdentifier));
                 }
             }

@@ -19,9 +19,12 @@ namespace PRIBETRO.App.Tests
     public class PaymentTests
     {
         // The seeded slips: the condominium boleto (bill 102, R$ 850,00, due today), the energy bill (101,
-        // collection slip of module 10) and the FGTS slip (109, module 11).
+        // collection slip of module 10) and the FGTS slip (109, module 11); a bank slip of R$ 123,45 that the
+        // registry lacks, due 2026-10-15 (factor 1600).
         const string CondoBarcode = "34198166000000850001090038813292938333347000";
         const string CondoLine = "34191090083881329293583333470009816600000085000";
+        const string OtherBarcode = "34191160000000123451090038813292938333347000";
+        const string OtherLine = "34191090083881329293583333470009116000000012345";
         const string EnergyBarcode = "83690000001874500481003040250601202411000100";
         const string EnergyLine = "836900000016874500481005304025060126024110001005";
         const string FgtsBarcode = "85890000001764001791234567890123456100000001";
@@ -80,9 +83,10 @@ namespace PRIBETRO.App.Tests
         }
 
         [Theory]
-        [InlineData(CondoLine, "341 - Itaú Unibanco S.A.", "R$ 850,00", CondoBarcode)]
-        [InlineData(EnergyLine, "Companhia Paulista de Energia", "R$ 187,45", EnergyBarcode)]
-        public void TypedSlipShowsItsRegistryDataAndJoinsTheQueue(string line, string issuer, string total, string barcode)
+        [InlineData(CondoLine, "341 - Itaú Unibanco S.A.", "R$ 850,00", CondoBarcode, null)]
+        [InlineData(EnergyLine, "Companhia Paulista de Energia", "R$ 187,45", EnergyBarcode, null)]
+        [InlineData(OtherLine, "341 - Itaú Unibanco S.A.", "R$ 123,45", OtherBarcode, "15/10/2026")]
+        public void TypedSlipShowsItsRegistryDataAndJoinsTheQueue(string line, string issuer, string total, string barcode, string due)
         {
             using (var app = OpenPayments())
             {
@@ -90,6 +94,7 @@ namespace PRIBETRO.App.Tests
                 Assert.IsType<ResumeBoleto>(app.CurrentPage);
                 Assert.True(app.WaitUntil(() => app.Render().Contains(issuer)));
                 Assert.Contains(total, app.Render());
+                Assert.Contains(due ?? "", app.Render());
 
                 ConfirmSlip(app);
                 Assert.IsType<Finalization>(app.CurrentPage);
@@ -126,6 +131,9 @@ namespace PRIBETRO.App.Tests
                 Assert.IsType<ResumeBoleto>(app.CurrentPage);
                 Assert.True(app.WaitUntil(() => app.Render().Contains("341 - Itaú Unibanco S.A.")));
                 Assert.Contains("34191.09008 38813.292935 83333.470009 8 16600000085000", app.Render());
+                app.Back();
+                Assert.IsType<PaymentPage>(app.CurrentPage);
+                Assert.False(app.Closed);
             }
         }
 

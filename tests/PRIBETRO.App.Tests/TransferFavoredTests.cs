@@ -87,6 +87,16 @@ namespace PRIBETRO.App.Tests
             {
                 app.Tap("Ver favorecidos");
                 app.Tap("newFavored.png");
+                app.Type("txtSearchTaxNumber", "123");
+                app.Tap("btnCreate");
+                Assert.DoesNotContain("(carregando…)", app.Render());
+                app.Type("txtSearchTaxNumber", "28643159042");
+                app.Tap("btnCreate");
+                Assert.Contains("Favorecido cadastrado com sucesso", app.Alert);
+                app.Answer("Não");
+                Assert.Equal("Rafael Mendes Costa", Api.Favoreds.Single(f => f.TaxNumber == "28643159042").Name);
+
+                app.Tap("newFavored.png");
                 app.Type("txtSearchTaxNumber", "39053344705");
                 Assert.Equal("390.533.447-05", app.Find<Entry>("txtSearchTaxNumber").Text);
                 app.Tap("btnCreate");
@@ -161,6 +171,27 @@ namespace PRIBETRO.App.Tests
                 Assert.Equal(18800.40m, Balance(2));
                 var bill = Api.ItemsToPay.Last();
                 Assert.Equal((3, 50m, 5, "Aluguel"), (bill.Type, bill.Value, bill.Status, bill.Description));
+            }
+        }
+
+        [Fact]
+        public void TransferToAFavoredFoundByPhoneNeedsAnAccountHolderWithThatPhone()
+        {
+            using (var app = OpenTransfers("Paulo Mendes;(11) 97654-3210"))
+            {
+                app.Tap("Ver favorecidos");
+                app.Tap("Paulo Mendes");
+                app.Tap("btnTransfer");
+                app.Type("txtValue", "5000");
+                app.Tap("btnTransfer");
+                Authorize(app);
+                Assert.Contains("Não encontramos uma conta no banco para este favorecido.", app.Alert);
+                app.Answer("OK");
+
+                Api.Users.Single(u => u.UserId == 2).PhoneNumber = "5511976543210";
+                app.Tap("btnAuthorize");
+                Assert.IsType<Index>(app.CurrentPage);
+                Assert.Equal(18800.40m, Balance(2));
             }
         }
 
@@ -255,6 +286,7 @@ namespace PRIBETRO.App.Tests
         [InlineData("11955554444", "(11) 9 5555-4444", true)]
         [InlineData("1155554444", "(11) 5 5554-444", false)]
         [InlineData("11855554444", "(11) 8 5555-4444", false)]
+        [InlineData("", "", false)]
         public void InviteNeedsAMobileNumber(string typed, string shown, bool proceeds)
         {
             using (var app = OpenTransfers())

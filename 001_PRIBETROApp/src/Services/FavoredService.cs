@@ -28,8 +28,8 @@ namespace PRIBETRO.App.Services
         public static async Task<JsonNewFavored> SaveFavoredAsync(FavoredModel favoredModel)
         {
             // Strips the dots the input mask puts in the account number, e.g. "12.345" becomes
-            // "12345"; a null BankAccount throws here.
-            favoredModel.BankAccount = favoredModel.BankAccount.Replace(".", ""); //Removendo pontos da conta-corrente que vem da máscara.
+            // "12345"; a favored without a bank account (by CPF or phone) keeps its null.
+            favoredModel.BankAccount = favoredModel.BankAccount?.Replace(".", ""); //Removendo pontos da conta-corrente que vem da máscara.
             // Login, person group and IP are set on the caller's model, so the passed object is
             // changed.
             favoredModel.UseIpAddress = IPProvider.IP;

@@ -313,12 +313,13 @@ namespace PRIBETRO.Stubs.Api.Routes
         }
 
         /// <summary>
-        /// A bank slip's due date: its factor (digits 6-9) counts days from 1997-10-07; a collection slip has none.
+        /// A bank slip's due date: its factor (digits 6-9) restarted at 1000 on 2025-02-22 and counts days from
+        /// there; a collection slip has none.
         /// </summary>
         static DateTime? BarcodeDueDate(string barcode)
         {
             var factor = int.Parse(barcode.Substring(5, 4), CultureInfo.InvariantCulture);
-            return barcode[0] == '8' || factor == 0 ? null : new DateTime(1997, 10, 7).AddDays(factor);
+            return barcode[0] == '8' || factor == 0 ? null : new DateTime(2025, 2, 22).AddDays(factor - 1000);
         }
     }
 }

@@ -229,6 +229,10 @@ namespace PRIBETRO.Stubs.Api.Routes
             var identifier = r.Str("Identifier");
             if (!string.IsNullOrEmpty(identifier) && s.ItemsToPay.Any(b => b.PersonGroupId == group.Id && b.Details?["Identifier"]?.ToString() == identifier))
                 throw new ApiError("Esta transferência já foi enviada.");
+            // An account holder without a tax number is found by phone, as the app finds such a favored.
+            var to = paymentType == 3 ? s.PersonGroups.FirstOrDefault(g => !string.IsNullOrEmpty(favored.TaxNumber) ? g.TaxNumber == favored.TaxNumber
+                : s.Users.Any(u => u.PhoneNumber == favored.PhoneNumber && u.Groups.Any(m => m.PersonGroupId == g.Id)))
+                ?? throw new ApiError("Não encontramos uma conta no banco para este favorecido.") : null;
             if (!group.PaymentTypesWithoutToken.Contains(paymentType))
                 s.UseToken(r.User, group.Id, r.Str("Token"));
 
@@ -240,7 +244,6 @@ namespace PRIBETRO.Stubs.Api.Routes
             if (payNow && value + fee > account.Balance)
                 throw new ApiError("Saldo insuficiente.");
 
-            var to = paymentType == 3 ? s.PersonGroups.First(g => g.TaxNumber == favored.TaxNumber) : null;
             var details = paymentType == 0
                 ? new JsonObject
                 {

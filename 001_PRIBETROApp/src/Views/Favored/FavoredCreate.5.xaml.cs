@@ -23,8 +23,7 @@ namespace PRIBETRO.App.Views.Favored
             // Strips every non-digit, so "123.456.789-01" becomes "12345678901".
             string taxOnlyNumbers = Regex.Replace(txtSearchTaxNumber.Text, @"[^\d]", "");
 
-            // Only 11 or 14 digits start a lookup; any other length returns silently without
-            // re-enabling the content.
+            // Only 11 or 14 digits start a lookup; any other length only re-enables the content.
             if (taxOnlyNumbers.Length == 11 || taxOnlyNumbers.Length == 14)
             {
 
@@ -36,6 +35,8 @@ namespace PRIBETRO.App.Views.Favored
                     ValidateGetFavoredByTaxNumberAsync(x.Result, taxOnlyNumbers);
                 });
             }
+            else
+                EnableContent();
         }
 
         async private void ValidateGetFavoredByTaxNumberAsync(JsonFavoredModel jsonObject, string taxOnlyNumbers)

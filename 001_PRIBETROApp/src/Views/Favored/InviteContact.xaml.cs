@@ -47,6 +47,7 @@ namespace PRIBETRO.App.Views.Favored
             if (favored.Number == "Número cadastrado incorretamente" || favored.Number == "Número não cadastrado")
             {
                 favored.Number = string.Empty;
+                lblNumber.Text = string.Empty;
                 lblPhoneDesc.IsVisible = true;
                 phoneEntry.IsVisible = true;
             }

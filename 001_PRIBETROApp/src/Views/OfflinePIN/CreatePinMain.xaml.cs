@@ -68,7 +68,9 @@ namespace PRIBETRO.App.Views.OfflinePIN
                 tabela.VersionNumber = deviceInfo.GetVersion();
                 tabela.VendorIdentifier = deviceInfo.GetVendorIdentifier();
                 tabela.Pin = PINEntry.Text;
-                new SqLiteManager().Insert(tabela);
+                var db = new SqLiteManager();
+                db._Connection.CreateTable<DeviceInfo>();
+                db._Connection.InsertOrReplace(tabela);
 
                 // The form is disabled before the modal is added, so the PIN field and button
                 // cannot be used again while the confirmation is shown.

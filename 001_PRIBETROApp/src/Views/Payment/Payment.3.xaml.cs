@@ -264,9 +264,6 @@ namespace PRIBETRO.App.Views.Payment
                                 var infos = await BarcodeInfos.GetAsync(code);
                                 if (infos.Success)
                                 {
-                                    // Pops back to the root before pushing the slip page, so the
-                                    // scanner page is not left on the stack under the result.
-                                    await Navigation.PopToRootAsync();
                                     await Navigation.PushAsync(new ResumeBoleto(infos.JsonContent));
                                 }
                                 else

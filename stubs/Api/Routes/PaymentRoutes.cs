@@ -278,7 +278,7 @@ namespace PRIBETRO.Stubs.Api.Routes
                     {
                         ContributorTaxNumber = Store.Digits(i.Str("ContributorTaxNumber")), PrincipalValue = i.Dec("PrincipalValue"),
                         CodeRevenue = i.Str("CodeRevenue"), StateRegistration = i.Str("StateRegistration"), ActiveDebit = i.Str("ActiveDebit"),
-                        NumberReference = i.Str("ReferenceNumber"), QuoteNumberNotification = i.Str("QuoteNumberNotification"),
+                        NumberReference = Store.Digits(i.Str("ReferenceNumber")), QuoteNumberNotification = i.Str("QuoteNumberNotification"),
                         FineValue = i.Dec("FineValue"), InterestValue = i.Dec("InterestValue")
                     };
                     break;

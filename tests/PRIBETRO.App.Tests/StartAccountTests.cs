@@ -137,25 +137,31 @@ namespace PRIBETRO.App.Tests
             }
         }
 
+        /// <summary>New account from the SMS transfer's token, with the phone in the picked country.</summary>
+        static AppSession SignUpBySms(string country, string phone)
+        {
+            var app = TestSession.Start();
+            app.Tap("btnNewUser");
+            app.Tap("btnSMSTransfer");
+            app.Type("txtToken", "482915");
+            app.Tap("btnValidateToken");
+            Assert.IsType<SignUp>(app.CurrentPage);
+            app.Tap("Prefix");
+            Assert.IsType<CountryCodes>(app.CurrentPage);
+            app.Tap(country);
+            app.Type("txtName", "Carla Nunes");
+            app.Type("txtTaxNumber", "39053344705");
+            app.Type("txtPhoneNumber", phone);
+            app.Tap("btnCreateAccount");
+            Assert.IsType<SMSStatusPage>(app.CurrentPage);
+            return app;
+        }
+
         [Fact]
         public void NewAccountBySmsCreatesTheUserAndCreditsTheWaitingTransfer()
         {
-            using (var app = TestSession.Start())
+            using (var app = SignUpBySms("Brasil", "11988887777"))
             {
-                app.Tap("btnNewUser");
-                app.Tap("btnSMSTransfer");
-                app.Type("txtToken", "482915");
-                app.Tap("btnValidateToken");
-                Assert.IsType<SignUp>(app.CurrentPage);
-                app.Tap("Prefix");
-                Assert.IsType<CountryCodes>(app.CurrentPage);
-                app.Tap("Brasil");
-                app.Type("txtName", "Carla Nunes");
-                app.Type("txtTaxNumber", "39053344705");
-                app.Type("txtPhoneNumber", "11988887777");
-                app.Tap("btnCreateAccount");
-                Assert.IsType<SMSStatusPage>(app.CurrentPage);
-
                 var user = ApiServer.Store.FindUser("39053344705");
                 Assert.Equal("5511988887777", user.PhoneNumber);
                 var group = user.Groups.Single().PersonGroupId;
@@ -169,19 +175,8 @@ namespace PRIBETRO.App.Tests
         [Fact]
         public void NewAccountSendsThePickedCountrysCode()
         {
-            using (var app = TestSession.Start())
+            using (var app = SignUpBySms("Estados Unidos", "2025550123"))
             {
-                app.Tap("btnNewUser");
-                app.Tap("btnSMSTransfer");
-                app.Type("txtToken", "482915");
-                app.Tap("btnValidateToken");
-                app.Tap("Prefix");
-                app.Tap("Estados Unidos");
-                app.Type("txtName", "Carla Nunes");
-                app.Type("txtTaxNumber", "39053344705");
-                app.Type("txtPhoneNumber", "2025550123");
-                app.Tap("btnCreateAccount");
-                Assert.IsType<SMSStatusPage>(app.CurrentPage);
                 Assert.Equal("12025550123", ApiServer.Store.FindUser("39053344705").PhoneNumber);
                 Assert.Equal("12025550123", ApiServer.Store.SentMessages.Last().To);
             }

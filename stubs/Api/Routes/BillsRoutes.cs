@@ -1,4 +1,4 @@
-// Stand-in for the bank's REST API: bills to pay (list, details, cancel, tags, images) and bills to receive.
+// Stand-in for the bank's REST API: bills to pay (list, details, cancel, tags, images), bills to receive and the receipts of paid records.
 using System.Text.Json;
 using System.Text.Json.Nodes;
 

@@ -201,11 +201,8 @@ namespace PRIBETRO.App.Views.User
                 if (user.Success)
                 {
                     // The menu is rebuilt without the items the group may not see, then its labels are set again.
-                    var menu = App.MasterDetailPage.Master as Index.MenuPage;
-                    MessagingCenter.Send(menu, "MenuItemRemoved", await NavigatorHelper.GetItemsInMenuToRemove(LoginProvider.PersonGroups[0].PersonGroupId.Value));
-                    MessagingCenter.Send(menu, "LoginSetted", LoginProvider.SocialSecurity);
-                    MessagingCenter.Send(menu, "NameSetted", LoginProvider.Name);
-                    MessagingCenter.Send(menu, "PersonGroupSetted");
+                    MessagingCenter.Send(App.MasterDetailPage.Master as Index.MenuPage, "MenuItemRemoved", await NavigatorHelper.GetItemsInMenuToRemove(LoginProvider.PersonGroups[0].PersonGroupId.Value));
+                    SignIn.SetMenuPageLoginLabels();
 
                     // Compares a localized message, lowercased, to a fixed value; when they are
                     // equal, the terms-of-service check is skipped.

@@ -555,7 +555,7 @@ namespace PRIBETRO.App.Views.User
             isUserRememberVisible = !isUserRememberVisible;
         }
 
-        void SetMenuPageLoginLabels()
+        internal static void SetMenuPageLoginLabels()
         {
             MessagingCenter.Send(App.MasterDetailPage.Master as MenuPage,
                 "LoginSetted", LoginProvider.SocialSecurity);

@@ -90,6 +90,11 @@ namespace PRIBETRO.App.Tests
                 app.Type("txtSearchTaxNumber", "123");
                 app.Tap("btnCreate");
                 Assert.DoesNotContain("(carregando…)", app.Render());
+                app.Tap("phoneSearch");
+                app.Type("txtPhoneNumberX", "2199");
+                app.Tap("btnCreate");
+                Assert.DoesNotContain("(carregando…)", app.Render());
+                app.Tap("cpfSearch");
                 app.Type("txtSearchTaxNumber", "28643159042");
                 app.Tap("btnCreate");
                 Assert.Contains("Favorecido cadastrado com sucesso", app.Alert);

@@ -152,6 +152,7 @@ namespace PRIBETRO.App.Views.Favored
 
                 var justNumbers = TextFormatter.RemovePhoneMask(txtPhoneNumberX.Text);
 
+                // Only 11 or more digits start a lookup; a shorter number only re-enables the content.
                 if (justNumbers.Length >= 11)
                 {
                     // An 11-digit number without the leading 55 gets it prepended, so 11987654321
@@ -165,6 +166,8 @@ namespace PRIBETRO.App.Views.Favored
                         ValidateGetFavoredByPhoneNumberAsync(x.Result, justNumbers);
                     });
                 }
+                else
+                    EnableContent();
             }
             catch (Exception ex)
             {

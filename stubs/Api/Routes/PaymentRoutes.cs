@@ -96,17 +96,9 @@ namespace PRIBETRO.Stubs.Api.Routes
         {
             r.Group();
             var actual = r.Date("actualDate") ?? DateTime.Now;
-            var expected = actual.Date;
-            if (!IsBusinessDay(expected) || actual.TimeOfDay >= r.Store.PaymentCutOff)
-            {
-                do
-                    expected = expected.AddDays(1);
-                while (!IsBusinessDay(expected));
-            }
+            var expected = Store.BusinessDay(actual.TimeOfDay >= r.Store.PaymentCutOff ? actual.Date.AddDays(1) : actual.Date);
             return Http.Ok(new { ExpectedDatePayment = expected });
         }
-
-        static bool IsBusinessDay(DateTime day) => day.DayOfWeek != DayOfWeek.Saturday && day.DayOfWeek != DayOfWeek.Sunday;
 
         /// <summary>
         /// Pays the queued payments of each kind. A token is required when a kind paid here needs one in this

@@ -2,6 +2,7 @@
 // their SynchronizationContext, so the app's async handlers continue on it after each await.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Threading;
 
 namespace PRIBETRO.Stubs.Host.Platform
@@ -16,12 +17,14 @@ namespace PRIBETRO.Stubs.Host.Platform
         private readonly Thread thread;
         private bool waiting;
         private int operations;
+        private int requests;
         private long lastActivity;
 
         private MainThread()
         {
             thread = new Thread(Loop) { IsBackground = true, Name = "main" };
             thread.Start();
+            DiagnosticListener.AllListeners.Subscribe(new HttpRequests(this));
         }
 
         public static MainThread Instance => instance.Value;
@@ -141,7 +144,7 @@ namespace PRIBETRO.Stubs.Host.Platform
         }
 
         /// <summary>
-        /// Waits until nothing is queued, no async void handler is running (unless <paramref name="userTurn"/> says
+        /// Waits until nothing is queued, no HTTP request is out, no async void handler is running (unless <paramref name="userTurn"/> says
         /// the app waits for the user, e.g. an open alert) and this has held for a short quiet time.
         /// </summary>
         public bool WaitIdle(int timeoutMs, Func<bool> userTurn)
@@ -153,7 +156,7 @@ namespace PRIBETRO.Stubs.Host.Platform
                 while (true)
                 {
                     long now = Environment.TickCount64;
-                    bool idle = waiting && queue.Count == 0 && (operations <= 0 || userTurn());
+                    bool idle = waiting && queue.Count == 0 && requests <= 0 && (operations <= 0 || userTurn());
                     if (idle && now - lastActivity >= quietMs)
                     {
                         return true;
@@ -166,6 +169,56 @@ namespace PRIBETRO.Stubs.Host.Platform
 
                     Monitor.Wait(gate, (int)Math.Min(idle ? quietMs : 50, deadline - now));
                 }
+            }
+        }
+
+        private void RequestCounted(int change)
+        {
+            lock (gate)
+            {
+                requests += change;
+                lastActivity = Environment.TickCount64;
+                Monitor.PulseAll(gate);
+            }
+        }
+
+        // An HTTP request out (the app's RestService awaits it in a Task that no async void counts): while one is
+        // on its way, the app is busy, not idle.
+        private sealed class HttpRequests : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            private readonly MainThread owner;
+
+            public HttpRequests(MainThread owner)
+            {
+                this.owner = owner;
+            }
+
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                {
+                    listener.Subscribe(this);
+                }
+            }
+
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                {
+                    owner.RequestCounted(1);
+                }
+                else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                {
+                    owner.RequestCounted(-1);
+                }
+            }
+
+            public void OnCompleted()
+            {
+            }
+
+            public void OnError(Exception error)
+            {
             }
         }
 

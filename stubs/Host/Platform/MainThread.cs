@@ -65,7 +65,6 @@ namespace PRIBETRO.Stubs.Host.Platform
             return this;
         }
 
-        // Called by AsyncVoidMethodBuilder: an async void handler started / finished on this context.
         /// <summary>
         /// A new app starts: handlers of the one before that still wait (on an alert nobody answers) no longer count.
         /// </summary>
@@ -77,6 +76,7 @@ namespace PRIBETRO.Stubs.Host.Platform
             }
         }
 
+        // Called by AsyncVoidMethodBuilder: an async void handler started / finished on this context.
         public override void OperationStarted()
         {
             lock (gate)

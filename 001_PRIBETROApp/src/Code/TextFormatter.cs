@@ -273,11 +273,11 @@ namespace PRIBETRO.App.Code
 
             if (lenght == 11)
             {
-                // Parsing to long drops leading zeros, so "01234567890" is shown as
-                // "12.345.678-90", while "12345678901" is shown as "123.456.789-01".
+                // Zero placeholders keep leading zeros, so "01234567890" is shown as
+                // "012.345.678-90", while "12345678901" is shown as "123.456.789-01".
                 long lPhoneOut = Convert.ToInt64(phoneOut);
 
-                return String.Format("{0:### ### ###-##}", lPhoneOut).Replace(" ", ".");
+                return String.Format("{0:000 000 000-00}", lPhoneOut).Replace(" ", ".");
             }
             else
             {

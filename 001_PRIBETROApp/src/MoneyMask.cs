@@ -29,7 +29,14 @@ namespace PRIBETRO.App
             // Unsubscribed while Text is rewritten, so the assignment does not re-enter this
             // handler; Task.Yield lets the resulting change pass before subscribing again.
             entry.TextChanged -= OnEntryTextChanged;
-            entry.Text = SetMask(args.NewTextValue, entry);
+            try
+            {
+                entry.Text = SetMask(args.NewTextValue, entry);
+            }
+            catch (System.FormatException)
+            {
+                entry.Text = args.OldTextValue;
+            }
             await Task.Yield();
             entry.TextChanged += OnEntryTextChanged;
         }
@@ -70,7 +77,7 @@ namespace PRIBETRO.App
                     textFinal = "0,0" + textFinal;
             }
 
-            var value = decimal.Parse(textFinal, cultureInfo);
+            var value = decimal.Parse(textFinal.Replace(",", cultureInfo.NumberFormat.NumberDecimalSeparator), cultureInfo);
             entry.Value = value;
             return NumberFormatInfo.CurrentInfo.CurrencySymbol + string.Format("{0:N2}", value);           
         }

@@ -47,14 +47,14 @@ namespace PRIBETRO.App
             }
             // A missing "%" means the user erased it, so one more character is dropped. Backspace
             // on "12,34%" gives "12,3" and then "1,23%".
-            if (!newText.Contains("%"))
+            if (!newText.Contains("%") && args.OldTextValue != null && args.OldTextValue.Contains("%"))
             {
                 newText = newText.Remove(newText.Length - 1);
             }
             // More than 6 characters restores the previous text.
             if (newText.Length > 6)
             {
-                entry.Value = decimal.Parse(args.OldTextValue.Replace(".", "").Replace(",", "").Replace("%", ""), cultureInfo);
+                entry.Value = decimal.Parse(args.OldTextValue.Replace(".", "").Replace(",", "").Replace("%", ""), cultureInfo) / 100;
                 return args.OldTextValue;
             }
 
@@ -74,15 +74,19 @@ namespace PRIBETRO.App
             {
                 if (i == count)
                 {
-                    result = "," + result;
+                    result = cultureInfo.NumberFormat.NumberDecimalSeparator + result;
                 }
                 result = newTextValue[i - 1].ToString() + result;
 
             }
-            // Two digits get a leading zero: "45" becomes "0,45".
+            // Two digits get a leading zero: "45" becomes "0,45", and one digit "5" becomes "0,05".
             if (teste.Length == 2)
             {
-                result = "0," + result;
+                result = "0" + cultureInfo.NumberFormat.NumberDecimalSeparator + result;
+            }
+            else if (teste.Length == 1)
+            {
+                result = "0" + cultureInfo.NumberFormat.NumberDecimalSeparator + "0" + result;
             }
             number = Decimal.Parse(result, cultureInfo);
             entry.Value = number;

@@ -67,7 +67,19 @@ namespace PRIBETRO.App
             }
             else
             {
-                // Each non-empty tag appends a new label rather than replacing an earlier one.
+                control.IsVisible = true;
+
+                // A non-empty tag updates the existing label, or appends one if none exists yet.
+                foreach (var child in ((StackLayout)control.Content).Children)
+                {
+                    var existing = child as Label;
+                    if (existing != null)
+                    {
+                        existing.Text = target;
+                        return;
+                    }
+                }
+
                 var label = new Label() { 
                     LineBreakMode = LineBreakMode.TailTruncation, 
                     Text = target, 

@@ -100,8 +100,8 @@ namespace PRIBETRO.App.Views.Authorizations
         }
 
         /// <summary>
-        /// This constructor sets no field that Handle_Click_SaveTransactions tests, so the confirm
-        /// button starts no request for a page built this way.
+        /// This constructor sets only the payee, so the confirm button sends the page to
+        /// RunDeleteFavored.
         /// </summary>
         public AuthorizeTransactions(FavoredModel favored, string action)
         {
@@ -197,7 +197,7 @@ namespace PRIBETRO.App.Views.Authorizations
 
         /// <summary>
         /// Checks the sources in a fixed order: ItemsToAuthorize, boleto, DARF, payment items,
-        /// pre-transfer, then transfer. The first non-null one wins, so the order matters when a
+        /// pre-transfer, transfer, then payee. The first non-null one wins, so the order matters when a
         /// constructor sets more than one field.
         /// </summary>
         async void Handle_Click_SaveTransactions(object sender, EventArgs e)
@@ -232,6 +232,8 @@ namespace PRIBETRO.App.Views.Authorizations
                     RunPreInternalTransfer();
                 else if (NewTransfer != null)
                     RunCreateTransfer("");
+                else if (Favored != null)
+                    RunDeleteFavored();
             }
         }
 
@@ -466,7 +468,7 @@ namespace PRIBETRO.App.Views.Authorizations
         }
 
         /// <summary>
-        /// Nothing on this page calls this method.
+        /// Called from the confirm click when only a payee has been set.
         /// </summary>
         async void RunDeleteFavored()
         {

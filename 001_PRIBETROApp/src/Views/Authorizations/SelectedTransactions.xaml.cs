@@ -147,17 +147,21 @@ namespace PRIBETRO.App.Views.Authorizations
             // Each sender is looked up with SingleOrDefault on the exact page type. It is null
             // when that page is not on the navigation stack, and it throws if two instances are
             // stacked.
-            MessagingCenter.Send<BillsToPayList, ItemToPayModel>(
-                (BillsToPayList)Navigation.NavigationStack.SingleOrDefault(x => x.GetType() == typeof(BillsToPayList)),
-                "SelectedBills",
-                itemToRemove);
+            BillsToPayList billsToPayList = (BillsToPayList)Navigation.NavigationStack.SingleOrDefault(x => x.GetType() == typeof(BillsToPayList));
+            if (billsToPayList != null)
+                MessagingCenter.Send<BillsToPayList, ItemToPayModel>(
+                    billsToPayList,
+                    "SelectedBills",
+                    itemToRemove);
 
             // This message goes out after the one for the bill list. A subscriber to each page
             // type receives the item.
-            MessagingCenter.Send<BillsToPaySummary, ItemToPayModel>(
-                (BillsToPaySummary)Navigation.NavigationStack.SingleOrDefault(x => x.GetType() == typeof(BillsToPaySummary)),
-                "SelectedBills",
-                itemToRemove);
+            BillsToPaySummary billsToPaySummary = (BillsToPaySummary)Navigation.NavigationStack.SingleOrDefault(x => x.GetType() == typeof(BillsToPaySummary));
+            if (billsToPaySummary != null)
+                MessagingCenter.Send<BillsToPaySummary, ItemToPayModel>(
+                    billsToPaySummary,
+                    "SelectedBills",
+                    itemToRemove);
 
             // Only the empty-state check runs here, and the item is never removed from the
             // collection on this page. The empty message appears only after a receiver of the

@@ -145,6 +145,11 @@ namespace PRIBETRO.App.Views.BillsToPay
                 radioFilterType.OnItemRadioTypeCheckedChanged(radiobtnOpenFilterEspecific, null);
                 radiobtnOpenFilterEspecific_Clicked(radiobtnOpenFilterEspecific, null);
             }
+            else
+            {
+                radioFilterType.OnItemRadioTypeCheckedChanged(radioOpenFilterSimple, null);
+                radioOpenFilterSimple_Clicked(radioOpenFilterSimple, null);
+            }
 
             pickerByDate.SetSelectedItem(FilterSelectPicker.GetFilterByDateItems().First(x => (int)x.Value == filters.DateType).Key.ToString());
 
@@ -188,6 +193,8 @@ namespace PRIBETRO.App.Views.BillsToPay
 
             if (filters.Tags != null && filters.Tags.Count > 0)
             {
+                stkTagsSelect.Children.Clear();
+                tags = new List<string>();
                 foreach (var tag in filters.Tags)
                 {
                     if (tags == null)

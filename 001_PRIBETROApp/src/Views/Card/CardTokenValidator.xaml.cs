@@ -148,10 +148,10 @@ namespace PRIBETRO.App.Views.Card
                         }
                         else
                         {
-                            // ActivateCard is async void and is not awaited, so EnableFront runs
-                            // before activation finishes, and its errors do not reach the catch
-                            // below.
+                            // ActivateCard is async void and is not awaited; it handles its own
+                            // errors and re-enables the page when it finishes.
                             ActivateCard();
+                            return;
                         }
                     }
                     else
@@ -163,8 +163,8 @@ namespace PRIBETRO.App.Views.Card
                 {
                     await DisplayAlert(AppMsg.APP_AlertTitleError, AppMsg.BindCardErrorMessage, AppMsg.APP_AlertActionTextOkay);
                 }
-                // Runs after both success and failure, so the page is usable again when the user
-                // comes back from the pushed page.
+                // Runs after both success and failure (activation re-enables the page itself), so
+                // the page is usable again when the user comes back from the pushed page.
                 EnableFront();
             }
             else
@@ -264,11 +264,11 @@ namespace PRIBETRO.App.Views.Card
 
         private JsonValidateCardToken MapValidateCardToken()
         {
-            // On the token-received path the card number comes from the visible field; otherwise
-            // the model card number is used, since that field is hidden.
+            // On the token-received path, or without a model, the card number comes from the
+            // visible field; otherwise the model card number is used, since that field is hidden.
             return new JsonValidateCardToken
             {
-                IdentifierCard = isReceivedToken ? txtIdentifier.Text : model.IdentifierCard,
+                IdentifierCard = isReceivedToken || model == null ? txtIdentifier.Text : model.IdentifierCard,
                 VerificationCode = txtToken.Text
             };
         }
@@ -354,15 +354,23 @@ namespace PRIBETRO.App.Views.Card
 
         private async void ActivateCard()
         {
-            var json = await CardService.ActivateCard(new JsonActivateCard { IdentifierCard = model.IdentifierCard });
-            if (!json.Success)
+            try
             {
-                await DisplayAlert(AppMsg.APP_AlertTitleError, AppMsg.ActivateCardErrorMessage + " " + json.Message, AppMsg.APP_AlertActionTextOkay);
+                var json = await CardService.ActivateCard(new JsonActivateCard { IdentifierCard = model.IdentifierCard });
+                if (!json.Success)
+                {
+                    await DisplayAlert(AppMsg.APP_AlertTitleError, AppMsg.ActivateCardErrorMessage + " " + json.Message, AppMsg.APP_AlertActionTextOkay);
+                }
+                else
+                {
+                    await Navigation.PushAsync(new CreatePassword(model));
+                }
             }
-            else
+            catch (Exception)
             {
-                await Navigation.PushAsync(new CreatePassword(model));
+                await DisplayAlert(AppMsg.APP_AlertTitleError, AppMsg.ActivateCardErrorMessage, AppMsg.APP_AlertActionTextOkay);
             }
+            EnableFront();
         }
 
         private async Task<JsonBase> GetCardByIdentifierAsync()

@@ -229,6 +229,9 @@ namespace PRIBETRO.App.Tests
                 app.Type("txtNewPwdConfirm", "abc123");
                 app.Tap("btnSaveChange");
                 Assert.True(app.WaitUntil(() => app.CurrentPage is CreateCardPassword));
+                app.Type("txtNewPwd", "13");
+                app.Type("txtNewPwdConfirm", "13");
+                Assert.False(app.OnMain(() => app.Find<Button>("btnSaveChange").IsEnabled));
                 app.Type("txtNewPwd", "1357");
                 app.Type("txtNewPwdConfirm", "1357");
                 app.Tap("btnSaveChange");

@@ -54,7 +54,15 @@ namespace PRIBETRO.App.Views.Card
             activeIndicator.Text = AppMsg.APP0026;
             tooltipCreateCardPassword.Text = AppMsg.CreateCardPasswordMessage;
 
-            var pinCardModel = await GetPinCardActiveAsync();
+            Models.Card.PinCardModel pinCardModel = null;
+            try
+            {
+                pinCardModel = await GetPinCardActiveAsync();
+            }
+            catch (Exception)
+            {
+                pinCardModel = null;
+            }
 
             // Any active PIN makes this a change rather than a first creation; GetMessage reads
             // this flag to pick its wording.
@@ -155,9 +163,9 @@ namespace PRIBETRO.App.Views.Card
 
         void NewPasswordConfirm_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // The button is enabled only when both fields are equal and non-empty. Length is not
-            // checked here; MaxLength only caps it.
-            if (txtNewPwd.Text == txtNewPwdConfirm.Text && !string.IsNullOrEmpty(txtNewPwd.Text))
+            // The button is enabled only when both fields are equal, non-empty and exactly
+            // _RequiredPinLength long.
+            if (txtNewPwd.Text == txtNewPwdConfirm.Text && !string.IsNullOrEmpty(txtNewPwd.Text) && txtNewPwd.Text.Length == _RequiredPinLength)
             {
                 tooltipCreateCardPassword.Text = AppMsg.CreateCardPasswordMessage;
 

@@ -59,9 +59,9 @@ namespace PRIBETRO.App.Views.Card
                 NavigationService.SetMainPage<Index.Index>();
             }
 
-            // The main page is already replaced above, so returning false only lets the platform
-            // handle the press too.
-            return false;
+            // The main page is already replaced above, so returning true keeps the platform from
+            // handling the press too.
+            return true;
         }
     }
 }

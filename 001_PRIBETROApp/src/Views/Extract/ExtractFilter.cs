@@ -18,7 +18,7 @@ namespace PRIBETRO.App.Views.Extract
         DateTime _inicialDate;
         DateTime _finalDate;
 
-        DateTime DatepickerFromDate = DateTime.Today;
+        DateTime DatepickerFromDate = DateTime.Today.AddDays(-7);
         DateTime DatepickerToDate = DateTime.Today;
         /// <summary>
         /// 3 is the 7-day preset, matching the index set by linkDatePicker4.
@@ -39,6 +39,7 @@ namespace PRIBETRO.App.Views.Extract
             pickerByTypeFilter.Source = FilterSelectPicker.GetFilterByFilterTypeExtract().OrderBy(i => i.Key).
                         ToDictionary(x => x.Key, x => x.Value);
 
+            createDatePickerClickEvent();
         }
         public ExtractFilter(ExtractOfTheDay notificationPage, ExtractListFilter filter)
         {

@@ -203,10 +203,10 @@ namespace PRIBETRO.App.Views.Favored
                 // no message is shown here.
                 if (phoneNumber.Length >= 11)
                 {
-                    // An 11-digit number that does not already start with "55" gets "55"
+                    // An 11-digit number gets "55"
                     // prepended, so "11987654321" is sent as "5511987654321". Numbers of 12 or
                     // more digits are sent exactly as typed, once the mask is removed.
-                    if (phoneNumber.Length==11 && !phoneNumber.StartsWith("55"))
+                    if (phoneNumber.Length==11)
                     {
                         phoneNumber = "55" + phoneNumber;
                     }
@@ -244,14 +244,15 @@ namespace PRIBETRO.App.Views.Favored
                     }
                 }
 
-                // This re-enable is skipped when an exception is caught, so the content stays
-                // disabled after the error message is shown.
+                // This re-enable is skipped when an exception is caught, so the catch re-enables
+                // the content after the error message is shown.
                 EnableContent();
             }
             catch (Exception x)
             {
                 lblInfoPhoneNumberX.Text = x.Message;
                 lblInfoPhoneNumberX.IsVisible = true;
+                EnableContent();
             }
         }
     }

@@ -61,11 +61,14 @@ namespace PRIBETRO.App.Views.Favored
                     }
                     else
                     {
-                        // This call runs on the continuation thread rather than through
-                        // BeginInvokeOnMainThread, unlike the phone-number path.
-                        await Navigation.PushAsync(new FavoredDetails(jsonObject.Favored, true));
+                        // This call is dispatched through BeginInvokeOnMainThread, as in the
+                        // phone-number path.
+                        Device.BeginInvokeOnMainThread(async () =>
+                        {
+                            await Navigation.PushAsync(new FavoredDetails(jsonObject.Favored, true));
+                        });
                     }
-                    EnableContent();
+                    Device.BeginInvokeOnMainThread(() => EnableContent());
                 }
                 else
                 {
@@ -183,8 +186,7 @@ namespace PRIBETRO.App.Views.Favored
             {
                 if (jsonObject.HasFavored)
                 {
-                    // Unlike the tax-number path, the whole branch, including PushAsync, is
-                    // dispatched to the main thread.
+                    // The whole branch, including PushAsync, is dispatched to the main thread.
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         if (jsonObject.Favored.TaxNumber == null)

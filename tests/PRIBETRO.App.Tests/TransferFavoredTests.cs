@@ -138,6 +138,7 @@ namespace PRIBETRO.App.Tests
                 app.Tap("Carlos Andrade");
                 Assert.IsType<FavoredDetails>(app.CurrentPage);
                 app.Tap("editIcon.png");
+                Assert.True(app.OnMain(() => app.Find<Button>("btnEdit").IsEnabled));
                 app.Type("txtBankBranch", "4321");
                 app.Tap("btnEdit");
                 Assert.Contains("Favorecido alterado com sucesso.", app.Toasts);

@@ -142,6 +142,8 @@ namespace PRIBETRO.App.Views.Favored
                     txtBankAccountDigit.Text = Favored.BankAccountDigit;
 
                     permitValueChange = true;
+
+                    formIsFilled();
                 }
             }
             catch (Exception ex)

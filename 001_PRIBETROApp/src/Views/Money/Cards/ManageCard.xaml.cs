@@ -107,8 +107,10 @@ namespace PRIBETRO.App.Views.Money.Cards
         async Task<CardStatus> GetCardStatusAsync()
         {
             var jsonBase = await CardService.GetCardByIdentifier(new JsonGetCardByIdentifier { IdentifierCard = CardModel.IdentifierCard });
-            // The Message field carries the serialized card as JSON; the success flag is not
-            // checked here.
+            // The Message field carries the serialized card as JSON on success; otherwise the
+            // model's current status is kept.
+            if (!jsonBase.Success)
+                return CardModel.Status;
             return JsonConvert.DeserializeObject<PRIBETRO.App.Models.Card.CardModel>(jsonBase.Message).Status;
         }
 

@@ -202,9 +202,12 @@ namespace PRIBETRO.App.Tests
                 AssertAlert(app, AppMsg.APP0033);
 
                 app.Type("txtLinhaDigitavel1", FgtsLine);
-                app.Type("txtSocialConnectivityCode", "123456789");
                 app.Type("txtSocialConnectivityDigit", "3");
                 app.Type("txtPrincipalValue", "17640");
+                app.Type("txtSocialConnectivityCode", "12345678901234567890");
+                app.Tap("btnToPay");
+                AssertAlert(app, AppMsg.APP0320);
+                app.Type("txtSocialConnectivityCode", "123456789");
                 app.Tap("btnToPay");
                 Assert.IsType<ConfirmPaymentFgts>(app.CurrentPage);
                 Assert.Contains("1234567890123456", app.Render());

@@ -159,7 +159,9 @@ namespace PRIBETRO.App.Views.Payment.FGTS
                 return;
             }
 
-            if (string.IsNullOrEmpty(txtSocialConnectivityCode.Text))
+            long socialConnectivityCode;
+            if (string.IsNullOrEmpty(txtSocialConnectivityCode.Text) ||
+                !long.TryParse(txtSocialConnectivityCode.Text, out socialConnectivityCode))
             {
                 await DisplayAlert(AppMsg.APP_AlertTitleError, AppMsg.APP0320, AppMsg.APP_AlertActionTextOkay);
 
@@ -167,7 +169,9 @@ namespace PRIBETRO.App.Views.Payment.FGTS
                 return;
             }
 
-            if (string.IsNullOrEmpty(txtSocialConnectivityDigit.Text))
+            int socialConnectivityDigit;
+            if (string.IsNullOrEmpty(txtSocialConnectivityDigit.Text) ||
+                !int.TryParse(txtSocialConnectivityDigit.Text, out socialConnectivityDigit))
             {
                 await DisplayAlert(AppMsg.APP_AlertTitleError, AppMsg.APP0321, AppMsg.APP_AlertActionTextOkay);
 
@@ -192,9 +196,7 @@ namespace PRIBETRO.App.Views.Payment.FGTS
             }
 
             // Identifier is a fresh GUID on each tap, so two submissions of the same data carry
-            // different identifiers. Convert.ToInt64 and Convert.ToInt32 throw when the code or
-            // digit is not a number or is out of range. Nothing catches that here, and because the
-            // handler is async void the exception is not returned to any caller.
+            // different identifiers. The code and digit used here were parsed and checked above.
             var myInput = new InputPaymentFgtsModel()
             {
                 Login = LoginProvider.SocialSecurity,
@@ -205,8 +207,8 @@ namespace PRIBETRO.App.Views.Payment.FGTS
                 Barcode = myBarcode.Barcode,
                 DigitableLine = myBarcode.DigitableLine,
                 PaymentDate = dtPaymentDate.Date,
-                SocialConnectivityCode = Convert.ToInt64(txtSocialConnectivityCode.Text),
-                SocialConnectivityDigit = Convert.ToInt32(txtSocialConnectivityDigit.Text),
+                SocialConnectivityCode = socialConnectivityCode,
+                SocialConnectivityDigit = socialConnectivityDigit,
                 PrincipalValue = txtPrincipalValue.Value,
                 Tags = tags,
                 Identifier = Guid.NewGuid().ToString(),

@@ -201,7 +201,7 @@ namespace PRIBETRO.App.Tests
                 app.Tap("btnToPay");
                 AssertAlert(app, AppMsg.APP0033);
 
-                app.Type("txtLinhaDigitavel1", FgtsLine);
+                app.Type("txtLinhaDigitavel1", FgtsLine + "9");
                 app.Type("txtSocialConnectivityDigit", "3");
                 app.Type("txtPrincipalValue", "17640");
                 app.Type("txtSocialConnectivityCode", "12345678901234567890");

@@ -250,7 +250,7 @@ namespace PRIBETRO.App.Views.Payment.FGTS
                             txtLinhaDigitavel3.Text = txtLinhaDigitavel3.Text.Substring(0, 12) + " " +
                                                       txtLinhaDigitavel3.Text.Substring(12, 1);
                     }
-                    else if (txtLinhaDigitavel3.Text.Length == 14 && e.NewTextValue.Length < e.OldTextValue.Length)
+                    else if (txtLinhaDigitavel3.Text.Length == 14 && e.NewTextValue.Length > (e.OldTextValue ?? string.Empty).Length)
                     {
                         txtLinhaDigitavel3.Text = txtLinhaDigitavel3.Text.Substring(0, 14);
                         txtLinhaDigitavel4.Focus();
@@ -279,8 +279,8 @@ namespace PRIBETRO.App.Views.Payment.FGTS
         /// </summary>
         private async void txtLinhaDigitavel_TextChanged4(object sender, TextChangedEventArgs e)
         {
-            // The line is joined before truncation, so on overflow the value passed to validation
-            // can include characters beyond the cut. Line 287 rebuilds it afterward.
+            // The line is joined before truncation, so each branch below joins it again from the
+            // cut text before validation; the cut reaches the field only after this handler.
             digitableLineCompleted = txtLinhaDigitavel1.Text + txtLinhaDigitavel2.Text + txtLinhaDigitavel3.Text + txtLinhaDigitavel4.Text;
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
@@ -303,6 +303,7 @@ namespace PRIBETRO.App.Views.Payment.FGTS
                     if (!string.IsNullOrEmpty(txtLinhaDigitavel4.Text) && txtLinhaDigitavel4.Text.Length >= 12)
                     {
                         txtLinhaDigitavel4.Text = txtLinhaDigitavel4.Text.Substring(0, 12);
+                        digitableLineCompleted = txtLinhaDigitavel1.Text + txtLinhaDigitavel2.Text + txtLinhaDigitavel3.Text + txtLinhaDigitavel4.Text.Substring(0, 12);
                         // The check shows its own error message on failure; the button stays
                         // disabled.
                         if (await validateModuleDigitableTen(digitableLineCompleted))
@@ -317,6 +318,7 @@ namespace PRIBETRO.App.Views.Payment.FGTS
                 else if (!string.IsNullOrEmpty(txtLinhaDigitavel4.Text) && txtLinhaDigitavel4.Text.Length >= 14)
                 {
                     txtLinhaDigitavel4.Text = txtLinhaDigitavel4.Text.Substring(0, 14);
+                    digitableLineCompleted = txtLinhaDigitavel1.Text + txtLinhaDigitavel2.Text + txtLinhaDigitavel3.Text + txtLinhaDigitavel4.Text.Substring(0, 14);
                     if (await validateModuleDigitableEleven(digitableLineCompleted))
                     {
                         // Unfocusing here closes the entry so the pay button can take focus.

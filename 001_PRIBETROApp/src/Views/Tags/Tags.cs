@@ -175,7 +175,7 @@ namespace PRIBETRO.App.Views.Tags
         {
             // The list fires this again whenever its items change, so a label that is already
             // chosen is ignored.
-            if(!selectedTags.Any(x => x.ToString() == ((TagModel)e.SelectedItem).Tag))
+            if(e.SelectedItem != null && !selectedTags.Any(x => x.ToString() == ((TagModel)e.SelectedItem).Tag))
             {
                 try
                 {

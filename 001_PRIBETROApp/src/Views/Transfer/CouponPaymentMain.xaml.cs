@@ -44,7 +44,7 @@ namespace PRIBETRO.App.Views.Transfer
         {
             // Caps the PIN at four characters by putting back the previous text whenever an edit
             // would make it longer; setting Text raises TextChanged again with the restored value.
-            if (e.NewTextValue.Length > 4)
+            if ((e.NewTextValue?.Length ?? 0) > 4)
             {
                 PINEntry.Text = e.OldTextValue;
             }

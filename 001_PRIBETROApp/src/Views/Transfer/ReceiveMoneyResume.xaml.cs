@@ -127,12 +127,20 @@ namespace PRIBETRO.App.Views.Transfer
             var jsonRequestData = JsonConvert.SerializeObject(obj);
                             
             //Send /JSON/ to API
-            string jsonRtn = await RestService.HttpPost("/Payment/AuthorizeHashTransactionMoneyTransfer",
-                jsonRequestData, "1");
+            JsonTokenValidated dados = null;
+            try
+            {
+                string jsonRtn = await RestService.HttpPost("/Payment/AuthorizeHashTransactionMoneyTransfer",
+                    jsonRequestData, "1");
 
-            // An empty or unparsable reply leaves dados null, which is handled by the final
-            // branch.
-            var dados = JsonConvert.DeserializeObject<JsonTokenValidated>(jsonRtn);
+                // An empty or unparsable reply leaves dados null, which is handled by the final
+                // branch.
+                dados = JsonConvert.DeserializeObject<JsonTokenValidated>(jsonRtn);
+            }
+            catch (Exception)
+            {
+                dados = null;
+            }
             if (dados != null)
             {
                 if (dados.Success)

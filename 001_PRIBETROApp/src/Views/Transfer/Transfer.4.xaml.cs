@@ -143,6 +143,10 @@ namespace PRIBETRO.App.Views.Transfer
                         {
                             if(jsonBank.Success)
                             {
+                                if (jsonBank.Banks.Find((BankModel x) => x.Code == this.Favored.BankCode) == null)
+                                {
+                                    this.Favored.BankCode = jsonBank.Banks.First((BankModel x) => x.Name == this.Favored.BankCode).Code;
+                                }
                                 transfer.FavoredId = 0;
                                 this.Favored.TaxNumber = Regex.Replace(this.Favored.TaxNumber, "[^\\d]", "");
                                 await base.Navigation.PushAsync(new GenerateToken(transfer));

@@ -70,12 +70,16 @@ namespace PRIBETRO.App.Views.Transfer
                         scanner.IsBusy = true;
 
                         if (result == null)
+                        {
                             DependencyService.Get<Natives.IToastMessage>().MakeMessage(AppMsg.APP0196);
+                            scanner.IsBusy = false;
+                        }
                         else
                             GetMoneyTransfered(result.Text);
                     }
                     catch (Exception ex)
                     {
+                        scanner.IsBusy = false;
                     }
                 });
         }
@@ -114,6 +118,7 @@ namespace PRIBETRO.App.Views.Transfer
 			if (ar == null)
 			{
                 await this.DisplayAlert(AppMsg.APP0179, AppMsg.TokenValidationError, AppMsg.APP_AlertActionTextOkay);
+                scanner.IsBusy = false;
 			}
 			else
 			{
@@ -126,6 +131,7 @@ namespace PRIBETRO.App.Views.Transfer
 					if (jsonValidClassToken.Success == false)
 					{
 						await this.DisplayAlert(AppMsg.APP0179, jsonValidClassToken.Message, AppMsg.APP_AlertActionTextOkay);
+						scanner.IsBusy = false;
 					}
 					else
 						await Navigation.PushAsync(new ReceiveMoneyResume(JsonConvert.DeserializeObject<QrCodeReaded>(jsonValidClassToken.Payload), hash));
@@ -133,6 +139,7 @@ namespace PRIBETRO.App.Views.Transfer
 				else
 				{
 					await this.DisplayAlert(AppMsg.APP0179, jsonValidClassToken.Message, AppMsg.APP_AlertActionTextOkay);
+					scanner.IsBusy = false;
 				}
 			}
         }

@@ -377,10 +377,11 @@ namespace PRIBETRO.App.Views.UploadImages
                                 }
                             }
 
-                            // A retaken photo on a stored record is always appended as a new
-                            // entry. The earlier entry for the same slot stays in the list with
-                            // its PaymentImageId. So two entries with the same NumberImage can
-                            // coexist, and both are sent.
+                            // A retaken photo on a stored record is appended as a new entry,
+                            // replacing any earlier new photo for the same slot. The stored entry
+                            // for the slot stays in the list with its PaymentImageId. So two
+                            // entries with the same NumberImage can coexist, and both are sent.
+                            inputPaymentImageModel.Images = inputPaymentImageModel.Images.Where(x => !(x.NumberImage == target && Equals(x.PaymentImageId, imageModel.PaymentImageId))).ToList();
                             inputPaymentImageModel.Images.Add(imageModel);
                         }
                     }
@@ -462,6 +463,8 @@ namespace PRIBETRO.App.Views.UploadImages
                         if (!json.Success)
                         {
                             await DisplayAlert(AppMsg.APP_AlertTitleError, json.Message, AppMsg.APP_AlertActionTextOkay);
+                            EnableContent();
+                            return;
                         }
                     }
                 }
@@ -473,6 +476,7 @@ namespace PRIBETRO.App.Views.UploadImages
             }
             catch (Exception ex)
             {
+                EnableContent();
                 await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
         }

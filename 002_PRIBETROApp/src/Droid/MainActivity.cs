@@ -101,7 +101,7 @@ namespace PRIBETRO.App.Droid
             {
                 if (CheckSelfPermission(p) == Android.Content.PM.Permission.Granted)
                 {
-                    return;
+                    continue;
                 }
 
                 RequestPermissions(new string[] { p }, 0);

@@ -162,14 +162,15 @@ namespace PRIBETRO.App.Droid.v1
         }
         public void GetPermissionsAsync(string[] permissions)
         {
+            var activity = (Android.App.Activity)Xamarin.Forms.Forms.Context;
             foreach (var p in permissions)
             {
-                if (CheckSelfPermission(p) == Android.Content.PM.Permission.Granted)
+                if (activity.CheckSelfPermission(p) == Android.Content.PM.Permission.Granted)
                 {
-                    return;
+                    continue;
                 }
 
-                RequestPermissions(new string[] { p }, 0);
+                activity.RequestPermissions(new string[] { p }, 0);
             }
         }
     }

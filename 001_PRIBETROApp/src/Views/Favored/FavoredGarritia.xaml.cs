@@ -187,6 +187,7 @@ namespace PRIBETRO.App.Views.Favored
 			}
 			catch (Exception ex)
 			{
+				isLoading = false;
 				await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
 			}
 

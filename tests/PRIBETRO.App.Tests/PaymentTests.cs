@@ -42,7 +42,7 @@ namespace PRIBETRO.App.Tests
         static void TypeSlip(AppSession app, string line)
         {
             app.Tap("Digitar código de barras");
-            app.Type("txtLinhaDigitavel1", line);
+            app.Type("txtLinhaDigitavel1", line + "9");
             app.Tap("btnContinuar");
         }
 

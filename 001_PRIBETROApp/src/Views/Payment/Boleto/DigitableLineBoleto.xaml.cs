@@ -564,7 +564,7 @@ namespace PRIBETRO.App.Views.Payment.Boleto
                                 txtLinhaDigitavel3.Text = txtLinhaDigitavel3.Text.Substring(0, 12) + " " + txtLinhaDigitavel3.Text.Substring(12, 1);
                             #endregion
                         }
-                        else if (txtLinhaDigitavel3.Text.Length == 14 && e.NewTextValue.Length < e.OldTextValue.Length)
+                        else if (txtLinhaDigitavel3.Text.Length == 14 && e.NewTextValue.Length > (e.OldTextValue ?? string.Empty).Length)
                         {
                             //Passa para o proximo campo de txt e coloca o foco no campo.
                             txtLinhaDigitavel3.Text = txtLinhaDigitavel3.Text.Substring(0, 14);
@@ -636,6 +636,7 @@ namespace PRIBETRO.App.Views.Payment.Boleto
                     if (!string.IsNullOrEmpty(txtLinhaDigitavel4.Text) && txtLinhaDigitavel4.Text.Length >= 12)
                     {
                         txtLinhaDigitavel4.Text = txtLinhaDigitavel4.Text.Substring(0, 12);//Limita a string em 48
+                        digitableLineCompleted = String.Concat(txtLinhaDigitavel1.Text, txtLinhaDigitavel2.Text, txtLinhaDigitavel3.Text, txtLinhaDigitavel4.Text.Substring(0, 12));
 
                         if (await ValidadeBoletoConcessionaria(digitableLineCompleted))
                         {
@@ -656,6 +657,7 @@ namespace PRIBETRO.App.Views.Payment.Boleto
                     if (!string.IsNullOrEmpty(txtLinhaDigitavel4.Text) && txtLinhaDigitavel4.Text.Length >= 14)
                     {
                         txtLinhaDigitavel4.Text = txtLinhaDigitavel4.Text.Substring(0, 14);//Limita a string em 47
+                        digitableLineCompleted = String.Concat(txtLinhaDigitavel1.Text, txtLinhaDigitavel2.Text, txtLinhaDigitavel3.Text, txtLinhaDigitavel4.Text.Substring(0, 14));
 
                         if (await ValidateBoletoBancario(digitableLineCompleted))
                         {

@@ -427,11 +427,10 @@ namespace PRIBETRO.App.Services
 
         public static async Task<JsonDefaultResponse<jsonPendingInternalTransfer>> GeneratePreInternalTransfer(FavoredMerged favored, MoneyTransferModel moneyTransfer)
         {
-            // An 11-digit number without the leading "55" gets "55" prepended. For example,
-            // "11900000000" becomes "5511900000000". Numbers of any other length, or ones already
-            // starting with "55", are sent unchanged. This changes the caller's FavoredMerged
-            // object in place, so the new value stays after the call.
-            if (!favored.Number.StartsWith("55") && favored.Number.Length == 11)
+            // An 11-digit number gets "55" prepended. For example, "11900000000" becomes
+            // "5511900000000". Numbers of any other length are sent unchanged. This changes the
+            // caller's FavoredMerged object in place, so the new value stays after the call.
+            if (favored.Number.Length == 11)
                 favored.Number = "55" + favored.Number;
 
             // The IP address comes from the platform service registered with DependencyService,

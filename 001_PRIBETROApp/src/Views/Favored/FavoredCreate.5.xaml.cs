@@ -158,10 +158,10 @@ namespace PRIBETRO.App.Views.Favored
                 // Only 11 or more digits start a lookup; a shorter number only re-enables the content.
                 if (justNumbers.Length >= 11)
                 {
-                    // An 11-digit number without the leading 55 gets it prepended, so 11987654321
+                    // An 11-digit number gets 55 prepended, so 11987654321
                     // becomes 5511987654321 before the lookup; 12 or more digits are sent
                     // unchanged.
-                    if (justNumbers.Length == 11 && !justNumbers.StartsWith("55"))
+                    if (justNumbers.Length == 11)
                         justNumbers = "55" + justNumbers;
 
                     await FavoredService.GetFavoredByPhoneNumberAsync(justNumbers).ContinueWith(x =>

@@ -190,7 +190,7 @@ namespace PRIBETRO.App.Views.Authorizations
             // time.
             if (e.NewTextValue.Length > 6)
             {
-                entry.Text = e.OldTextValue;
+                entry.Text = e.OldTextValue ?? string.Empty;
                 entry.Unfocus();
             }
         }

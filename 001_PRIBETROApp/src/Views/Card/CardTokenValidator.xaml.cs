@@ -310,7 +310,7 @@ namespace PRIBETRO.App.Views.Card
             // again with the old text.
             if (e.NewTextValue.Length > 6)
             {
-                entry.Text = e.OldTextValue;
+                entry.Text = e.OldTextValue ?? string.Empty;
                 entry.Unfocus();
             }
         }

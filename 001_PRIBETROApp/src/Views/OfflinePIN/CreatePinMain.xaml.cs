@@ -28,7 +28,7 @@ namespace PRIBETRO.App.Views.OfflinePIN
         //Permite apenas números
         private void PINEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (e.NewTextValue.Length > 4)
+            if ((e.NewTextValue?.Length ?? 0) > 4)
             {
                 // Setting Text raises TextChanged again with the old value. That value is at most
                 // four characters, so the second pass changes nothing and the event does not loop.

@@ -149,7 +149,7 @@ namespace PRIBETRO.App.Views.User
             {
                 // Restoring the old text raises TextChanged again with the six-character value, so
                 // tokenOk stays true and a seventh digit never sticks.
-                entry.Text = e.OldTextValue;
+                entry.Text = e.OldTextValue ?? string.Empty;
                 entry.Unfocus();
             }
         }

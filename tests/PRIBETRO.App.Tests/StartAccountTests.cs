@@ -13,7 +13,7 @@ using IndexPage = PRIBETRO.App.Views.Index.Index;
 namespace PRIBETRO.App.Tests
 {
     /// <summary>
-    /// Sign-in, account, menu and dashboard jobs (issue 4), from the app's start in the headless Host.
+    /// Sign-in, account, menu and dashboard jobs, from the app's start in the headless Host.
     /// </summary>
     public class StartAccountTests
     {

@@ -32,7 +32,6 @@ namespace PRIBETRO.App.Services
         };
 
         /// <summary>
-        /// X20180011
         /// Obtém o detalhamento de títulos a pagar em determinado pagamento
         /// </summary>
         public static async Task<JsonItemToPayDetails> GetItemsToPayDetailsAsync(long itemId, long type)
@@ -75,7 +74,6 @@ namespace PRIBETRO.App.Services
         
 
         /// <summary>
-        /// X20180027- HOM - PRIBETRO.State 17/04/2018 - Client-side - Client-side to get pay list
         /// Retorna a lista de pagamentos programados
         /// </summary>
         /// <returns>Pagamentos programados</returns>
@@ -335,7 +333,7 @@ namespace PRIBETRO.App.Services
         }
 
         /// <summary>
-        /// X20180011 - Mobile - Pagamento automático de Títulos Públicos
+        /// Pagamento automático de Títulos Públicos
         /// </summary>
         /// <returns> A concesísonária </returns>
         public static async Task<JsonConcessionaire> GetConcessionaireAsync(string concessionaireCode, string concessionaireSegment)
@@ -379,7 +377,7 @@ namespace PRIBETRO.App.Services
         }
 
         /// <summary>
-        /// X20180011 - Mobile - Get paste list
+        /// Get paste list
         /// </summary>
         /// <param name="tag">Search tag nome</param> 
         public static async Task<JsonGetTags> GetTagsAsync(string tag)

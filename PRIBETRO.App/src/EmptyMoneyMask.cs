@@ -69,22 +69,22 @@ namespace PRIBETRO.App
             decimal number;
             var count = newTextValue.Length - 2;
             var chars = Enumerable.Reverse(newTextValue.ToCharArray());
-            var teste = String.Empty;
+            var reversedDigits = String.Empty;
             foreach (var item in chars)
             {
-                teste += item.ToString();
+                reversedDigits += item.ToString();
             }
 
             // A comma goes before the last two digits: "12345" becomes "123,45", and two digits
             // "45" become "0,45".
-            for (int i = teste.Length; i != 0; i--)
+            for (int i = reversedDigits.Length; i != 0; i--)
             {
                 if (i == count)
                 {
                     result = "," + result;
                 }
                 result = newTextValue[i - 1].ToString() + result;
-                if (teste.Length == 2 && i == 1)
+                if (reversedDigits.Length == 2 && i == 1)
                 {
                     result = "0," + result;
                 }

@@ -63,14 +63,14 @@ namespace PRIBETRO.App
             var result = String.Empty;
             var count = newTextValue.Length - 2;
             var chars = Enumerable.Reverse(newTextValue.ToCharArray());
-            var teste = String.Empty;
+            var reversedDigits = String.Empty;
             foreach (var item in chars)
             {
-                teste += item.ToString();
+                reversedDigits += item.ToString();
             }
             decimal number;
             // A comma goes before the last two digits: "1234" becomes "12,34".
-            for (int i = teste.Length; i != 0; i--)
+            for (int i = reversedDigits.Length; i != 0; i--)
             {
                 if (i == count)
                 {
@@ -80,11 +80,11 @@ namespace PRIBETRO.App
 
             }
             // Two digits get a leading zero: "45" becomes "0,45", and one digit "5" becomes "0,05".
-            if (teste.Length == 2)
+            if (reversedDigits.Length == 2)
             {
                 result = "0" + cultureInfo.NumberFormat.NumberDecimalSeparator + result;
             }
-            else if (teste.Length == 1)
+            else if (reversedDigits.Length == 1)
             {
                 result = "0" + cultureInfo.NumberFormat.NumberDecimalSeparator + "0" + result;
             }

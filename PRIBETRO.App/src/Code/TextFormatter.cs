@@ -259,12 +259,12 @@ namespace PRIBETRO.App.Code
         public static string TaxNumberFormat(string taxNumber)
         {
             int lenght = 0;
-            string phoneOut = "";
+            string taxNumberOut = "";
 
             try
             {
                 lenght = System.Text.RegularExpressions.Regex.Replace(taxNumber, @"[,. -]", "").Length;
-                phoneOut = System.Text.RegularExpressions.Regex.Replace(taxNumber, @"[,. -]", "");
+                taxNumberOut = System.Text.RegularExpressions.Regex.Replace(taxNumber, @"[,. -]", "");
             }
             catch (Exception)
             {
@@ -275,9 +275,9 @@ namespace PRIBETRO.App.Code
             {
                 // Zero placeholders keep leading zeros, so "01234567890" is shown as
                 // "012.345.678-90", while "12345678901" is shown as "123.456.789-01".
-                long lPhoneOut = Convert.ToInt64(phoneOut);
+                long lTaxNumber = Convert.ToInt64(taxNumberOut);
 
-                return String.Format("{0:000 000 000-00}", lPhoneOut).Replace(" ", ".");
+                return String.Format("{0:000 000 000-00}", lTaxNumber).Replace(" ", ".");
             }
             else
             {

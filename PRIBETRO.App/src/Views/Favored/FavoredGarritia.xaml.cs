@@ -210,7 +210,7 @@ namespace PRIBETRO.App.Views.Favored
 			{
 				if (favored.PhoneNumber != null)
 				{
-					bool flag = false;
+					bool matchedContact = false;
 
 					foreach (var contact in contacts)
 					{
@@ -229,7 +229,7 @@ namespace PRIBETRO.App.Views.Favored
 							// Breaking right after Remove stops the foreach before the changed
 							// list is enumerated again, which would throw.
 							contacts.Remove(contact);
-							flag = true;
+							matchedContact = true;
 							break;
 						}
 					}
@@ -237,7 +237,7 @@ namespace PRIBETRO.App.Views.Favored
 
                     // Unmatched favoreds keep an account row unless their type is Other, which is
                     // shown as a plain contact; an empty phone shows a placeholder text.
-                    if (!flag && favored.Type != FavoredType.Other)
+                    if (!matchedContact && favored.Type != FavoredType.Other)
                     {
                         favoredsAndContacts.Add(new FavoredMerged
                         {
@@ -247,7 +247,7 @@ namespace PRIBETRO.App.Views.Favored
                             Type = ContactType.JustHaveAccount
                         });
                     }
-                    else if (!flag && favored.Type == FavoredType.Other)
+                    else if (!matchedContact && favored.Type == FavoredType.Other)
                     {
                         favoredsAndContacts.Add(new FavoredMerged
                         {

@@ -51,19 +51,19 @@ namespace PRIBETRO.App.Views.Transfer
 
                 // Keeps digits and dots and joins the pieces, so input "12,34" becomes "1234".
                 // That is read as cents and divided by 100 below, giving 12.34.
-                string[] array = Regex.Split(txtValue.Text, "[^0-9\\.]+");
+                string[] digitGroups = Regex.Split(txtValue.Text, "[^0-9\\.]+");
                 string value = string.Empty;
-                foreach (string text in array)
+                foreach (string text in digitGroups)
                 {
                     value += text;
                 }
-                string text2 = txtDescription.Text ?? string.Empty;
+                string description = txtDescription.Text ?? string.Empty;
                 // A payee of type Bank (another bank) goes out as a money transfer. Every other
                 // payee type is an internal transfer.
                 PaymentType paymentType = (this.Favored.Type == FavoredType.Bank) ? PaymentType.MoneyTransferOut : PaymentType.InternalTransfer;
                 // Identifier is a fresh Guid on each tap, so each attempt is sent as a separate
                 // request.
-                MoneyTransferModel model = new MoneyTransferModel
+                MoneyTransferModel transfer = new MoneyTransferModel
                 {
                     Login = LoginProvider.SocialSecurity,
                     Token = LoginProvider.Token,
@@ -73,7 +73,7 @@ namespace PRIBETRO.App.Views.Transfer
                     DueDate = DateTime.Now.Date,
                     PaymentDate = ((paymentType != PaymentType.MoneyTransferOut) ? dtDate.Date : (this.ExpectedTransferDate ?? dtDate.Date)),
                     Tags = tags,
-                    Description = text2,
+                    Description = description,
                     Identifier = Guid.NewGuid().ToString(),
                     FromBank = LoginProvider.Bank,
                     FromBankBranch = LoginProvider.BankBranch,
@@ -82,7 +82,6 @@ namespace PRIBETRO.App.Views.Transfer
                     Images = inputPaymentImageModel.Images,
                     Type = this.Favored.Type
                 };
-                MoneyTransferModel transfer = model;
                 // The server decides whether this payment type needs a security token. On failure
                 // the page is re-enabled and no message is shown.
                 JsonCheckAutomaticAuthorization automaticAuthorization = await PaymentService.CheckAutomaticAuthorizationAsync(paymentType);

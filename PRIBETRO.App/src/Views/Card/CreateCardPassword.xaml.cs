@@ -155,9 +155,7 @@ namespace PRIBETRO.App.Views.Card
 
         void NewPassword_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // The literal 4 must match _RequiredPinLength, or focus would never move to the
-            // confirmation field.
-            if (txtNewPwd.Text.Length == 4)
+            if (txtNewPwd.Text.Length == _RequiredPinLength)
                 txtNewPwdConfirm.Focus();
         }
 

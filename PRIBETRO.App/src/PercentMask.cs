@@ -74,7 +74,7 @@ namespace PRIBETRO.App
             {
                 if (i == count)
                 {
-                    result = cultureInfo.NumberFormat.NumberDecimalSeparator + result;
+                    result = "," + result;
                 }
                 result = newTextValue[i - 1].ToString() + result;
 
@@ -82,13 +82,13 @@ namespace PRIBETRO.App
             // Two digits get a leading zero: "45" becomes "0,45", and one digit "5" becomes "0,05".
             if (reversedDigits.Length == 2)
             {
-                result = "0" + cultureInfo.NumberFormat.NumberDecimalSeparator + result;
+                result = "0," + result;
             }
             else if (reversedDigits.Length == 1)
             {
-                result = "0" + cultureInfo.NumberFormat.NumberDecimalSeparator + "0" + result;
+                result = "0,0" + result;
             }
-            number = Decimal.Parse(result, cultureInfo);
+            number = Decimal.Parse(result.Replace(",", cultureInfo.NumberFormat.NumberDecimalSeparator), cultureInfo);
             entry.Value = number;
             // "{0:N2}" formats in the current culture with two decimals.
             var str = String.Format("{0:N2}", number) + "%";

@@ -90,11 +90,10 @@ namespace PRIBETRO.App
                 }
 
             }
-            number = Decimal.Parse(result, cultureInfo);
+            number = Decimal.Parse(result.Replace(",", cultureInfo.NumberFormat.NumberDecimalSeparator), cultureInfo);
             entry.Value = number;
             var str = String.Format("{0:N2}", number);
-            // Group separators are removed before comparing with MaximumValue.
-            if (Convert.ToDecimal(str.Replace(".", "")) > entry.MaximumValue)
+            if (number > entry.MaximumValue)
             {
                 return oldText;
             }

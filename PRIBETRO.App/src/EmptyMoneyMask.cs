@@ -41,7 +41,8 @@ namespace PRIBETRO.App
         {
             if(String.IsNullOrEmpty(newText))
             {
-                // Cleared input shows zero rather than an empty field.
+                // Cleared input shows zero rather than an empty field, and the amount follows.
+                entry.Value = 0;
                 return "0,00";
             }
             if (!String.IsNullOrEmpty(oldText))

@@ -134,6 +134,16 @@ namespace PRIBETRO.App.Tests
                 app.Back();
                 Assert.IsType<PaymentPage>(app.CurrentPage);
                 Assert.False(app.Closed);
+
+                // A collection slip naming no check-digit module gets the alert; the camera, still seeing a barcode,
+                // reads it only once the alert is answered.
+                ScannerSettings.NextResult = "830" + EnergyBarcode.Substring(3);
+                app.Tap("Escanear código de barras");
+                Assert.Contains(AppMsg.APP0352, app.Alert);
+                app.OnMain(() => ScannerSettings.NextResult = CondoBarcode);
+                Assert.Equal(CondoBarcode, ScannerSettings.NextResult);
+                app.Answer("OK");
+                Assert.True(app.WaitUntil(() => app.CurrentPage is ResumeBoleto));
             }
         }
 

@@ -185,11 +185,16 @@ namespace PRIBETRO.App.Tests
         {
             using (var app = OpenTransfers("Paulo Mendes;(11) 97654-3210"))
             {
+                // An account holder saved without a phone is listed before Paulo.
+                Api.Favoreds.Add(new Favored { FavoredId = 905, PersonGroupId = 1, Name = "Ana Lima", TaxNumber = "39053344705" });
                 app.Tap("Ver favorecidos");
                 app.Tap("Paulo Mendes");
                 app.Tap("btnTransfer");
                 app.Type("txtValue", "5000");
                 app.Tap("btnTransfer");
+                // After the day's cut-off the app asks whether to go on.
+                if (app.Alert != null)
+                    app.Answer("OK");
                 Authorize(app);
                 Assert.Contains("Não encontramos uma conta no banco para este favorecido.", app.Alert);
                 app.Answer("OK");
@@ -253,6 +258,9 @@ namespace PRIBETRO.App.Tests
                 Assert.IsType<InviteContact>(app.CurrentPage);
                 app.Tap("btnPrimary");
                 Assert.IsType<SendMoneyMain>(app.CurrentPage);
+                app.Tap("+10");
+                app.Type("entrySendMoneyValue", "");
+                Assert.Equal(0m, app.Find<EmptyMoneyEntry>("entrySendMoneyValue").Value);
                 app.Tap("+50");
                 app.Tap("btnGenerate");
                 Authorize(app);

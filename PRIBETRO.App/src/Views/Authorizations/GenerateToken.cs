@@ -245,6 +245,12 @@ namespace PRIBETRO.App.Views.Authorizations
                         return;
                     }
 
+                    if (Favored != null)
+                    {
+                        await Navigation.PushAsync(new Authorizations.AuthorizeTransactions(Favored, Action));
+                        return;
+                    }
+
                     if (paymentItemsModel != null && NotAuthorizeAndGeneratePayments)
                     { 
                         await Navigation.PushAsync(new Authorizations.AuthorizeTransactions(paymentItemsModel, NotAuthorizeAndGeneratePayments));

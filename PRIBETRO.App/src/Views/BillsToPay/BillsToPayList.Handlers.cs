@@ -290,6 +290,7 @@ namespace PRIBETRO.App.Views.BillsToPay
                 }
                 else
                 {
+                    this.StepBackFailedPage();
                     NavigationService.GoToErrorPage(response);
                 }
 
@@ -297,6 +298,7 @@ namespace PRIBETRO.App.Views.BillsToPay
             }
             catch (Exception ex)
             {
+                this.StepBackFailedPage();
                 this.isLoading = false;
                 await this.DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
@@ -307,6 +309,19 @@ namespace PRIBETRO.App.Views.BillsToPay
             if (CtrlEvent != true)
             {
                 this.EnableContent();
+            }
+        }
+
+        /// <summary>
+        /// A next page that failed to load takes both offsets back, so the next time the last row
+        /// appears the same page is asked for again instead of the one after it.
+        /// </summary>
+        private void StepBackFailedPage()
+        {
+            if (this.Filter.Index >= size)
+            {
+                this.index -= size;
+                this.Filter.Index -= size;
             }
         }
     }

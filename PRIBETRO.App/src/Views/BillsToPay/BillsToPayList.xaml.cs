@@ -261,10 +261,10 @@ namespace PRIBETRO.App.Views.BillsToPay
             var item = button.CommandParameter as ItemToPayModel;
             if (item != null)
             {
+                button.IsEnabled = item.BtnCheckEnabled;
                 if (!item.BtnCheckEnabled)
                 {
                     button.Image = "checkboxDisabledIcon.png";
-                    button.IsEnabled = item.BtnCheckEnabled;
                 }
                 else if (item.RowSelected)
                 {

@@ -66,7 +66,7 @@ namespace PRIBETRO.App.Views.BillsToReceive
             DatepickerToDate = filters.ToDate;
             IndexDatePickerSelected = filters.IndexEspecifcData;
 
-            // The saved preset index only picks the strip image. Values outside 0..6 leave the
+            // The saved preset index also picks the strip image. Values outside 0..6 leave the
             // image unset.
             if (filters.IndexEspecifcData == 0)
             {

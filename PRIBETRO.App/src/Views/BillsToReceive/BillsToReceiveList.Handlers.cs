@@ -88,6 +88,7 @@ namespace PRIBETRO.App.Views.BillsToReceive
                 }
                 else
                 {
+                    StepBackFailedPage();
                     NavigationService.GoToErrorPage(jsonPreview);
                 }
 
@@ -95,6 +96,7 @@ namespace PRIBETRO.App.Views.BillsToReceive
             }
             catch (Exception ex)
             {
+                StepBackFailedPage();
                 isLoading = false;
                 await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }
@@ -104,6 +106,19 @@ namespace PRIBETRO.App.Views.BillsToReceive
             if (!stkFastFilter.IsVisible)
             {
                 EnableContent();
+            }
+        }
+
+        /// <summary>
+        /// A next page that failed to load takes both offsets back, so the next time the last row
+        /// appears the same page is asked for again instead of the one after it.
+        /// </summary>
+        void StepBackFailedPage()
+        {
+            if (Filter.Index >= size)
+            {
+                index -= size;
+                Filter.Index -= size;
             }
         }
         #endregion GetItemsToReceive

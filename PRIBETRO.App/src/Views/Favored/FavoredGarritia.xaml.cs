@@ -180,6 +180,8 @@ namespace PRIBETRO.App.Views.Favored
 				}
 				else
 				{
+					// A failed next page takes the offset back, so it is asked for again.
+					if (index > 0) index -= size;
 					NavigationService.GoToErrorPage(response);
 				}
 
@@ -187,6 +189,7 @@ namespace PRIBETRO.App.Views.Favored
 			}
 			catch (Exception ex)
 			{
+				if (index > 0) index -= size;
 				isLoading = false;
 				await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
 			}
@@ -332,7 +335,7 @@ namespace PRIBETRO.App.Views.Favored
 						// phone.
 						if (string.IsNullOrEmpty(favored.TaxNumber))
 						{
-							favoredModel = favoreds.FirstOrDefault(x => x.PhoneNumber.Equals(favored.Number));
+							favoredModel = favoreds.FirstOrDefault(x => x.PhoneNumber == favored.Number);
 						}
 						else {						
 							favoredModel = favoreds.FirstOrDefault(x => x.TaxNumber.Equals(favored.TaxNumber)); 

@@ -147,6 +147,8 @@ namespace PRIBETRO.App.Views.Favored
                 }
                 else
                 {
+                    // A failed next page takes the offset back, so it is asked for again.
+                    if (index > 0) index -= size;
                     NavigationService.GoToErrorPage(jsonFavoreds); 
                 }
 
@@ -154,6 +156,7 @@ namespace PRIBETRO.App.Views.Favored
             }
             catch (Exception ex)
             {
+                if (index > 0) index -= size;
                 isLoading = false;
                 await DisplayAlert(AppMsg.APP_AlertTitleError, ex.Message, AppMsg.APP_AlertActionTextOkay);
             }

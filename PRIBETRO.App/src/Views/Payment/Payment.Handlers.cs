@@ -258,6 +258,9 @@ namespace PRIBETRO.App.Views.Payment
                         // scanner state changes are therefore marshalled to the main thread.
                         Device.BeginInvokeOnMainThread(async () =>
                         {
+                            // Scanning pauses during the lookup, so a barcode still in view is not
+                            // read again; a failed lookup turns it back on below.
+                            scanner.IsScanning = false;
                             string code = result.Text;
                             try
                             {

@@ -273,8 +273,8 @@ namespace PRIBETRO.App.Views.Payment.Boleto
                 // submission while the validation and schedule prompts are awaited.
                 DisabledContent();
 
-                // When validation fails the method returns without calling EnableContent, so the
-                // content stays disabled on this path.
+                // When validation fails CheckFields re-enables the content before its alert, so the
+                // user can correct the form and confirm again.
                 if (!await CheckFields())
                     return;
 
